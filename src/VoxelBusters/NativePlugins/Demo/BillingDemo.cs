@@ -1,0 +1,10 @@
+namespace VoxelBusters.NativePlugins.Demo
+{
+	/// <summary>
+	/// Empty; all behaviour comes from NPDisabledFeatureDemo.
+	/// </summary>
+	public class BillingDemo : NPDisabledFeatureDemo
+	{
+		
+	}
+}
