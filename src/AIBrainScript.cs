@@ -131,9 +131,8 @@ public class AIBrainScript : MonoBehaviour
             }
             else if (isPureExists)
             {
-                // With only one sequence, impure sequences are scored like normal groups, while
-                // sets stay unscored.
-                if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL || cardGroupData.cardGroupType[i] == CardsGroupType.IMPURE_SEQUENCE)
+                // With only one sequence, sets are scored like normal groups.
+                if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL || cardGroupData.cardGroupType[i] == CardsGroupType.SET)
                 {
                     int points = _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
                     cardGroupData.totalCardGroupPoint += points;
@@ -172,7 +171,7 @@ public class AIBrainScript : MonoBehaviour
             else
             {
 
-                cards = CardsManager.SortCard(cards);
+                cards = CardsManager.SortCard(cards, true);
 
                 CardIcon mIcon = cards[0].GetCardData().cardIcon;
                 for (int i = 1; i < cards.Count; i++)
@@ -243,7 +242,7 @@ public class AIBrainScript : MonoBehaviour
                 }
             }
 
-            cards = CardsManager.SortCard(cards);
+            cards = CardsManager.SortCard(cards, true);
 
             int totalDistance = 0;
             for (int i = 0; i < cards.Count; i++)

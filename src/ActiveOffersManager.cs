@@ -92,7 +92,7 @@ public class ActiveOffersManager : MonoBehaviour
             // instead of requesting.
             if (!string.IsNullOrEmpty(data["image"].ToString()))
             {
-                imageUrl = "http://203.0.113.10/game/new/admin/uploads/activeOffer/" + data["image"].ToString();
+                imageUrl = GameConstants.ACTIVE_OFFER_IMAGE_BASE_URL + data["image"].ToString();
             }
             else
             {

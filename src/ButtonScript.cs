@@ -33,7 +33,7 @@ public class ButtonScript : MonoBehaviour
             case UIHandllerScreen.MainMenu:
                 // MainMenu and Registration buttons are both wired only while the MainMenu scene
                 // is active. In any other scene only an error is logged.
-                if (GlobalGameManager.instance.GetSceneName() == SceneNames.MainMenu)
+                if (GlobalGameManager.instance.GetSceneName() == GameScenes.MainMenu)
                 {
                     if (mainMenuButtonEvent != MainMenuButtonEvent.NULL && MainMenuController.instance != null)
                     {
@@ -103,7 +103,7 @@ public class ButtonScript : MonoBehaviour
                 }
                 break;
             case UIHandllerScreen.Registration:
-                if (GlobalGameManager.instance.GetSceneName() == SceneNames.MainMenu)
+                if (GlobalGameManager.instance.GetSceneName() == GameScenes.MainMenu)
                 {
                     if (registrationEvents != RegistrationButtonEvents.NULL && RegistrationManager.instance != null)
                     {

@@ -13,6 +13,7 @@ public class ChatUiManager : MonoBehaviour
 
     void Start()
 	{
+		_GamePlayManager = GetComponent<ScreenScript>().GetGamePlayManager();
 		UpdateData(ChatManager.GetChatHistory());
 		ChatManager.ResetPendingMessageCounter();
         FireBaseAnalyticsIntegration.LogEvent(FireBaseEvents.Message_View, 0);

@@ -80,11 +80,11 @@ public class DeviceButtonHandller : MonoBehaviour
                     // registration screen it does nothing.
                     if (activeScreen == RegistrationScreens.CAPTCHA)
                     {
-                        RegistrationManager.instance.ToggleScreen(RegistrationScreens.LOGIN);
+                        RegistrationManager.instance.ToggleScreen(RegistrationScreens.LOGIN, true);
                     }
                     else if (activeScreen == RegistrationScreens.LOGIN)
                     {
-                        RegistrationManager.instance.ToggleScreen(RegistrationScreens.REGISTER);
+                        RegistrationManager.instance.ToggleScreen(RegistrationScreens.REGISTER, true);
                     }
                     break;
                 case ScreenType.MESSAGE:
@@ -109,7 +109,7 @@ public class DeviceButtonHandller : MonoBehaviour
             }
             // The lock is toggled after every handled press, including screens that did nothing,
             // so each press flips the lock state.
-            MainMenuController.instance.ToggleButtonLock();
+            MainMenuController.instance.ToggleButtonLock(true);
         }
         else
         {
@@ -162,7 +162,7 @@ public class DeviceButtonHandller : MonoBehaviour
                     break;
             }
             // Same lock toggle as the menu branch, applied to the maximized table's UI manager.
-            gamePlayManager.InGameUiManager.ToggleButtonLock();
+            gamePlayManager.InGameUiManager.ToggleButtonLock(true);
         }
     }
     public void OnClickOnTabButton()

@@ -16,7 +16,7 @@ public class DragHandller: MonoBehaviour{
     private Camera? cam;
     private Vector3 cardInitialPos = Vector3.zero;
     private Vector3 touchStartPos = Vector3.zero;
-    public PlayerAction? playerAction ;
+    public PlayerAction playerAction ;
     private Transform? discardedCard;
     private Transform? finishCard;
     private float distanceBetweenInitialCardPosAndDiscardedCard = 0;
@@ -252,7 +252,7 @@ public class DragHandller: MonoBehaviour{
 
 
     /// <summary>
-    /// Pile taps only count when no action is pending; a card tap is always passed to OnSelectCard
+    /// Pile taps only count while an action is pending; a card tap is always passed to OnSelectCard
     /// with the current action.
     /// </summary>
     public void OnClick()
@@ -260,7 +260,7 @@ public class DragHandller: MonoBehaviour{
         var tappedObject = PickObject();
         if (tappedObject != null)
         {
-            if (playerAction == PlayerAction.NULL)
+            if (playerAction != PlayerAction.NULL)
             {
                 if (tappedObject.tag == "CardsCat")
                 {                    

@@ -87,19 +87,31 @@ public class GameConstants : MonoBehaviour
     #region Important Links
 
     public const string SMS_SENDER = "ELNEBEX";
-    public const string BASE_URL = "http://203.0.113.10";
+    // Every server URL is built from this host: the setting RUMMY_SERVER_HOST, or the game's own server.
+    public static string SERVER_HOST => System.Environment.GetEnvironmentVariable("RUMMY_SERVER_HOST") ?? "203.0.113.10";
+    public static string BASE_URL => "http://" + SERVER_HOST;
     public const string GAME_PORTAL_URL = "https://www.cardtable.example/";
     public const string PRIVACY_POLICY = "";
     public const string TERMS_N_CONDITION = "";
     
-    public const string COMMON_API_URL = "http://203.0.113.10:3001";
-    public const string RUMMY_BASE_URL = "http://203.0.113.10:3002/";
-    public const string URL_LOCATION = "http://203.0.113.10/cardgame/new";
+    public static string COMMON_API_URL => BASE_URL + ":3001";
+    public static string RUMMY_BASE_URL => BASE_URL + ":3002/";
+    public static string SERVER_URL => RUMMY_BASE_URL;
+    public static string URL_LOCATION => BASE_URL + "/cardgame/new";
     
-    public const string PRACTICE_GAME_URL = "http://203.0.113.10:3011";
-    public const string PHP_BASE = "http://203.0.113.10/cardgame/new/phpApi/index.php/";
-    public const string ACTIVE_OFFER_IMAGE_BASE_URL = "http://203.0.113.10/cardgame/new/admin/uploads/activeOffer/";
-    public const string PAYTM_PAYMENT_URL = "http://203.0.113.10/cardgame/new/phpApi/index.php/AddCash/action/"; 
+    public static string PRACTICE_GAME_URL => BASE_URL + ":3011";
+    public static string PHP_BASE => URL_LOCATION + "/phpApi/index.php/";
+    public static string ACTIVE_OFFER_IMAGE_BASE_URL => URL_LOCATION + "/admin/uploads/activeOffer/";
+    public static string PAYTM_PAYMENT_URL => PHP_BASE + "AddCash/action/"; 
     
     #endregion
+}
+
+public static class AppDetails
+{
+    public static string RestAPI_key = "";
+}
+
+public static class GlobalReferences
+{
 }

@@ -26,10 +26,9 @@ public class UserGameDetails
 
         for (int i = 0; i < list.Count; i++)
         {
-            // Stops at the first table id already in the list, so later entries of this list are
-            // never added, even new ones.
+            // Skips table ids already in the list.
             if (runningGames.Any(o => o.socketTableID == list[i].socketTableID))
-                return;
+                continue;
             else
                 runningGames.Add(list[i]);
         }

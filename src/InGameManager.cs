@@ -11,7 +11,8 @@ public enum InGameState {
     LOADING_GAME,
     GAME_RUNNING,
     RESULT,
-    CARD_SUBMISSION
+    CARD_SUBMISSION,
+    TAKE_CARD = GAME_RUNNING
 }
 
 public class InGameManager : MonoBehaviour {
@@ -767,7 +768,7 @@ public class InGameManager : MonoBehaviour {
         Player player = GetPlayerObject(CurrentTurn);
         if (player != null)
         {
-            player.OnTurnCompleted();
+            player.OnTurnCompleted(false);
         }
         ToggleCardGlowEffect(false);
     }
@@ -2104,7 +2105,7 @@ public class InGameManager : MonoBehaviour {
                 {
                     CardData cardData = CardsManager.ParseCardData(data[0]["cards"][i]);
 
-                    Card spawnedCard = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, null,
+                    Card spawnedCard = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, allCardsParent,
                         cardData, allCardsParent, 0, false, false);
 
                     // Server cards are grouped by position: indices 0-2, 3-6 and 7-9 form three

@@ -20,7 +20,9 @@ public enum UIScreenLayers
     LAYER_3 = 2,
     LAYER_4 = 3,
     LAYER_5 = 4,
-    LAYER_6 = 5
+    LAYER_6 = 5,
+    LAYER_7 = 6,
+    LAYER_8 = 7
 }
 
 
@@ -254,7 +256,7 @@ public class InGameUiManager : MonoBehaviour
         if (isSendLeaveTableRequest)
         {
 
-            _GamePlayManager.SocketController.SetTableId("", false);
+            _GamePlayManager.SocketController.SetTableId("", 0);
 
         }
 

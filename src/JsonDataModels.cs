@@ -310,3 +310,40 @@ public class UpdateKYCData
     public string bankName;
     public string bankCity;
 }
+
+[System.Serializable]
+public class RequestData<T>
+{
+    public T userId;
+
+    public RequestData(T userId)
+    {
+        this.userId = userId;
+    }
+}
+
+[System.Serializable]
+public class RequestData<T1, T2>
+{
+    public T1 userId;
+    public T2 tableId;
+
+    public RequestData(T1 userId, T2 tableId)
+    {
+        this.userId = userId;
+        this.tableId = tableId;
+    }
+}
+
+[System.Serializable]
+public class UserSubmitCancelOrder
+{
+    public string userId;
+    public string orderId;
+
+    public UserSubmitCancelOrder(string userId, string orderId)
+    {
+        this.userId = userId;
+        this.orderId = orderId;
+    }
+}

@@ -395,7 +395,8 @@ public class KYCVerification : MonoBehaviour
     public void OnClickOnClose()
     {
         MainMenuController.instance.ToggleScreen(ScreenType.KYC_VERIFICATION);
-        PlayerProfileManager.instance.GetKYCStatus();
+        // The profile screen was closed when this one opened; opening it again fetches the KYC status.
+        MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE, true);
     }
 
     public void OnServerResponseFound(RequestType requestCode, string serverResponse, bool isShowErrorMessage, string errorMessage)

@@ -978,7 +978,7 @@ public class MainMenuController : MonoBehaviour
 					ToggleScreen(ScreenType.REGISTRATION, true, false, (int)LoginType.REGISTER + "");
 				}, "Login", "Register");
 
-				currentRoomSelection?.HideLoadingScreen();
+				currentRoomSelection?.HideLoadingScreen(true);
 				return;
 			}
 		}
@@ -1007,7 +1007,7 @@ public class MainMenuController : MonoBehaviour
 
 						}, "Yes", "No");
 					}
-					currentRoomSelection?.HideLoadingScreen();
+					currentRoomSelection?.HideLoadingScreen(true);
 					return;
 				}
 			}
@@ -1019,7 +1019,7 @@ public class MainMenuController : MonoBehaviour
 			{
 				Debug.LogError("Internet connection not available");
 				ShowMessage("Internet connection not available, please check your internet connection and try again.", null);
-				currentRoomSelection?.HideLoadingScreen();
+				currentRoomSelection?.HideLoadingScreen(true);
 				return;
 			}
 		}
@@ -1060,7 +1060,7 @@ public class MainMenuController : MonoBehaviour
 					}, () =>
 					{
 					}, "Yes", "No");
-					currentRoomSelection?.HideLoadingScreen();
+					currentRoomSelection?.HideLoadingScreen(true);
 
 					return;
 				}
@@ -1073,13 +1073,13 @@ public class MainMenuController : MonoBehaviour
 			{
 				Debug.LogError("Internet connection not available");
 				ShowMessage("Internet connection not available, please check your internet connection and try again.", null);
-				currentRoomSelection?.HideLoadingScreen();
+				currentRoomSelection?.HideLoadingScreen(true);
 				return;
 			}
 		}
 
 
-		currentRoomSelection?.HideLoadingScreen();
+		currentRoomSelection?.HideLoadingScreen(true);
 		LoadInGameScene();
 	}
 
@@ -1139,6 +1139,14 @@ public class MainMenuController : MonoBehaviour
 	public void ShowMessage(string messageToShow, Action onClickOnYes, Action onClickOnNo, string yesButtonText = "Yes", string noButtontext = "No")
 	{
 		ToggleScreen(ScreenType.MESSAGE, true, false, messageToShow, false, false, null, onClickOnYes, onClickOnNo, yesButtonText, noButtontext);
+	}
+
+	/// <summary>
+	/// Shows the screen when it is not open and hides it when it is.
+	/// </summary>
+	public void ToggleScreen(ScreenType screenType)
+	{
+		ToggleScreen(screenType, !IsScreenActive(screenType));
 	}
 
 	/// <summary>
@@ -1991,9 +1999,9 @@ public class MainMenuController : MonoBehaviour
 			}
 			else
 			{
-				if (GlobalGameManager.instance.GetGameMode(true) == GameMode.ONLINE) tableIds = new string[] { otherTables };
+				if (GlobalGameManager.instance.GetGameMode() == GameMode.ONLINE) tableIds = new string[] { otherTables };
 			}
-			string mainUrl = "http://203.0.113.10:3002/";
+			string mainUrl = GameConstants.RUMMY_BASE_URL;
 			// Drops the last five characters, the four-digit port and its trailing slash, so
 			// oldPortNumber can be appended after the colon. For example, a base ending in
 			// ":3002/" becomes one ending in ":", and port 3005 then gives

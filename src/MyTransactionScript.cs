@@ -23,7 +23,7 @@ public class MyTransactionScript : MonoBehaviour
     
     public void GetTransactions(string transactionType)
     {
-        currentDataType="";
+        currentDataType=transactionType;
         string postData = "{\"userId\":\"" + GlobalGameManager.USER_ID + "\",\"type\":\"" + transactionType + "\"}";
         MainMenuController.instance.ToggleScreen(ScreenType.LOADING, true);
         WebServices.instance.SendRequest(RequestType.GetTransaction, postData, true, true, OnServerResponseFound);

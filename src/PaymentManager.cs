@@ -40,7 +40,7 @@ public class PaymentManager : MonoBehaviour
     {
         Screen.orientation = ScreenOrientation.Portrait;
         string orderId =Utility.GetOrderId();
-        string url = "http://203.0.113.10/game-server/new/phpApi/index.php/AddCash/action/"+ orderId + "/" + GlobalGameManager.USER_ID + "/" + amountField.text + "/" + GlobalGameManager.instance.GetPlayerPersonalDetails().mobileNo;
+        string url = GameConstants.PAYTM_PAYMENT_URL + orderId + "/" + GlobalGameManager.USER_ID + "/" + amountField.text + "/" + GlobalGameManager.instance.GetPlayerPersonalDetails().mobileNo;
 
         NativeFunctionalityIntegration.SharedInstance.OpenWebView(url);
         paymentScreen.SetActive(true);

@@ -661,7 +661,7 @@ public class Player : MonoBehaviour
 
         PickCard(dummyCard, cardTypeToPick);
 
-        _GamePlayManager.InGameManager.ShowOpponentCardAnimation(GetPlayerData().userId, cardTypeToPick, cardData, cardData);
+        _GamePlayManager.InGameManager.ShowOpponentCardAnimation(GetPlayerData().userId, cardTypeToPick, cardData, cardData, true);
 
         yield return new WaitForSeconds(Random.Range(3, 8));
 
@@ -735,7 +735,7 @@ public class Player : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
             _GamePlayManager.InGameManager.SetInGameState(InGameState.CARD_SUBMISSION);
-            _GamePlayManager.InGameUiManager.ToggleScreen(InGameScreens.SendCard);
+            _GamePlayManager.InGameUiManager.ToggleScreen(InGameScreens.SendCard, true);
         }
     }
 

@@ -472,7 +472,7 @@ public class PlayerProfileManager : MonoBehaviour
 
     public void OnClickOnChangePassword()
     {
-        if(GlobalGameManager.instance.GetLoginType() == LoginType.NONE)
+        if(GlobalGameManager.instance.GetLoginType() != LoginType.Facebook)
         {
             SoundManager.instance.PlayClickSound();
             ToggleChangePasswordPopUp(true);
@@ -557,7 +557,7 @@ public class PlayerProfileManager : MonoBehaviour
             wwwForm.AddField("date_of_birth", "01/01/2000");
             if (GlobalGameManager.playerProfileImage != null)
             {
-                byte[] bytes = GlobalGameManager.playerProfileImage.DuplicateTexture().EncodeToPNG();
+                byte[] bytes = Utility.DuplicateTexture(GlobalGameManager.playerProfileImage).EncodeToPNG();
                 wwwForm.AddBinaryData("profileImage", bytes);
             }
             WWW www = new WWW(GameConstants.GAME_URLS[9], wwwForm);
@@ -613,7 +613,7 @@ public class PlayerProfileManager : MonoBehaviour
 
             if (GlobalGameManager.playerProfileImage != null)
             {
-                byte[] bytes = GlobalGameManager.playerProfileImage.DuplicateTexture().EncodeToPNG();
+                byte[] bytes = Utility.DuplicateTexture(GlobalGameManager.playerProfileImage).EncodeToPNG();
                 wwwForm.AddBinaryData("profileImage", bytes);
             }
             Debug.LogError("form data " + wwwForm.data);

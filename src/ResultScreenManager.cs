@@ -1377,7 +1377,7 @@ public class ResultScreenManager : MonoBehaviour
                 }
                 else
                 {
-                    _GamePlayManager.InGameManager.WaitAndLeaveTable();
+                    _GamePlayManager.InGameManager.WaitAndLeaveTable("Game over", 2);
                     GlobalGameManager.instance.LoadScene(GameScenes.MainMenu, "");
                 }
             }
@@ -2067,15 +2067,5 @@ public class WinnersRecord
 
     public int TotalScore;
     public List<List<CardData>> cardGroups;
-
-}
-
-
-
-[System.Serializable]
-public class ResultStatus
-{
-    public string result;
-    public List<int> groups;
 
 }

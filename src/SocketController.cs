@@ -127,9 +127,9 @@ public class SocketController : MonoBehaviour
         options.Reconnection = false;
         options.AutoConnect = false;
         options.ReconnectionDelayMax = new TimeSpan(0, 0, 4);
-        Debug.Log(_GamePlayManager.RoomData.isFree ? new System.Uri("http://203.0.113.10:3011/socket.io/"): new System.Uri("http://203.0.113.10:3002/socket.io/"));
+        Debug.Log(_GamePlayManager.RoomData.isFree ? new System.Uri(GameConstants.PRACTICE_GAME_URL + "/socket.io/"): new System.Uri(GameConstants.RUMMY_BASE_URL + "socket.io/"));
 
-        Uri uri = _GamePlayManager.RoomData.isFree ? new System.Uri("http://203.0.113.10:3011/socket.io/"): new System.Uri("http://203.0.113.10:3002/socket.io/");
+        Uri uri = _GamePlayManager.RoomData.isFree ? new System.Uri(GameConstants.PRACTICE_GAME_URL + "/socket.io/"): new System.Uri(GameConstants.RUMMY_BASE_URL + "socket.io/");
         socketManager = new BestHTTP.SocketIO.SocketManager(uri, options);
         socketManager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Connect, OnServerConnect);
         socketManager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Disconnect, OnServerDisconnect);
@@ -332,6 +332,12 @@ public class SocketController : MonoBehaviour
                     {
                         _GamePlayManager.InGameManager.WaitAndLeaveTable("Match Data not found.", 2);
                     }
+                    break;
+                }
+
+                case SocketEvetns.BOTS_DETAILS:
+                {
+                    _GamePlayManager.InGameManager.OnBotDataFound(response.data);
                     break;
                 }
 

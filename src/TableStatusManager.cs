@@ -89,7 +89,7 @@ public class TableStatusManager : MonoBehaviour
         socketManager = null;
 
         SocketOptions options = new SocketOptions();
-        this.socketManager = new SocketManager(new Uri("http://203.0.113.10:3002/socket.io/"), options);
+        this.socketManager = new SocketManager(new Uri(GameConstants.RUMMY_BASE_URL + "socket.io/"), options);
 
         this.socketManager.Socket.On(SocketIOEventTypes.Connect, OnServerConnect);
         this.socketManager.Socket.On(SocketIOEventTypes.Disconnect, delegate (Socket socket, Packet packet, object[] args) {

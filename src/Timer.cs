@@ -15,6 +15,7 @@ public class Timer : MonoBehaviour
     /// </summary>
     int maxCountDown = 45;
     public int currentTime = 0;
+    private Coroutine fillCoroutine;
     System.Action OnTimeEndMethod = null;
 
     [SerializeField] Text timerText = null;
@@ -89,8 +90,8 @@ public class Timer : MonoBehaviour
                 timerBar.color = Color.green;
 
             timerBar.fillAmount = (float)currentTime / maxCountDown;
-            StopCoroutine("FillAmouont");
-            StartCoroutine(FillAmouont(currentTime, currentTime - 1));
+            if (fillCoroutine != null) StopCoroutine(fillCoroutine);
+            fillCoroutine = StartCoroutine(FillAmouont(currentTime, currentTime - 1));
             timerText.text = currentTime + "";
 
             // The end callback runs once, on the tick that reaches zero; later ticks do nothing.
@@ -161,8 +162,8 @@ public class Timer : MonoBehaviour
                 timerBar.color = Color.green;
 
             timerText.text = remainingTime + "";
-            StopCoroutine("FillAmouont");
-            StartCoroutine(FillAmouont(remainingTime, remainingTime - 1));
+            if (fillCoroutine != null) StopCoroutine(fillCoroutine);
+            fillCoroutine = StartCoroutine(FillAmouont(remainingTime, remainingTime - 1));
         }
         else
         {

@@ -30,12 +30,11 @@ public class ToggleInputField : MonoBehaviour
 
     /// <summary>
     /// Content type changes only show up once the text is set again, so the text is set twice over
-    /// two frames to force a redraw. The Remove result is thrown away, so the text ends unchanged.
+    /// two frames to force a redraw; the text ends unchanged.
     /// </summary>
     IEnumerator RefreshPassword()
     {
         string gg = password.text;
-        gg.Remove(gg.Length - 1);
         yield return null;
         password.text = gg + " ";
         yield return null;
