@@ -52,12 +52,6 @@ public class SoundManager : MonoBehaviour
         // The winning clip's lifetime is capped at 5 s, so an 8 s clip yields 5.
         winningSoundLength = Mathf.Clamp(winningSoundLength, 0, 5);
 
-        // The music flag is forced off on every launch and written back, while the vibration and
-        // effects flags keep their stored values. The branch below therefore always stops the
-        // music.
-        bool[] settings = { false, GlobalGameManager.instance.GetSettingsData().settings[1], GlobalGameManager.instance.GetSettingsData().settings[2] };
-        GlobalGameManager.instance.SetSettingsData(new SettingsData() { settings = settings });
-
         if (GlobalGameManager.instance.GetSettingsData().settings[0])
         {
             ToggleBgMusic(true);

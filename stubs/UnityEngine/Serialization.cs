@@ -32,8 +32,13 @@ namespace UnityEngine
             if (depth > 7) return;
             foreach (FieldInfo f in Serialized(target.GetType()))
             {
-                if (f.GetValue(target) != null) continue;
                 Type t = f.FieldType;
+                object current = f.GetValue(target);
+                if (current != null)
+                {
+                    if (IsSerializableClass(t)) FillDefaults(current, depth + 1);
+                    continue;
+                }
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
