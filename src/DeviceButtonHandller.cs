@@ -49,6 +49,8 @@ public class DeviceButtonHandller : MonoBehaviour
                 case ScreenType.PLAYER_PROFILE:
                 case ScreenType.TABLE_SELECTION:
                 case ScreenType.TUTORIAL:
+                    // Showing the main menu closes only its own layer's screens, so the open one is closed first.
+                    MainMenuController.instance.DestroyOldScreens(destroyableScreen);
                     MainMenuController.instance.ToggleScreen(ScreenType.MAIN_MENU, true);
                     break;                
                 case ScreenType.PAYMENT:

@@ -79,6 +79,8 @@ public class KYCVerification : MonoBehaviour
     {
         playerPersonalDetails = GlobalGameManager.instance.GetPlayerPersonalDetails();
         Init();
+        // The profile shows the loading screen before opening this one (PlayerProfileManager.OnIDSelect).
+        MainMenuController.instance.ToggleScreen(ScreenType.LOADING, false);
     }
 
     private void Awake()

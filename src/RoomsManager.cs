@@ -247,7 +247,7 @@ public class RoomsManager : MonoBehaviour
             var o = availableSubGameTypes[i];
             var instantiate = Instantiate(buttonPrefab, subTypeContainer);
             var button = instantiate.GetComponent<Button>();
-            button.GetComponentInChildren<Text>().text = o.GetDisplayeName();
+            button.GetComponentInChildren<Text>(true).text = o.GetDisplayeName();
             button.onClick.AddListener(() => OnSelectSubRoom(index));
         }
     }

@@ -60,10 +60,14 @@ namespace VoxelBusters.NativePlugins
 
     public class Sharing
     {
+        /// <summary>Stand-in only: the text of the last sheet shown.</summary>
+        public static string LastShared;
+
         /// <summary>Prints what the sheet shares; the user then closes it.</summary>
         public void ShowView(IShareView _shareView, SharingCompletion _onCompletion)
         {
             var sheet = _shareView as ShareSheet;
+            LastShared = sheet?.Text;
             Debug.Log("Share: " + sheet?.Text + (sheet != null && sheet.screenshot ? " [screenshot]" : ""));
             PlayerLoopStandIn.Post(() => _onCompletion?.Invoke(eShareResult.CLOSED));
         }

@@ -97,6 +97,7 @@ function login(b, ctx) {
   if (u.isBlocked) return fail('User is blocked by admin');
   if (!u.isOtpVerified) return fail('User Not Verified', { result: { userId: u.userId, mobile: u.mobile } });
   if (b.deviceId) u.deviceId = String(b.deviceId);
+  u.loggedIn = true;
   return ok('Login successful', { result: userResult(u, ctx.host) });
 }
 
@@ -159,7 +160,12 @@ function updateProfile(b, ctx) {
   if (img && img.length) images.set(u.profileImage = `user-${u.userId}-${Date.now()}.png`, img);
   return ok('Profile updated successfully');
 }
-const logout = (b) => (getUser(b.userId) ? ok('Logged out successfully') : fail('Invalid User'));
+function logout(b) {
+  const u = getUser(b.userId);
+  if (!u) return fail('Invalid User');
+  u.loggedIn = false;
+  return ok('Logged out successfully');
+}
 
 // ---- settings, rooms, progress
 const getSettings = () => [Object.assign({}, settings)];
@@ -192,19 +198,20 @@ function getKyc(b) {
   const data = kycData(u);
   return ok('', { data, result: { kycStatus: data.kyc_status } });
 }
+const isPng = (b64) => Buffer.from(String(b64 || ''), 'base64').subarray(0, 8).equals(Buffer.from([137, 80, 78, 71, 13, 10, 26, 10]));
 function addKyc(b) {
   const u = getUser(b.userId);
   if (!u) return fail('Invalid User');
   const k = u.kyc, parts = [];
   if (b.aadharNo) {
     if (!/^\d{12}$/.test(b.aadharNo)) return fail('Please enter a valid Aadhaar number');
-    if (!b.aadharFrontImg || !b.aadharBackImg) return fail('Please upload both sides of your Aadhaar card');
+    if (!isPng(b.aadharFrontImg) || !isPng(b.aadharBackImg)) return fail('Please upload both sides of your Aadhaar card');
     Object.assign(k, { adharCard_no: String(b.aadharNo), is_aadharVerified: 'Pending', aadharName: b.aadharUserName });
     parts.push('is_aadharVerified');
   }
   if (b.panNo) {
     if (!/^[A-Z]{5}\d{4}[A-Z]$/i.test(b.panNo)) return fail('Please enter a valid PAN number');
-    if (!b.panImg) return fail('Please upload your PAN card');
+    if (!isPng(b.panImg)) return fail('Please upload your PAN card');
     Object.assign(k, { panCard_no: String(b.panNo).toUpperCase(), is_panVerified: 'Pending', panName: b.panUserName });
     parts.push('is_panVerified');
   }
@@ -279,14 +286,15 @@ function testCredit(b) {
   S.addTransaction(u.userId, { type: 'Deposit', paymentType: 'test', amount: Number(b.amount) || 0 });
   return ok('Credited', { mainWallet: u.mainWallet });
 }
-function testUser(b) {   // sets fields of a user, e.g. {userId, isBlocked: true}
+function testUser(b) {   // sets fields of a user, e.g. {userId, isBlocked: true}; answers the whole record
   const u = b.userId !== undefined ? getUser(b.userId) : byMobile(b.mobile);
   if (!u) return fail('Invalid User');
   for (const k in b) if (k !== 'userId' && k !== 'kyc') u[k] = b[k];
   Object.assign(u.kyc, b.kyc);
-  return ok('Updated', { result: { userId: u.userId, mobile: u.mobile } });
+  return ok('Updated', { result: u });
 }
 const testSettings = (b) => ok('Updated', { settings: Object.assign(settings, b) });
+const testHistory = (b) => (getUser(b.userId) ? ok('Added', { result: S.addGameHistory(b.userId, b) }) : fail('Invalid User')); // a finished game
 
 const routes = {
   '/getApiToken': getApiToken, '/signUp': signUp, '/login1': login, '/OtpVerify': otpVerify, '/resendOtp': resendOtp,
@@ -299,6 +307,7 @@ const routes = {
   '/getTransactions': getTransactions, '/getGameHistory': getGameHistory, '/logout': logout, '/getSettings': getSettings,
   [PHP + 'Withdraw/cancelWithdrawAmount']: cancelWithdrawAmount, '/getActiveOffer': getActiveOffer,
   '/getOtpForLogin': getOtpForLogin, '/test/credit': testCredit, '/test/user': testUser, '/test/settings': testSettings,
+  '/test/history': testHistory,
 };
 
 // ---- pages and images on port 80
