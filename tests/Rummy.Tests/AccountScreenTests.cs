@@ -1,0 +1,619 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Rummy.Tests
+{
+    /// <summary>A player registered over the server's REST routes and logged in through the game's LOGIN screen.</summary>
+    public static class Session
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        /// <summary>Posts JSON to the stand-in server (a route of the REST API, or a PHP path).</summary>
+        public static JsonElement Post(string route, object body)
+        {
+            string url = (route.StartsWith("/cardgame") ? "http://127.0.0.1" : "http://127.0.0.1:3001") + route;
+            var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+            return JsonDocument.Parse(http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result).RootElement;
+        }
+
+        /// <summary>Registers and verifies a new player, sets its server fields, starts the game and logs in.</summary>
+        public static (string mobile, int userId) LogIn(ServerFixture server, object fields = null, string dataDir = null)
+        {
+            string mobile = "6" + System.Random.Shared.Next(100000000, 999999999);
+            JsonElement signUp = Post("/signUp", new { userName = "Player" + mobile[^4..], email = $"p{mobile}@mail.co", mobile,
+                password = "secret1", countryName = "India", registrationType = "custom", deviceId = "" });
+            int userId = signUp.GetProperty("lastId").GetInt32();
+            Assert.True(Post("/OtpVerify", new { mobile, otp = server.LastOtp() }).GetProperty("status").GetBoolean());
+            if (fields != null) Set(userId, fields);
+            Game.Start(dataDir ?? Game.NewDataDir());
+            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
+            GameObject login = Ui.Screen(RegistrationScreens.LOGIN);
+            Ui.Type(login, "EmailId", mobile);
+            Ui.Type(login, "Password", "secret1");
+            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
+            Game.Until(() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING), "the main menu");
+            Assert.Equal(userId, GlobalGameManager.USER_ID);
+            return (mobile, userId);
+        }
+
+        /// <summary>Sets fields of the user on the server (its test-only route), e.g. wallets or KYC states.</summary>
+        public static void Set(int userId, object fields)
+        {
+            var body = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(JsonSerializer.Serialize(fields));
+            body["userId"] = userId;
+            Assert.True(Post("/test/user", body).GetProperty("status").GetBoolean());
+        }
+
+        /// <summary>The user's record as the server's login returns it.</summary>
+        public static JsonElement Record(string mobile) =>
+            Post("/login1", new { mobile, password = "secret1", loginType = "custom", isOtpLogin = "false" }).GetProperty("result");
+
+        /// <summary>Width and height of the profile photo the server keeps for the user (its PNG header).</summary>
+        public static (int, int) UploadedPhoto(string mobile)
+        {
+            byte[] png = http.GetByteArrayAsync(Record(mobile).GetProperty("profile_img").GetString()).Result;
+            return (System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)), System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20)));
+        }
+
+        /// <summary>Presses a main-menu button once the menu takes presses again (its lock lasts a frame after each change).</summary>
+        public static void Menu(MainMenuButtonEvent e)
+        {
+            Game.Until(() => !MainMenuController.instance.IsButtonLock(), "the menu buttons");
+            MainMenuController.instance.HandleUiEvents(e);
+        }
+
+        /// <summary>Presses the button, waits for its screen and its replies, and answers the screen.</summary>
+        public static GameObject Open(MainMenuButtonEvent e, ScreenType screen)
+        {
+            Menu(e);
+            Game.Until(() => Ui.IsOpen(screen), "the " + screen + " screen");
+            Settle();
+            return Ui.Screen(screen);
+        }
+
+        /// <summary>Runs frames until no loading screen has shown for a moment of real time (the replies have come in).</summary>
+        public static void Settle()
+        {
+            var quiet = System.Diagnostics.Stopwatch.StartNew();
+            Game.Until(() =>
+            {
+                if (Ui.IsOpen(ScreenType.LOADING) || Ui.IsOpen(ScreenType.FETCHING_DATA)) quiet.Restart();
+                return quiet.ElapsedMilliseconds > 300;
+            }, "the screens to settle");
+        }
+
+        /// <summary>Waits for the message pop-up whose text contains the given words, and closes it with its OK button.</summary>
+        public static void Answer(string contains)
+        {
+            // short frames: some replies are awaited against the engine clock (the profile upload gives up after 12 s of it)
+            Assert.True(PlayerLoopStandIn.RunUntil(() => Ui.Message()?.Contains(contains) == true, 30, 0.005f), "timed out waiting for the message \"" + contains + "\"");
+            MessageScript.instance.OnClickOnOk();
+            Game.Run(0.2f);
+        }
+
+        /// <summary>Types digits on the virtual num pad and presses OK.</summary>
+        public static void Pad(GameObject numpad, string digits)
+        {
+            var pad = numpad.GetComponent<VirtualNumPad>();
+            foreach (char c in digits) pad.OnClickOnNumber(c - '0');
+            pad.OK();
+        }
+    }
+
+    /// <summary>The account screens reached from the main menu: profile, KYC, wallet, history, support, settings, help.</summary>
+    [Collection("server")]
+    public class AccountScreenTests
+    {
+        readonly ServerFixture server;
+        public AccountScreenTests(ServerFixture server) => this.server = server;
+
+        /// <summary>Runs the action with a photo in the device's gallery (the picker returns it).</summary>
+        static void WithGalleryPhoto(Action action)
+        {
+            string file = Path.Combine(Game.NewDataDir(), "photo.png");
+            File.WriteAllBytes(file, new Texture2D(64, 48).EncodeToPNG());
+            Environment.SetEnvironmentVariable("RUMMY_GALLERY_IMAGE", file);
+            try { action(); }
+            finally { Environment.SetEnvironmentVariable("RUMMY_GALLERY_IMAGE", null); }
+        }
+
+        [Fact]
+        public void ProfileShowsTheAccountAndUpdatesItWithAGalleryPhoto()
+        {
+            var (mobile, userId) = Session.LogIn(server, new { mainWallet = 250, winWallet = 120 });
+            Session.Menu(MainMenuButtonEvent.PLAYER_PROFILE);
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus != null, "the profile with its KYC state");
+            Session.Settle();
+            PlayerProfileManager profile = PlayerProfileManager.instance;
+            Assert.Equal(mobile, profile.mobileNumber.text);
+            Assert.Contains("RUM" + userId, profile.refferalCodeText.text);
+            Assert.Equal("370.00", profile.coinsText.text);
+            Assert.Equal("Pending", profile.screens[1].transform.Find("BankDetails/Status").GetComponent<Text>().text);
+
+            // the num pad checks each field before it fills it
+            profile.ShowVirtualNumpad("dob");
+            Session.Pad(profile.virtualNumpad, "32011990");
+            Session.Answer("valid date");
+            profile.ShowVirtualNumpad("dob");
+            Session.Pad(profile.virtualNumpad, "15081990");
+            profile.ShowVirtualNumpad("mobile");
+            Session.Pad(profile.virtualNumpad, "98765");
+            Session.Answer("valid mobile number");
+            profile.ShowVirtualNumpad("pincode");
+            Session.Pad(profile.virtualNumpad, "56001");
+            Session.Answer("valid pincode");
+            profile.ShowVirtualNumpad("pincode");
+            Session.Pad(profile.virtualNumpad, "560001");
+            Assert.Equal("15-08-1990", profile.dobField.text);
+            Assert.Equal("560001", profile.pincodeField.text);
+
+            profile.firstNameField.text = "Asha";
+            profile.lastNameField.text = "Rao";
+            profile.OnClickOnUpdateProfile2();
+            Session.Answer("fill all the fields");
+
+            profile.cityField.text = "Mysuru";
+            profile.stateDropDown.value = 19; // Maharashtra
+            WithGalleryPhoto(() =>
+            {
+                profile.OnClickOnProfile();
+                Game.Until(() => GlobalGameManager.playerProfileImage.width == 64, "the photo from the gallery");
+            });
+            profile.OnClickOnUpdateProfile2();
+            Session.Answer("Profile updated");
+
+            JsonElement record = Session.Record(mobile);
+            Assert.Equal("Asha Rao", record.GetProperty("name").GetString());
+            Assert.Equal("15-08-1990", record.GetProperty("dob").GetString());
+            Assert.Equal("Maharashtra", record.GetProperty("state").GetString());
+            Assert.Equal("560001", record.GetProperty("pincode").GetString());
+            Assert.Equal((64, 48), Session.UploadedPhoto(mobile));
+            Assert.Equal("Mysuru", GlobalGameManager.instance.GetPlayerPersonalDetails().city);
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void ProfileBasicFormUploadsAPresetAvatar()
+        {
+            var (mobile, _) = Session.LogIn(server);
+            Session.Menu(MainMenuButtonEvent.PLAYER_PROFILE);
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus != null, "the profile");
+            Session.Settle();
+            PlayerProfileManager profile = PlayerProfileManager.instance;
+            profile.userNameInputField.text = "";
+            profile.OnClickOnUpdateProfile();
+            Session.Answer("fill all the field");
+
+            var avatar = new GameObject("Avatar").AddComponent<Image>();
+            avatar.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), Vector2.zero);
+            profile.OnClickOnProfileImages(avatar);
+            profile.userNameInputField.text = "AshaR";
+            profile.OnClickOnUpdateProfile();
+            Session.Answer("Profile updated");
+
+            Assert.Equal("AshaR", Session.Record(mobile).GetProperty("userName").GetString());
+            Assert.Equal((32, 32), Session.UploadedPhoto(mobile));
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void KycTakesBankDetailsAndDocumentsFromGalleryAndCamera()
+        {
+            var (_, userId) = Session.LogIn(server);
+            Session.Menu(MainMenuButtonEvent.KYC);
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus != null, "the KYC status");
+            Session.Settle();
+            PlayerProfileManager profile = PlayerProfileManager.instance;
+            Assert.True(profile.screens[1].activeSelf);
+
+            Transform bank = profile.screens[2].transform;
+            void Bank(string field, string text) => bank.Find(field).GetComponent<InputField>().text = text;
+            Bank("Number", "12345");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("valid account number");
+            Bank("Number", "123456789");
+            Bank("ConfirmAccountNumber", "123456780");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("does not matched");
+            Bank("ConfirmAccountNumber", "123456789");
+            Bank("Name", "Asha Rao");
+            Bank("IFSC", "SBIN0");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("valid IFSC");
+            Bank("IFSC", "SBIN0001234");
+            Bank("BankName", "State Bank");
+            Bank("City", "Mu");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("valid branch name");
+            Bank("City", "Mumbai");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("Bank details submitted successfully");
+            Game.Until(() => profile.screens[1].transform.Find("BankDetails/Status").GetComponent<Text>().text == "Pending", "the bank state");
+
+            // Aadhaar from the gallery, both sides
+            profile.OnIDSelect(0);
+            Game.Until(() => KYCVerification.instance != null && Ui.IsOpen(ScreenType.KYC_VERIFICATION), "the KYC_VERIFICATION screen");
+            Session.Settle();
+            KYCVerification kyc = KYCVerification.instance;
+            kyc.fieldInput.text = "12341234123";
+            kyc.OnFieldSubmit();
+            Session.Answer("valid Aadhaar number");
+            kyc.fieldInput.text = "123412341234";
+            kyc.OnFieldSubmit();
+            kyc.OnFieldSubmit();
+            Session.Answer("valid name");
+            kyc.fieldInput.text = "Asha Rao";
+            kyc.OnFieldSubmit();
+            kyc.OnSelectCaptureType(false);
+            kyc.OnClickOnCapture(); // the player leaves the gallery without a photo
+            Game.Run(0.5f);
+            WithGalleryPhoto(() =>
+            {
+                for (int side = 0; side < 2; side++)
+                {
+                    Assert.False(kyc.continueButton.interactable);
+                    kyc.OnClickOnCapture();
+                    Game.Until(() => kyc.continueButton.interactable, "the picked image");
+                    kyc.OnClickOnContinue();
+                }
+            });
+            Assert.Equal("123412341234", kyc.previewIDNumber.text);
+            kyc.OnSubmitDetails();
+            Session.Answer("kyc added");
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus?.adharStatus == "Pending" && !Ui.IsOpen(ScreenType.KYC_VERIFICATION), "the profile again");
+            Session.Settle();
+
+            // PAN from the camera
+            PlayerProfileManager.instance.OnIDSelect(1);
+            Game.Until(() => KYCVerification.instance != null && Ui.IsOpen(ScreenType.KYC_VERIFICATION), "the KYC_VERIFICATION screen");
+            Session.Settle();
+            kyc = KYCVerification.instance;
+            kyc.fieldInput.text = "ABCDE1234F";
+            kyc.OnFieldSubmit();
+            kyc.fieldInput.text = "Asha Rao";
+            kyc.OnFieldSubmit();
+            kyc.OnSelectCaptureType(true);
+            kyc.OnClickOnCapture();
+            Assert.True(kyc.continueButton.interactable);
+            kyc.OnClickOnContinue();
+            kyc.OnSubmitDetails();
+            Session.Answer("kyc added");
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus?.panStatus == "Pending", "the PAN state");
+
+            JsonElement data = Session.Post("/cardgame/new/phpApi/index.php/Kyc/getKyc", new { userId }).GetProperty("data");
+            Assert.Equal("123412341234", data.GetProperty("adharCard_no").GetString());
+            Assert.Equal("ABCDE1234F", data.GetProperty("panCard_no").GetString());
+            Assert.Equal("123456789", data.GetProperty("accno").GetString());
+            Game.NoExceptions();
+        }
+
+        static readonly object Verified = new { winWallet = 500, kyc = new { is_aadharVerified = "Verified", is_panVerified = "Verified",
+            is_bankVerified = "Verified", accno = "123456789", ifsc = "SBIN0001234" } };
+
+        [Fact]
+        public void WithdrawSendsTheRequestAndRefreshesTheBalance()
+        {
+            var (mobile, userId) = Session.LogIn(server, Verified);
+            var redeem = Session.Open(MainMenuButtonEvent.WITHDRAW, ScreenType.REDEEM).GetComponent<RedeemManager>();
+            Assert.Equal("123456789", redeem.accountNumberText.text);
+            Assert.Equal("500", redeem.maximumWithdrawAmuntText.text);
+
+            redeem.amountToWithdraw.text = "200";
+            redeem.OnClickOnSubmit();
+            Session.Answer("successfully submitted");
+            Game.Until(() => !Ui.IsOpen(ScreenType.REDEEM) && GlobalGameManager.instance.GetPlayerPersonalDetails().winWallet == "300.00", "the refreshed balance");
+            Assert.True(Ui.IsOpen(ScreenType.MAIN_MENU));
+            Assert.Equal(300, Session.Record(mobile).GetProperty("winWallet").GetDouble());
+            JsonElement rows = Session.Post("/getTransactions", new { userId, type = "Withdraw" }).GetProperty("response");
+            Assert.Equal("Pending", rows[0].GetProperty("status").GetString());
+            Assert.Equal("bank", rows[0].GetProperty("paymentType").GetString());
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void WithdrawRefusesWithoutKycOrBankAndOutsideItsLimits()
+        {
+            var (_, userId) = Session.LogIn(server, new { winWallet = 500 });
+            var redeem = Session.Open(MainMenuButtonEvent.WITHDRAW, ScreenType.REDEEM).GetComponent<RedeemManager>();
+            redeem.amountToWithdraw.text = "200";
+            redeem.OnClickOnSubmit();
+            Session.Answer("complete your KYC");
+            redeem.CloseScreen();
+
+            Session.Set(userId, new { kyc = new { is_aadharVerified = "Verified", is_panVerified = "Verified" } });
+            redeem = Session.Open(MainMenuButtonEvent.WITHDRAW, ScreenType.REDEEM).GetComponent<RedeemManager>();
+            redeem.amountToWithdraw.text = "200";
+            redeem.OnClickOnSubmit();
+            Session.Answer("submit your bank details");
+
+            redeem.dropDown.value = 1; // the wallet payout
+            redeem.OnDropDownValueChange();
+            Assert.True(redeem.paytmWithdrawScreen.activeSelf);
+            redeem.amountToWithdraw.text = "";
+            redeem.OnClickOnSubmit();
+            Session.Answer("enter amount");
+            redeem.amountToWithdraw.text = "99";
+            redeem.OnClickOnSubmit();
+            Session.Answer("Minimum withdraw limit is 100");
+            redeem.amountToWithdraw.text = "501";
+            redeem.OnClickOnSubmit();
+            Session.Answer("Insufficient balance");
+            redeem.amountToWithdraw.text = "100";
+            redeem.mobileNumber.text = "98765";
+            redeem.OnClickOnSubmit();
+            Session.Answer("valid mobile number");
+            Assert.Equal(0, Session.Post("/getTransactions", new { userId, type = "" }).GetProperty("response").GetArrayLength());
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void AddCashOpensThePaymentPageAndNeverCreditsTheBalance()
+        {
+            var (mobile, userId) = Session.LogIn(server, new { mainWallet = 75 });
+            var payment = Session.Open(MainMenuButtonEvent.ADD_CASH, ScreenType.PAYMENT).GetComponent<PaymentManager>();
+            payment.ShowNumpad();
+            Session.Pad(payment.virtualNumpad, "500");
+            Assert.Equal("500", payment.amountField.text);
+
+            string loaded = null;
+            VoxelBusters.NativePlugins.WebViewDidFinishLoad finished = w => loaded = w.URL;
+            VoxelBusters.NativePlugins.WebView.DidFinishLoadEvent += finished;
+            try
+            {
+                payment.OnClickOnPurchase();
+                Game.Until(() => loaded != null, "the add-cash page");
+            }
+            finally { VoxelBusters.NativePlugins.WebView.DidFinishLoadEvent -= finished; }
+            Assert.Matches($"/cardgame/new/phpApi/index.php/AddCash/action/[^/]+/{userId}/500/{mobile}$", loaded);
+            Assert.True(payment.paymentScreen.activeSelf);
+
+            UnityEngine.Object.FindObjectOfType<DeviceButtonHandller>().OnClickOnBackButton(); // closes the page
+            Game.Until(() => UnityEngine.Object.FindObjectOfType<VoxelBusters.NativePlugins.WebView>() == null, "the page closed");
+            Session.Settle();
+            Assert.False(payment.paymentScreen.activeSelf);
+            Assert.Equal("75.00", GlobalGameManager.instance.GetPlayerPersonalDetails().mainWallet);
+            Assert.Equal(75, Session.Record(mobile).GetProperty("mainWallet").GetDouble());
+            Game.NoExceptions();
+        }
+
+        [Theory]
+        [InlineData("", "valid amount")]
+        [InlineData("49", "Minimum deposit amount is 50")]
+        [InlineData("50001", "Maximum deposit amount is 50,000")]
+        public void AddCashTakesFiftyToFiftyThousand(string amount, string message)
+        {
+            Session.LogIn(server);
+            Session.Open(MainMenuButtonEvent.ADD_CASH, ScreenType.PAYMENT);
+            PaymentManager.instance.amountField.text = amount;
+            PaymentManager.instance.OnClickOnPurchase();
+            Session.Answer(message);
+            Assert.False(PaymentManager.instance.paymentScreen.activeSelf);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<VoxelBusters.NativePlugins.WebView>());
+        }
+
+        [Fact]
+        public void MyAccountAndTransactionsCancelAPendingWithdrawal()
+        {
+            var (mobile, userId) = Session.LogIn(server, Verified);
+            Session.Post("/test/credit", new { userId, amount = 40 });
+            string orderId = "T" + userId;
+            Assert.True(Session.Post("/cardgame/new/phpApi/index.php/Withdraw/addWithdrawAmount",
+                new { withdrawAmount = "150", orderId, userId = userId + "", userMobileNo = mobile, paymentType = "bank" }).GetProperty("status").GetBoolean());
+            MainMenuController.instance.FetchUserRecords();
+            Session.Settle();
+
+            var account = Session.Open(MainMenuButtonEvent.MY_ACCOUNT, ScreenType.MY_ACCOUNT).GetComponent<AccountSummaryScreen>();
+            Assert.Equal("350.00", account.winAmount.text);
+            Assert.Equal("40.00", account.depositAmount.text);
+            Assert.Equal("390.00", account.totalAmount.text);
+
+            var transactions = Session.Open(MainMenuButtonEvent.TRANSACTIONS, ScreenType.TRANSACTIONS).GetComponent<MyTransactionScript>();
+            transactions.GetTransactions("Withdraw");
+            Transform list = transactions.transactionDataContainer;
+            Game.Until(() => list.childCount == 1, "the withdrawals");
+            Session.Settle();
+            Transform row = list.GetChild(0);
+            Assert.Equal(orderId, row.Find("TransactionId").GetComponent<Text>().text);
+            Assert.Equal("Pending", row.Find("Status/Text").GetComponent<Text>().text);
+            row.Find("Status/Button").GetComponent<Button>().onClick.Invoke();
+            Game.Until(() => Ui.Message()?.Contains("Cancel withraw request") == true, "the confirmation");
+            MessageScript.instance.OnClickOnYes();
+            Session.Answer("canceled successfully");
+            Game.Until(() => list.childCount == 1 && list.GetChild(0).Find("Status/Text").GetComponent<Text>().text == "Cancelled", "the reloaded withdrawals");
+            Session.Settle();
+            Assert.Equal("500.00", GlobalGameManager.instance.GetPlayerPersonalDetails().winWallet);
+            Assert.Equal(500, Session.Record(mobile).GetProperty("winWallet").GetDouble());
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void GameHistoryListsFinishedGames()
+        {
+            var (_, userId) = Session.LogIn(server);
+            Session.Post("/test/history", new { userId, tableId = "T77", gameType = "Bestof 2", betValue = 50, isWin = "Loss", winOrLossAmount = 50 });
+            Session.Post("/test/history", new { userId, tableId = "T78", gameType = "Point 0", betValue = 80, isWin = "Win", winOrLossAmount = 64 });
+            Transform list = Session.Open(MainMenuButtonEvent.GAME_HISTORY, ScreenType.GAME_HISTORY).GetComponent<GameHistoryScript>().gameHistoryContainer;
+            Game.Until(() => list.childCount == 2, "the games");
+            string Cell(int i, string name) => list.GetChild(i).Find(name).GetComponent<Text>().text;
+            Assert.Equal(("T78", "Point Rummy", "+64"), (Cell(0, "tableid"), Cell(0, "gametype"), Cell(0, "amount")));
+            Assert.Equal(("T77", "2 Deal", "-50"), (Cell(1, "tableid"), Cell(1, "gametype"), Cell(1, "amount")));
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void SupportListsAndSendsMessages()
+        {
+            Session.LogIn(server);
+            var support = Session.Open(MainMenuButtonEvent.SUPPPORT, ScreenType.SUPPORT).GetComponent<SupportMessageUiManager>();
+            support.OnClickOnSendSupportMessage();
+            Session.Answer("valid message");
+            support.inputField.text = "Where is my bonus?";
+            support.OnClickOnSendSupportMessage();
+            Game.Until(() => support.container.childCount == 2, "the two messages");
+            Assert.Equal("You: \nWhere is my bonus?", support.container.GetChild(0).Find("Text").GetComponent<Text>().text);
+            Assert.StartsWith("Admin", support.container.GetChild(1).Find("Text").GetComponent<Text>().text);
+            support.OnClickOnClose();
+            Game.Until(() => !Ui.IsOpen(ScreenType.SUPPORT), "the main menu");
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void ReferAndEarnCopiesAndSharesTheCode()
+        {
+            var (_, userId) = Session.LogIn(server);
+            Session.Open(MainMenuButtonEvent.REFER_EARN, ScreenType.REFER_EARN).GetComponent<ReferAndEarnUiManager>().OnClickOnCopy();
+            Assert.Equal("RUM" + userId, GUIUtility.systemCopyBuffer);
+            Session.Menu(MainMenuButtonEvent.SHARE_CODE);
+            Assert.Contains("RUM" + userId, VoxelBusters.NativePlugins.Sharing.LastShared);
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void SettingsAreSavedAppliedAndSurviveARestart()
+        {
+            string data = Game.NewDataDir();
+            Session.LogIn(server, dataDir: data);
+            GlobalGameManager.instance.SetStayLoggedIn(true);
+            Transform settings = Session.Open(MainMenuButtonEvent.SETTINGS, ScreenType.SETTINGS).transform;
+            SoundManager sound = SoundManager.instance;
+            Assert.True(sound.bgSound.isPlaying);
+            foreach (string name in Enum.GetNames(typeof(SettingsType)))
+                settings.Find(name + "/ToggleButton").GetComponent<Button>().onClick.Invoke();
+            Assert.False(sound.bgSound.isPlaying);
+            int vibrations = Handheld.Vibrations;
+            sound.Vibrate();
+            sound.PlayCardMoveSound();
+            Assert.Equal(vibrations, Handheld.Vibrations);
+            Assert.Null(GameObject.Find("CardMoveSound(Clone)"));
+
+            var script = settings.GetComponent<SettingsScript>();
+            script.SelectAmbience();
+            Game.Until(() => Ui.IsOpen(ScreenType.THEME), "the THEME screen");
+            Ui.Screen(ScreenType.THEME).GetComponent<BackgroundSelection>().OnSelectBG(2);
+            Ui.Screen(ScreenType.THEME).GetComponent<BackgroundSelection>().OnClickOnClose();
+            Game.Until(() => Ui.IsOpen(ScreenType.SETTINGS), "the SETTINGS screen");
+            Session.Settle();
+            script = Ui.Screen(ScreenType.SETTINGS).GetComponent<SettingsScript>();
+            int opened = Application.OpenedUrls.Count;
+            script.OpenTerms();
+            script.OpenPrivacyPolicy();
+            Assert.Equal(opened + 2, Application.OpenedUrls.Count);
+            script.OnClickOnTable();
+            Game.Until(() => Ui.IsOpen(ScreenType.TABLE_SELECTION) && !Ui.IsOpen(ScreenType.SETTINGS), "the TABLE_SELECTION screen");
+            Session.Settle();
+            var tables = Ui.Screen(ScreenType.TABLE_SELECTION).GetComponent<TableSelection>();
+            tables.container.Find("1").GetComponent<Button>().onClick.Invoke();
+            Assert.Same(GlobalGameManager.instance.tableSprites[1], tables.currentTableSprite.sprite);
+
+            Game.Start(data);
+            Game.Until(() => Ui.IsOpen(ScreenType.MAIN_MENU), "the main menu after the restart");
+            Session.Settle();
+            Assert.All(GlobalGameManager.instance.GetSettingsData().settings, Assert.False);
+            Assert.False(SoundManager.instance.bgSound.isPlaying);
+            Assert.Equal(2, PlayerPrefsData.GetInt(PrefsKey.SelectedAmbienceIndex));
+            Assert.Equal(1, PlayerPrefsData.GetInt(PrefsKey.TableSpriteIndex));
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void ActiveOffersShowTheirImagesAndACardOpensAddCash()
+        {
+            Session.LogIn(server);
+            Transform cards = Session.Open(MainMenuButtonEvent.ACTIVE_OFFERS, ScreenType.ACTIVE_OFFERS_SCREEN).GetComponent<ActiveOffersManager>().container;
+            RawImage Image(int i) => cards.GetChild(i).Find("OnlineImage").GetComponent<RawImage>();
+            Game.Until(() => cards.childCount == 3 && Enumerable.Range(0, 3).All(i => Image(i).texture != null), "the offer images");
+            Assert.Equal("Welcome Offer", cards.GetChild(0).Find("Title").GetComponent<Text>().text);
+            Assert.Equal((64, 32), (Image(0).texture.width, Image(0).texture.height));
+            cards.GetChild(1).Find("Button").GetComponent<Button>().onClick.Invoke();
+            Game.Until(() => Ui.IsOpen(ScreenType.PAYMENT) && !Ui.IsOpen(ScreenType.ACTIVE_OFFERS_SCREEN), "the PAYMENT screen");
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void HelpShowsTheGuideTheContactLinksAndInsurance()
+        {
+            Session.LogIn(server);
+            var guide = Session.Open(MainMenuButtonEvent.HELP, ScreenType.TUTORIAL).GetComponent<GuideManager>();
+            guide.scrollbar.value = 0.5f;
+            Assert.Equal(new[] { false, true, false }, guide.indications.Select(g => g.activeSelf));
+            guide.OnClickOnClose();
+            Game.Until(() => !Ui.IsOpen(ScreenType.TUTORIAL), "the guide closed");
+
+            var menu = Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>();
+            menu.OnClickOnButton("whatsapp");
+            Assert.Equal("http://wa.me/919000000000", Application.OpenedUrls.Last());
+            menu.OnClickOnButton("email");
+            Assert.StartsWith("mailto:support@cardgames.example?subject=", Application.OpenedUrls.Last());
+
+            Session.Menu(MainMenuButtonEvent.INSURANCE);
+            Game.Until(() => Ui.IsOpen(ScreenType.INSURANCE), "the insurance info");
+            Session.Menu(MainMenuButtonEvent.INSURANCE);
+            Game.Until(() => !Ui.IsOpen(ScreenType.INSURANCE), "the insurance info closed");
+            MainMenuController.instance.ShowInsurance();
+            Session.Answer("insurance will be activated");
+
+            NativeFunctionalityIntegration.SharedInstance.giveRatings();
+            Assert.Equal("My own localised message", VoxelBusters.NativePlugins.NPSettings.Utility.RateMyApp.Message);
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void BackKeyClosesTheOpenScreenAndAsksToQuitOnTheMainMenu()
+        {
+            Session.LogIn(server);
+            void Back()
+            {
+                Game.Until(() => !MainMenuController.instance.IsButtonLock(), "the menu buttons");
+                Input.PressKey(KeyCode.Escape);
+                Game.Run(0.1f);
+            }
+            foreach (var (button, screen) in new[] { (MainMenuButtonEvent.SETTINGS, ScreenType.SETTINGS),
+                (MainMenuButtonEvent.PLAYER_PROFILE, ScreenType.PLAYER_PROFILE), (MainMenuButtonEvent.TRANSACTIONS, ScreenType.TRANSACTIONS),
+                (MainMenuButtonEvent.WITHDRAW, ScreenType.REDEEM), (MainMenuButtonEvent.HELP, ScreenType.TUTORIAL) })
+            {
+                Session.Open(button, screen);
+                Back();
+                Game.Until(() => !Ui.IsOpen(screen) && Ui.IsOpen(ScreenType.MAIN_MENU), screen + " closed by the back key");
+            }
+            Back();
+            Session.Answer("want to exit");
+            Assert.False(PlayerLoopStandIn.QuitRequested);
+            Back();
+            Game.Until(() => Ui.Message()?.Contains("want to exit") == true, "the quit question");
+            MessageScript.instance.OnClickOnYes();
+            Assert.True(PlayerLoopStandIn.QuitRequested);
+        }
+
+        [Fact]
+        public void WithdrawIsRefusedWhileATableRuns()
+        {
+            Session.LogIn(server, new { mainWallet = 1000, winWallet = 500 });
+            Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>().OnClickOnButton("online");
+            Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
+            var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            Game.Until(() => ((System.Collections.Generic.List<RoomData>)typeof(RoomsManager).GetField("downloadedRoomDetails", Private).GetValue(rooms)).Count > 0, "the rooms");
+            rooms.InitSubRoomSelection((int)GameType.POINT);
+            Game.Run(0.5f);
+            ((Button)typeof(RoomsManager).GetField("playButton", Private).GetValue(rooms)).onClick.Invoke();
+            GamePlayManager table = null;
+            Game.Until(() => (table = UnityEngine.Object.FindObjectOfType<GamePlayManager>()) != null
+                && table.SocketController.GetSocketState() >= SocketState.WaitingForOpponent, "a seat at the table");
+            table.InGameUiManager.HandleUiEvents(InGameUiEvents.GoToLobby);
+            Game.Until(() => MainMenuController.instance.IsRunningGameAvailable(), "the running table in the lobby");
+
+            Session.Menu(MainMenuButtonEvent.WITHDRAW);
+            Game.Until(() => Ui.Message()?.Contains("You have running tables") == true, "the refusal");
+            MessageScript.instance.OnClickOnNo();
+            Game.Run(0.5f);
+            Assert.False(Ui.IsOpen(ScreenType.REDEEM));
+        }
+    }
+}
