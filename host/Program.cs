@@ -11,6 +11,7 @@ public static class Program
         bool stop = false;
         Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop = true; };
         Scene.Build();
+        Touch.Start(); // console lines as taps (README)
         var clock = Stopwatch.StartNew();
         double last = 0;
         while (!stop && !PlayerLoopStandIn.QuitRequested)

@@ -387,7 +387,7 @@ public class AddTableUiManager : MonoBehaviour
             int index = i;
             SubGameTypeAddTable mSubGameTypes = availableSubGameTypes[i];
             Button mBtn = Instantiate(buttonPrefab,subTypeContainer).GetComponent<Button>();
-            mBtn.GetComponentInChildren<Text>().text = mSubGameTypes.GetDisplayeName();
+            mBtn.GetComponentInChildren<Text>(true).text = mSubGameTypes.GetDisplayeName(); // the row may be hidden (points)
             mBtn.onClick.AddListener(() =>
             {
                 OnSelectSubRoom(index);

@@ -422,7 +422,7 @@ public class GlobalGameManager : MonoBehaviour
         OldMatchGllobalDetails = data;
     }
 
-    private List<AllPlayersCard> OldMatchGllobalDetails = new List<AllPlayersCard>();
+    private List<AllPlayersCard> OldMatchGllobalDetails; // null until a round stores its totals (ResultScreenManager scores bots from 0 then)
     public int roundNumber;
 
 

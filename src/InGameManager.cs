@@ -2158,7 +2158,7 @@ public class InGameManager : MonoBehaviour {
 
                         CardData cardData = CardsManager.ParseCardData(data[0]["reserverBotWrongCards"][i]);
 
-                        Card spawnedCard = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, null,
+                        Card spawnedCard = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, allCardsParent,
                             cardData, allCardsParent, 0, false, false);
 
                         if (i <= 2)

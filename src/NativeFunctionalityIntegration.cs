@@ -136,7 +136,7 @@ public class NativeFunctionalityIntegration : MonoBehaviour
 
     public void ShareRoomCode(string roomCode)
     {
-        string text = "I want to play Lordetia Rummy with you! Please install from https://www.cardtable.example/";
+        string text = "I want to play Lordetia Rummy with you! Please install from https://www.cardtable.example/ and join my table with the room code " + roomCode;
 
         ShareSheet _shareSheet = new ShareSheet();
         _shareSheet.Text = text;

@@ -898,6 +898,7 @@ public class ResultScreenManager : MonoBehaviour
     }
     private void DestroyAllChildElements()
     {
+        StopAllCoroutines(); // the card layouts of the rows destroyed here
         for (int i = 0; i < container.childCount; i++)
         {
             Destroy(container.GetChild(i).gameObject);
@@ -1165,9 +1166,7 @@ public class ResultScreenManager : MonoBehaviour
 
                 }
 
-                // The loop index also reads data[0], so it assumes the server order matches
-                // winnersList; reordering or skipping players breaks that match.
-                if (data[0][i]["message"].ToString().Contains("All players are left"))
+                if (winnersList[i].splitMessage.Contains("All players are left"))
                 {
 
                     GameObject resultRowLeft = Instantiate(playerResultData[headindAdjustedIndex], container);

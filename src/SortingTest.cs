@@ -9,7 +9,7 @@ public class SortingTest : MonoBehaviour
 {
     const float distanceBetweenCards = 2f;
     const float distanceBetweenCardGroups = 3f;
-    GamePlayManager _GamePlayManager;
+    [SerializeField] GamePlayManager _GamePlayManager; // the table it sorts with; nothing could assign it unserialized
     public List<Card> availableCards = new List<Card>();
     public CardData wildJoker;
     int lastGroupId = 0;

@@ -294,6 +294,12 @@ function testUser(b) {   // sets fields of a user, e.g. {userId, isBlocked: true
   return ok('Updated', { result: u });
 }
 const testSettings = (b) => ok('Updated', { settings: Object.assign(settings, b) });
+const testTable = (b) => { // leaves b.stack cards in a table's closed deck, so that it runs low
+  const t = S.tables && S.tables.get(String(b.tableId));
+  if (!t) return fail('Invalid Table');
+  t.stack.splice(0, Math.max(0, t.stack.length - Number(b.stack)));
+  return ok('Updated', { stack: t.stack.length });
+};
 const testHistory = (b) => (getUser(b.userId) ? ok('Added', { result: S.addGameHistory(b.userId, b) }) : fail('Invalid User')); // a finished game
 
 const routes = {
@@ -307,7 +313,7 @@ const routes = {
   '/getTransactions': getTransactions, '/getGameHistory': getGameHistory, '/logout': logout, '/getSettings': getSettings,
   [PHP + 'Withdraw/cancelWithdrawAmount']: cancelWithdrawAmount, '/getActiveOffer': getActiveOffer,
   '/getOtpForLogin': getOtpForLogin, '/test/credit': testCredit, '/test/user': testUser, '/test/settings': testSettings,
-  '/test/history': testHistory,
+  '/test/history': testHistory, '/test/table': testTable,
 };
 
 // ---- pages and images on port 80

@@ -3,6 +3,7 @@ const http = require('http');
 const { Server } = require('socket.io');
 const store = require('./store.js');
 const { later } = store;
+store.tables = new Map(); // every open table of both servers, by id
 
 // seconds of each countdown and milliseconds of each pause (all divided by RUMMY_SERVER_SPEED through store.later)
 const WAIT = 10, PRIVATE_WAIT = 60, TURN = 30, SHOW = 23, NEXT_ROUND = 15, GAME_OVER = 25;
@@ -173,6 +174,7 @@ function start(port, { practice }) {
       commission: Number(room.adminCommission) || 0, firstDrop: Number(room.firstDropPoint) || 20, middleDrop: Number(room.middleDropPoint) || 40,
       private: !!opts.private, players: [], state: 'waiting', round: 0, gen: 0, timer: null, stack: [], open: [], rematch: new Set() };
     tables.set(tableId, t);
+    store.tables.set(tableId, t); // for the test-only route /test/table
     return t;
   }
   function seat(t, socket, userId, userName) {
@@ -431,7 +433,7 @@ function start(port, { practice }) {
     }
     countdown(t, GAME_OVER, (s) => { emit(t, 'tableResults', results); emit(t, 'gameOverTime', s); }, () => closeTable(t));
   }
-  function closeTable(t) { stop(t); t.state = 'over'; tables.delete(t.tableId); io.in(roomOf(t)).socketsLeave(roomOf(t)); }
+  function closeTable(t) { stop(t); t.state = 'over'; tables.delete(t.tableId); store.tables.delete(t.tableId); io.in(roomOf(t)).socketsLeave(roomOf(t)); }
 
   // ---- bots: take the open card when it lowers the loose points, discard the loosest card, declare a valid hand ----
   function botPick(t, p) {

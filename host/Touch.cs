@@ -1,0 +1,86 @@
+// Stand-in for the phone's touch screen in the host: each console line is a tap or a button press (README "Play a table by hand").
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Touch
+{
+    static readonly ConcurrentQueue<Action> steps = new ConcurrentQueue<Action>(); // one per frame: press, move, release
+
+    public static void Start()
+    {
+        PlayerLoopStandIn.OnFrame += () => { if (steps.TryDequeue(out Action step)) step(); };
+        new System.Threading.Thread(() =>
+        {
+            for (string line; (line = Console.ReadLine()) != null;)
+            {
+                string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length > 0) PlayerLoopStandIn.Post(() => { try { Do(w); } catch (Exception e) { Console.WriteLine("? " + e.Message); } });
+            }
+        }) { IsBackground = true }.Start();
+    }
+
+    static T Find<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
+    static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    static E Parse<E>(string s) where E : struct => Enum.Parse<E>(s, true);
+
+    static void Do(string[] w)
+    {
+        GamePlayManager table = Find<GamePlayManager>();
+        switch (w[0])
+        {
+            case "type": UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == w[1] && t.gameObject.activeInHierarchy)
+                    .GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
+            case "reg": RegistrationManager.instance.HandleEvents(Parse<RegistrationButtonEvents>(w[1]), Parse<RegistrationScreens>(w[2])); break;
+            case "menu": Find<MainMenuScreen>().OnClickOnButton(w[1]); break;
+            case "room": // game type and seats on the room picker, then Play
+                var rooms = Find<RoomsManager>();
+                rooms.InitSubRoomSelection((int)Parse<GameType>(w[1]));
+                steps.Enqueue(() => { });
+                steps.Enqueue(() =>
+                {
+                    var seats = (Transform)Field(rooms, "playersContainer");
+                    foreach (Transform b in seats) if (w.Length < 3 || b.GetComponentInChildren<Text>(true).text == w[2]) { b.GetComponent<Button>().onClick.Invoke(); break; }
+                    ((Button)Field(rooms, "playButton")).onClick.Invoke();
+                });
+                break;
+            case "yes": case "no":
+                var popup = (MonoBehaviour)Find<InGameMessageScript>() ?? Find<MessageScript>();
+                popup.GetType().GetMethod(w[0] == "yes" ? "OnClickOnYes" : "OnClickOnNo").Invoke(popup, null); break;
+            case "ui": table.InGameUiManager.HandleUiEvents(Parse<InGameUiEvents>(w[1])); break;
+            case "send": Find<CardSubmissionManager>().SendCards(); break;
+            case "tap": Press(Pile(table, w[1]), Pile(table, w[1])); break; // tap stack | open
+            case "drag": Press(table.InGameManager.GetMyPlayerObject().GetCards()[int.Parse(w[1])].gameObject, Pile(table, w[2])); break; // drag <n> open|finish
+            case "hand": Show(table); break;
+            case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
+                + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
+                    .SelectMany(m => m.GetComponentsInChildren<Text>(true)).Select(t => t.text).Where(t => t.Length > 0))); break;
+            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
+        }
+    }
+
+    static GameObject Pile(GamePlayManager table, string name) =>
+        table.InGameManager.tableCards[(int)(name == "stack" ? CardType.Stack : name == "open" ? CardType.DiscardedCard : CardType.FinishCard)];
+
+    /// <summary>Finger down on one object, moved over another, lifted: a tap when both are the same.</summary>
+    static void Press(GameObject from, GameObject to)
+    {
+        steps.Enqueue(() => { Input.mousePosition = Camera.main.WorldToScreenPoint(from.transform.position); Input.SetMouseButton(0, true); });
+        steps.Enqueue(() => Input.mousePosition = Camera.main.WorldToScreenPoint(to.transform.position));
+        steps.Enqueue(() => Input.SetMouseButton(0, false));
+    }
+
+    static string Name(CardData c) => c == null ? "-" : c.cardNumber + " " + c.cardIcon;
+
+    static void Show(GamePlayManager table)
+    {
+        var game = table.InGameManager;
+        var hand = game.GetMyPlayerObject().GetCards();
+        Console.WriteLine(string.Join("\n", hand.Select((c, i) => i + ": " + Name(c.GetCardData()))));
+        Console.WriteLine("open: " + Name(game.tableCards[1].GetComponent<Card>().GetCardData()) + " | wild joker: " + Name((CardData)Field(table.CardsManager, "wildjokerCard"))
+            + " | your action: " + table.DragHandller.playerAction + " | " + table.InGameUiManager.tableMessage.text);
+    }
+}
