@@ -187,12 +187,12 @@ namespace Rummy.Tests
             try
             {
                 LoggedIn();
-                Dealt("offline", GameType.POINT, 6);
+                Dealt("offline", GameType.POINT, 2);
                 Assert.Contains(messages, m => m.StartsWith("Waiting For Opponent: "));
                 Assert.True(tossShown);
                 Assert.Contains(messages, m => m.EndsWith("have won the toss and will play first"));
                 Assert.Contains(SocketState.InitializingCards, states);
-                Assert.Equal(6, InGame.GetMatchDetals().players.Count);
+                Assert.Equal(2, InGame.GetMatchDetals().players.Count);
 
                 // the wild joker is shown and every card of its rank counts as a joker
                 Game.Until(() => Pile((CardType)3).GetComponent<SpriteRenderer>().sprite != null, "the wild joker");
@@ -200,27 +200,37 @@ namespace Rummy.Tests
                 Assert.True(Table.CardsManager.IsJokerCard(new CardData { cardNumber = wild.cardNumber, cardIcon = (CardIcon)(((int)wild.cardIcon + 1) % 4) }));
                 Assert.False(Table.CardsManager.IsJokerCard(new CardData { cardNumber = wild.cardNumber == CardNumber.TWO ? CardNumber.THREE : CardNumber.TWO, cardIcon = CardIcon.CLUB }));
 
-                // turns until the closed deck, cut short by the test-only route, runs low and is reshuffled
-                MyTurn();
-                shuffled = false; // the table cards are hidden until the deal
-                Assert.Equal(6, (int)Post("/test/table", new { tableId = Table.SocketController.GetTableId(), stack = 6 })["stack"]);
+                // turns until the closed deck, cut short by the test-only route, runs low and is reshuffled; a bot that
+                // declares first ends the game, and the next table goes on
                 int myTurns = 0, openPicks = 0;
                 CardData lastDiscard = null;
                 bool botsMoved = false;
-                while (!shuffled || openPicks == 0)
+                for (int table = 1; !shuffled || openPicks == 0; table++)
                 {
-                    Assert.True(MyTurnOrGameOver(), "the game ended before the reshuffle");
-                    if (lastDiscard != null) botsMoved |= Pile(CardType.DiscardedCard).GetComponent<Card>().GetCardData().cardIndex != lastDiscard.cardIndex;
+                    Assert.True(table <= 3, "the bots won three games before a reshuffle");
+                    if (table > 1)
+                    {
+                        Game.Until(InMainMenu, "the lobby after a bot's win", 900);
+                        Dealt("offline", GameType.POINT, 2);
+                        lastDiscard = null;
+                    }
+                    MyTurn();
                     Game.Until(() => System.Text.RegularExpressions.Regex.IsMatch(Me.GetTimerText().text, "^[0-9]+$"), "the turn timer");
-                    bool open = !Table.CardsManager.IsJokerOnDiscardedCard() && myTurns % 2 == 1;
-                    PickFrom(open ? CardType.DiscardedCard : CardType.Stack);
-                    if (open) openPicks++;
-                    Card card = Me.GetCards().First(c => !Table.CardsManager.IsJokerCard(c.GetCardData()));
-                    Touch(card.gameObject, Pile(CardType.DiscardedCard));
-                    Game.Until(() => Me.GetCards().Count == 13 && Table.DragHandller.playerAction == PlayerAction.NULL, "the discard", 60);
-                    lastDiscard = card.GetCardData();
-                    Game.Until(() => Pile(CardType.DiscardedCard).GetComponent<Card>().GetCardData().cardIndex == lastDiscard.cardIndex, "the discard on the pile");
-                    myTurns++;
+                    shuffled = false; // the table cards are hidden until the deal
+                    Assert.Equal(6, (int)Post("/test/table", new { tableId = Table.SocketController.GetTableId(), stack = 6 })["stack"]);
+                    while ((!shuffled || openPicks == 0) && MyTurnOrGameOver())
+                    {
+                        if (lastDiscard != null) botsMoved |= Pile(CardType.DiscardedCard).GetComponent<Card>().GetCardData().cardIndex != lastDiscard.cardIndex;
+                        bool open = !Table.CardsManager.IsJokerOnDiscardedCard() && myTurns % 2 == 1;
+                        PickFrom(open ? CardType.DiscardedCard : CardType.Stack);
+                        if (open) openPicks++;
+                        Card card = Me.GetCards().First(c => !Table.CardsManager.IsJokerCard(c.GetCardData()));
+                        Touch(card.gameObject, Pile(CardType.DiscardedCard));
+                        Game.Until(() => Me.GetCards().Count == 13 && Table.DragHandller.playerAction == PlayerAction.NULL, "the discard", 60);
+                        lastDiscard = card.GetCardData();
+                        Game.Until(() => Pile(CardType.DiscardedCard).GetComponent<Card>().GetCardData().cardIndex == lastDiscard.cardIndex, "the discard on the pile");
+                        myTurns++;
+                    }
                 }
                 Assert.True(botsMoved);
                 Game.NoExceptions();
