@@ -5,9 +5,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5;
-        public float fieldOfView = 60;
-        public Color backgroundColor;
-        public float depth;
         public static Camera main
         {
             get

@@ -11,11 +11,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
     }
 
     public static class PlayerLoopStandIn
@@ -54,7 +49,6 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             while (posted.TryDequeue(out Action a)) Run(a);
             foreach (var s in scheduled.Where(s => s.at <= Time.time).ToList()) { scheduled.Remove(s); Run(s.action); }
 
@@ -133,15 +127,11 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) { if (Enabled) Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         /// <summary>Exceptions are printed and kept, so tests can tell that nothing threw.</summary>
         public static void LogException(Exception e)
         {
             lock (Exceptions) Exceptions.Add(e.ToString());
             Console.WriteLine("Exception: " + e);
         }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 }

@@ -1,112 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.Json;
+using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Rummy.Tests
 {
-    /// <summary>A player registered over the server's REST routes and logged in through the game's LOGIN screen.</summary>
-    public static class Session
-    {
-        static readonly HttpClient http = new HttpClient();
-
-        /// <summary>Posts JSON to the stand-in server (a route of the REST API, or a PHP path).</summary>
-        public static JsonElement Post(string route, object body)
-        {
-            string url = (route.StartsWith("/cardgame") ? "http://127.0.0.1" : "http://127.0.0.1:3001") + route;
-            var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
-            return JsonDocument.Parse(http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result).RootElement;
-        }
-
-        /// <summary>Registers and verifies a new player, sets its server fields, starts the game and logs in.</summary>
-        public static (string mobile, int userId) LogIn(ServerFixture server, object fields = null, string dataDir = null)
-        {
-            string mobile = "6" + System.Random.Shared.Next(100000000, 999999999);
-            JsonElement signUp = Post("/signUp", new { userName = "Player" + mobile[^4..], email = $"p{mobile}@mail.co", mobile,
-                password = "secret1", countryName = "India", registrationType = "custom", deviceId = "" });
-            int userId = signUp.GetProperty("lastId").GetInt32();
-            Assert.True(Post("/OtpVerify", new { mobile, otp = server.LastOtp() }).GetProperty("status").GetBoolean());
-            if (fields != null) Set(userId, fields);
-            Game.Start(dataDir ?? Game.NewDataDir());
-            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
-            GameObject login = Ui.Screen(RegistrationScreens.LOGIN);
-            Ui.Type(login, "EmailId", mobile);
-            Ui.Type(login, "Password", "secret1");
-            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
-            Game.Until(() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING), "the main menu");
-            Assert.Equal(userId, GlobalGameManager.USER_ID);
-            return (mobile, userId);
-        }
-
-        /// <summary>Sets fields of the user on the server (its test-only route), e.g. wallets or KYC states.</summary>
-        public static void Set(int userId, object fields)
-        {
-            var body = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(JsonSerializer.Serialize(fields));
-            body["userId"] = userId;
-            Assert.True(Post("/test/user", body).GetProperty("status").GetBoolean());
-        }
-
-        /// <summary>The user's record as the server's login returns it.</summary>
-        public static JsonElement Record(string mobile) =>
-            Post("/login1", new { mobile, password = "secret1", loginType = "custom", isOtpLogin = "false" }).GetProperty("result");
-
-        /// <summary>Width and height of the profile photo the server keeps for the user (its PNG header).</summary>
-        public static (int, int) UploadedPhoto(string mobile)
-        {
-            byte[] png = http.GetByteArrayAsync(Record(mobile).GetProperty("profile_img").GetString()).Result;
-            return (System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)), System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20)));
-        }
-
-        /// <summary>Presses a main-menu button once the menu takes presses again (its lock lasts a frame after each change).</summary>
-        public static void Menu(MainMenuButtonEvent e)
-        {
-            Game.Until(() => !MainMenuController.instance.IsButtonLock(), "the menu buttons");
-            MainMenuController.instance.HandleUiEvents(e);
-        }
-
-        /// <summary>Presses the button, waits for its screen and its replies, and answers the screen.</summary>
-        public static GameObject Open(MainMenuButtonEvent e, ScreenType screen)
-        {
-            Menu(e);
-            Game.Until(() => Ui.IsOpen(screen), "the " + screen + " screen");
-            Settle();
-            return Ui.Screen(screen);
-        }
-
-        /// <summary>Runs frames until no loading screen has shown for a moment of real time (the replies have come in).</summary>
-        public static void Settle()
-        {
-            var quiet = System.Diagnostics.Stopwatch.StartNew();
-            Game.Until(() =>
-            {
-                if (Ui.IsOpen(ScreenType.LOADING) || Ui.IsOpen(ScreenType.FETCHING_DATA)) quiet.Restart();
-                return quiet.ElapsedMilliseconds > 300;
-            }, "the screens to settle");
-        }
-
-        /// <summary>Waits for the message pop-up whose text contains the given words, and closes it with its OK button.</summary>
-        public static void Answer(string contains)
-        {
-            // short frames: some replies are awaited against the engine clock (the profile upload gives up after 12 s of it)
-            Assert.True(PlayerLoopStandIn.RunUntil(() => Ui.Message()?.Contains(contains) == true, 30, 0.005f), "timed out waiting for the message \"" + contains + "\"");
-            MessageScript.instance.OnClickOnOk();
-            Game.Run(0.2f);
-        }
-
-        /// <summary>Types digits on the virtual num pad and presses OK.</summary>
-        public static void Pad(GameObject numpad, string digits)
-        {
-            var pad = numpad.GetComponent<VirtualNumPad>();
-            foreach (char c in digits) pad.OnClickOnNumber(c - '0');
-            pad.OK();
-        }
-    }
-
     /// <summary>The account screens reached from the main menu: profile, KYC, wallet, history, support, settings, help.</summary>
     [Collection("server")]
     public class AccountScreenTests
@@ -169,11 +70,11 @@ namespace Rummy.Tests
             profile.OnClickOnUpdateProfile2();
             Session.Answer("Profile updated");
 
-            JsonElement record = Session.Record(mobile);
-            Assert.Equal("Asha Rao", record.GetProperty("name").GetString());
-            Assert.Equal("15-08-1990", record.GetProperty("dob").GetString());
-            Assert.Equal("Maharashtra", record.GetProperty("state").GetString());
-            Assert.Equal("560001", record.GetProperty("pincode").GetString());
+            JsonData record = Session.Record(mobile);
+            Assert.Equal("Asha Rao", (string)record["name"]);
+            Assert.Equal("15-08-1990", (string)record["dob"]);
+            Assert.Equal("Maharashtra", (string)record["state"]);
+            Assert.Equal("560001", (string)record["pincode"]);
             Assert.Equal((64, 48), Session.UploadedPhoto(mobile));
             Assert.Equal("Mysuru", GlobalGameManager.instance.GetPlayerPersonalDetails().city);
             Game.NoExceptions();
@@ -198,7 +99,7 @@ namespace Rummy.Tests
             profile.OnClickOnUpdateProfile();
             Session.Answer("Profile updated");
 
-            Assert.Equal("AshaR", Session.Record(mobile).GetProperty("userName").GetString());
+            Assert.Equal("AshaR", (string)Session.Record(mobile)["userName"]);
             Assert.Equal((32, 32), Session.UploadedPhoto(mobile));
             Game.NoExceptions();
         }
@@ -287,10 +188,10 @@ namespace Rummy.Tests
             Session.Answer("kyc added");
             Game.Until(() => PlayerProfileManager.instance?.kycStatus?.panStatus == "Pending", "the PAN state");
 
-            JsonElement data = Session.Post("/cardgame/new/phpApi/index.php/Kyc/getKyc", new { userId }).GetProperty("data");
-            Assert.Equal("123412341234", data.GetProperty("adharCard_no").GetString());
-            Assert.Equal("ABCDE1234F", data.GetProperty("panCard_no").GetString());
-            Assert.Equal("123456789", data.GetProperty("accno").GetString());
+            JsonData data = Session.Post("/cardgame/new/phpApi/index.php/Kyc/getKyc", new { userId })["data"];
+            Assert.Equal("123412341234", (string)data["adharCard_no"]);
+            Assert.Equal("ABCDE1234F", (string)data["panCard_no"]);
+            Assert.Equal("123456789", (string)data["accno"]);
             Game.NoExceptions();
         }
 
@@ -310,10 +211,10 @@ namespace Rummy.Tests
             Session.Answer("successfully submitted");
             Game.Until(() => !Ui.IsOpen(ScreenType.REDEEM) && GlobalGameManager.instance.GetPlayerPersonalDetails().winWallet == "300.00", "the refreshed balance");
             Assert.True(Ui.IsOpen(ScreenType.MAIN_MENU));
-            Assert.Equal(300, Session.Record(mobile).GetProperty("winWallet").GetDouble());
-            JsonElement rows = Session.Post("/getTransactions", new { userId, type = "Withdraw" }).GetProperty("response");
-            Assert.Equal("Pending", rows[0].GetProperty("status").GetString());
-            Assert.Equal("bank", rows[0].GetProperty("paymentType").GetString());
+            Assert.Equal(300, (int)Session.Record(mobile)["winWallet"]);
+            JsonData rows = Session.Post("/getTransactions", new { userId, type = "Withdraw" })["response"];
+            Assert.Equal("Pending", (string)rows[0]["status"]);
+            Assert.Equal("bank", (string)rows[0]["paymentType"]);
             Game.NoExceptions();
         }
 
@@ -349,7 +250,7 @@ namespace Rummy.Tests
             redeem.mobileNumber.text = "98765";
             redeem.OnClickOnSubmit();
             Session.Answer("valid mobile number");
-            Assert.Equal(0, Session.Post("/getTransactions", new { userId, type = "" }).GetProperty("response").GetArrayLength());
+            Assert.Equal(0, Session.Post("/getTransactions", new { userId, type = "" })["response"].Count);
             Game.NoExceptions();
         }
 
@@ -379,7 +280,7 @@ namespace Rummy.Tests
             Session.Settle();
             Assert.False(payment.paymentScreen.activeSelf);
             Assert.Equal("75.00", GlobalGameManager.instance.GetPlayerPersonalDetails().mainWallet);
-            Assert.Equal(75, Session.Record(mobile).GetProperty("mainWallet").GetDouble());
+            Assert.Equal(75, (int)Session.Record(mobile)["mainWallet"]);
             Game.NoExceptions();
         }
 
@@ -404,8 +305,8 @@ namespace Rummy.Tests
             var (mobile, userId) = Session.LogIn(server, Verified);
             Session.Post("/test/credit", new { userId, amount = 40 });
             string orderId = "T" + userId;
-            Assert.True(Session.Post("/cardgame/new/phpApi/index.php/Withdraw/addWithdrawAmount",
-                new { withdrawAmount = "150", orderId, userId = userId + "", userMobileNo = mobile, paymentType = "bank" }).GetProperty("status").GetBoolean());
+            Assert.True((bool)Session.Post("/cardgame/new/phpApi/index.php/Withdraw/addWithdrawAmount",
+                new { withdrawAmount = "150", orderId, userId = userId + "", userMobileNo = mobile, paymentType = "bank" })["status"]);
             MainMenuController.instance.FetchUserRecords();
             Session.Settle();
 
@@ -429,7 +330,7 @@ namespace Rummy.Tests
             Game.Until(() => list.childCount == 1 && list.GetChild(0).Find("Status/Text").GetComponent<Text>().text == "Cancelled", "the reloaded withdrawals");
             Session.Settle();
             Assert.Equal("500.00", GlobalGameManager.instance.GetPlayerPersonalDetails().winWallet);
-            Assert.Equal(500, Session.Record(mobile).GetProperty("winWallet").GetDouble());
+            Assert.Equal(500, (int)Session.Record(mobile)["winWallet"]);
             Game.NoExceptions();
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using LitJson;
 using UnityEngine;
@@ -32,20 +30,10 @@ namespace Rummy.Tests
 
         static PlayerPersonalDetails Player => GlobalGameManager.instance.GetPlayerPersonalDetails();
 
-        static bool InMainMenu() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING);
-
         static void ShowsMessage(string text) => Game.Until(() => Ui.Message()?.Contains(text) == true, "the message \"" + text + "\"");
 
-        /// <summary>A POST to the stand-in REST server, as another device or the test's own setup would send it.</summary>
-        static JsonData Post(string path, object body)
-        {
-            using var http = new HttpClient();
-            var content = new StringContent(JsonMapper.ToJson(body), Encoding.UTF8, "application/json");
-            return JsonMapper.ToObject(http.PostAsync("http://127.0.0.1:3001" + path, content).Result.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>The server's record of a user (test-only route).</summary>
-        static JsonData ServerUser(string mobile) => Post("/test/user", new { mobile })["result"];
+        static JsonData ServerUser(string mobile) => Session.Post("/test/user", new { mobile })["result"];
 
         /// <summary>The text of the newest message the server texted.</summary>
         string LastSms() => JsonMapper.ToObject(File.ReadAllText(Directory.GetFiles(server.SmsInbox, "*.json").OrderBy(f => f, StringComparer.Ordinal).Last()))["M"].ToString();
@@ -54,8 +42,7 @@ namespace Rummy.Tests
         string NewUser(string password = "secret1", bool verified = true)
         {
             string mobile = NewMobile();
-            Post("/signUp", new { userName = "Player" + mobile.Substring(6), email = "p" + mobile + "@mail.co", mobile, password, countryName = "India", registrationType = "custom" });
-            if (verified) Post("/OtpVerify", new { mobile, otp = server.LastOtp() });
+            Session.SignUp(server, mobile, "Player" + mobile.Substring(6), "p" + mobile + "@mail.co", password, verified);
             return mobile;
         }
 
@@ -73,7 +60,7 @@ namespace Rummy.Tests
             StartApp();
             Ui.Screen(RegistrationScreens.LOGIN).transform.Find("ToggleStayLogin").GetComponent<Toggle>().isOn = stay;
             LogIn(mobile);
-            Game.Until(InMainMenu, "the main menu");
+            Game.Until(Session.InMainMenu, "the main menu");
             Game.Run(0.5f); // the button lock of the screen change lifts
             return mobile;
         }
@@ -103,7 +90,7 @@ namespace Rummy.Tests
         {
             Type(RegistrationScreens.ENTER_OTP, "OTP", otp);
             Press(RegistrationButtonEvents.VERIFY_OTP, RegistrationScreens.ENTER_OTP);
-            Game.Until(InMainMenu, "the main menu");
+            Game.Until(Session.InMainMenu, "the main menu");
         }
 
         static void LoggedInAs(string mobile)
@@ -146,7 +133,7 @@ namespace Rummy.Tests
             Game.Until(() => server.LastOtp() != first && otp.text == server.LastOtp(), "the new OTP in the field");
             Press(RegistrationButtonEvents.VERIFY_OTP, RegistrationScreens.ENTER_OTP);
 
-            Game.Until(InMainMenu, "the main menu");
+            Game.Until(Session.InMainMenu, "the main menu");
             LoggedInAs(mobile);
             Game.NoExceptions();
         }
@@ -166,7 +153,7 @@ namespace Rummy.Tests
             ShowsMessage(message);
             Game.Run(1);
             Assert.True(Ui.IsOpen(RegistrationScreens.REGISTER));
-            Assert.False((bool)Post("/test/user", new { mobile })["status"]); // the server has no such user
+            Assert.False((bool)Session.Post("/test/user", new { mobile })["status"]); // the server has no such user
             Game.NoExceptions();
         }
 
@@ -181,7 +168,7 @@ namespace Rummy.Tests
             Game.Start(data);
             if (stay)
             {
-                Game.Until(InMainMenu, "the main menu after the restart");
+                Game.Until(Session.InMainMenu, "the main menu after the restart");
                 LoggedInAs(mobile);
             }
             else
@@ -208,7 +195,7 @@ namespace Rummy.Tests
 
             Type(RegistrationScreens.LOGIN_WITH_OTP, "OTP", server.LastOtp());
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN_WITH_OTP);
-            Game.Until(InMainMenu, "the main menu");
+            Game.Until(Session.InMainMenu, "the main menu");
             LoggedInAs(mobile);
             Game.NoExceptions();
         }
@@ -217,7 +204,7 @@ namespace Rummy.Tests
         public void OtpRequestedOnAnotherDeviceIsRefused()
         {
             string mobile = NewUser();
-            Post("/getOtpForLogin", new { mobile, deviceId = "another-phone" });
+            Session.Post("/getOtpForLogin", new { mobile, deviceId = "another-phone" });
             StartApp();
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN);
             Open(RegistrationScreens.LOGIN_WITH_OTP);
@@ -253,7 +240,7 @@ namespace Rummy.Tests
 
                 StartApp(); // the same Facebook account on a new install logs straight in
                 MainMenuController.instance.HandleUiEvents(MainMenuButtonEvent.FACEBOOK);
-                Game.Until(InMainMenu, "the main menu");
+                Game.Until(Session.InMainMenu, "the main menu");
                 LoggedInAs(mobile);
                 Game.NoExceptions();
             }
@@ -281,7 +268,7 @@ namespace Rummy.Tests
         public void BlockedUserIsToldAndMarked()
         {
             string mobile = NewUser();
-            Post("/test/user", new { mobile, isBlocked = true });
+            Session.Post("/test/user", new { mobile, isBlocked = true });
             StartApp();
             LogIn(mobile);
 
@@ -320,7 +307,7 @@ namespace Rummy.Tests
             Open(RegistrationScreens.LOGIN);
             string password = Regex.Match(LastSms(), "password is (\\w+)").Groups[1].Value;
             LogIn(mobile, password);
-            Game.Until(InMainMenu, "the main menu");
+            Game.Until(Session.InMainMenu, "the main menu");
             LoggedInAs(mobile);
             Game.NoExceptions();
         }
@@ -441,7 +428,7 @@ namespace Rummy.Tests
         public void LobbyRefreshShowsTheBalanceTheServerHolds()
         {
             LoggedInUser(stay: true);
-            Post("/test/credit", new { userId = GlobalGameManager.USER_ID, amount = 500 });
+            Session.Post("/test/credit", new { userId = GlobalGameManager.USER_ID, amount = 500 });
 
             Game.Start(data); // the lobby opens and fetches the user's records
             Game.Until(() => MainMenuController.instance.totalBalanceText.text == "500.00", "the balance");
@@ -458,16 +445,16 @@ namespace Rummy.Tests
         public void LobbyRefreshFailures(string change)
         {
             string mobile = LoggedInUser(stay: true);
-            if (change == "blocked") Post("/test/user", new { mobile, isBlocked = true });
-            if (change == "unverified") Post("/test/user", new { mobile, isOtpVerified = false });
-            if (change == "password") Post("/forgotPassword", new { emailId = mobile }); // a new password, asked for on another phone
+            if (change == "blocked") Session.Post("/test/user", new { mobile, isBlocked = true });
+            if (change == "unverified") Session.Post("/test/user", new { mobile, isOtpVerified = false });
+            if (change == "password") Session.Post("/forgotPassword", new { emailId = mobile }); // a new password, asked for on another phone
 
             Game.Start(data);
             if (change == "blocked")
             {
                 ShowsMessage("You cannot play cash games");
                 Assert.True(Player.isBlocked);
-                Assert.True(InMainMenu());
+                Assert.True(Session.InMainMenu());
             }
             if (change == "unverified") Open(RegistrationScreens.ENTER_OTP);
             if (change == "password")
@@ -484,7 +471,7 @@ namespace Rummy.Tests
         [InlineData("1.0", "Yes", "Back in an hour")]
         public void SettingsAfterLoginForceAnUpdateOrMaintenance(string version, string maintenance, string message)
         {
-            Post("/test/settings", new { version, maintainance = maintenance, maintainanceMsg = "Back in an hour" });
+            Session.Post("/test/settings", new { version, maintainance = maintenance, maintainanceMsg = "Back in an hour" });
             try
             {
                 LoggedInUser();
@@ -495,7 +482,7 @@ namespace Rummy.Tests
             }
             finally
             {
-                Post("/test/settings", new { version = "1.0", maintainance = "No", maintainanceMsg = "" });
+                Session.Post("/test/settings", new { version = "1.0", maintainance = "No", maintainanceMsg = "" });
             }
         }
     }

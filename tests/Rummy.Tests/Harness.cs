@@ -33,9 +33,17 @@ namespace Rummy.Tests
 
         public static void Run(float seconds) => PlayerLoopStandIn.RunFor(seconds);
 
-        /// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
-        public static void Until(Func<bool> condition, string what, float timeoutSeconds = 30) =>
-            Assert.True(PlayerLoopStandIn.RunUntil(condition, timeoutSeconds), "timed out waiting for " + what);
+        /// <summary>Runs frames until the condition holds; fails the test once the timeout has passed on the engine
+        /// clock and, since the engine clock runs ahead of the real one, also in real time (up to 20 s) for the
+        /// server's replies.</summary>
+        public static void Until(Func<bool> condition, string what, float timeoutSeconds = 30)
+        {
+            var real = Stopwatch.StartNew();
+            float end = Time.time + timeoutSeconds;
+            while (!PlayerLoopStandIn.RunUntil(condition, Math.Max(end - Time.time, 0.5f)))
+                if (Time.time >= end && real.Elapsed.TotalSeconds >= Math.Min(timeoutSeconds, 20))
+                    Assert.Fail("timed out waiting for " + what);
+        }
 
         public static void NoExceptions()
         {

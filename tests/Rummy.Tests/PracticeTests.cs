@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,28 +18,13 @@ namespace Rummy.Tests
 
         public PracticeTests(ServerFixture server) => this.server = server;
 
-        static JsonData Post(string path, object body)
-        {
-            using var http = new HttpClient();
-            var content = new StringContent(JsonMapper.ToJson(body), Encoding.UTF8, "application/json");
-            return JsonMapper.ToObject(http.PostAsync("http://127.0.0.1:3001" + path, content).Result.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>A user signed up over REST and verified with the texted OTP, logged in on a new app's LOGIN screen.</summary>
         void LoggedIn()
         {
             string mobile = "96" + (++users).ToString("D8");
-            Post("/signUp", new { userName = "Practice" + users, email = "q" + mobile + "@mail.co", mobile, password = "secret1", countryName = "India", registrationType = "custom" });
-            Post("/OtpVerify", new { mobile, otp = server.LastOtp() });
-            Game.Start(Game.NewDataDir());
-            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "EmailId", mobile);
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "Password", "secret1");
-            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
-            Game.Until(InMainMenu, "the main menu");
+            Session.SignUp(server, mobile, "Practice" + users, "q" + mobile + "@mail.co");
+            Session.LogInAs(mobile);
         }
-
-        static bool InMainMenu() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING);
 
         static T Field<T>(object o, string name)
         {
@@ -236,7 +219,7 @@ namespace Rummy.Tests
             Assert.True(Me.IsMiddleDrop());
             Assert.Equal("40|Middle-Drop|", Row(Me.GetPlayerData().userName));
             Assert.Equal("0|Winner|", Row(Bot));
-            Game.Until(() => InMainMenu() && Table == null, "the main menu after the game", 60);
+            Game.Until(() => Session.InMainMenu() && Table == null, "the main menu after the game", 60);
             Game.NoExceptions();
         }
 
@@ -254,7 +237,7 @@ namespace Rummy.Tests
             Group("2D", "3D", "4D");
             Declare("9D");
             int botPoints = Table.AIBrainScript.CalculateCardPoints(Players.First(p => p != Me).GetAllCardsGroup()).totalCardGroupPoint;
-            Assert.InRange(botPoints, 1, 80);
+            Assert.InRange(botPoints, 0, 80); // the first bot is dealt a prepared winning hand when its cards are still in the stack
             Assert.Equal("0|Winner|" + (160 + botPoints), Row(Me.GetPlayerData().userName));
             Assert.Equal(botPoints + "|Lost|" + (160 - botPoints), Row(Bot));
 
@@ -269,7 +252,7 @@ namespace Rummy.Tests
             // The last deal's winner is the higher total, a tie going to the first seat.
             Assert.Equal(botPoints < 80 ? "80|Wrong Show|" + (botPoints + 80) : "0|Winner|160", Row(Me.GetPlayerData().userName));
             Assert.EndsWith("|" + (240 - botPoints), Row(Bot));
-            Game.Until(() => InMainMenu() && Table == null, "the main menu after the last deal", 60);
+            Game.Until(() => Session.InMainMenu() && Table == null, "the main menu after the last deal", 60);
             Game.NoExceptions();
         }
 

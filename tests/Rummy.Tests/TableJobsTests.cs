@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,20 +18,12 @@ namespace Rummy.Tests
 
         public TableJobsTests(ServerFixture server) => this.server = server;
 
-        static JsonData Post(string path, object body)
-        {
-            using var http = new HttpClient();
-            var content = new StringContent(JsonMapper.ToJson(body), Encoding.UTF8, "application/json");
-            return JsonMapper.ToObject(http.PostAsync("http://127.0.0.1:3001" + path, content).Result.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>A user signed up and verified over REST, with money on the wallet; answers mobile and id.</summary>
         (string mobile, int id) NewUser(double cash)
         {
             string mobile = "95" + (++users).ToString("D8");
-            int id = (int)Post("/signUp", new { userName = "Jobs" + users, email = "j" + mobile + "@mail.co", mobile, password = "secret1", countryName = "India", registrationType = "custom" })["lastId"];
-            Post("/OtpVerify", new { mobile, otp = server.LastOtp() });
-            if (cash > 0) Post("/test/credit", new { userId = id, amount = cash });
+            int id = (int)Session.SignUp(server, mobile, "Jobs" + users, "j" + mobile + "@mail.co").signUp["lastId"];
+            if (cash > 0) Session.Post("/test/credit", new { userId = id, amount = cash });
             return (mobile, id);
         }
 
@@ -41,12 +31,7 @@ namespace Rummy.Tests
         int LoggedIn(double cash = 500)
         {
             var (mobile, id) = NewUser(cash);
-            Game.Start(Game.NewDataDir());
-            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "EmailId", mobile);
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "Password", "secret1");
-            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
-            Game.Until(() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING), "the main menu");
+            Session.LogInAs(mobile);
             Game.Run(0.5f);
             return id;
         }
@@ -215,7 +200,7 @@ namespace Rummy.Tests
             return Tables.Except(before).First();
         }
 
-        static JsonData RunningGames(int user) => JsonMapper.ToObject(Post("/getplayerProgress", new { userId = user })["data"][0]["playerProgress"].ToString())["runningGames"];
+        static JsonData RunningGames(int user) => JsonMapper.ToObject(Session.Post("/getplayerProgress", new { userId = user })["data"][0]["playerProgress"].ToString())["runningGames"];
 
         [Fact]
         public void SeveralTablesSwitchFromTheTableAndTheLobbyUpToThree()

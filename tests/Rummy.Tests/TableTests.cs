@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using DG.Tweening;
 using LitJson;
 using UnityEngine;
@@ -22,29 +20,16 @@ namespace Rummy.Tests
 
         public TableTests(ServerFixture server) => this.server = server;
 
-        static JsonData Post(string path, object body)
-        {
-            using var http = new HttpClient();
-            var content = new StringContent(JsonMapper.ToJson(body), Encoding.UTF8, "application/json");
-            return JsonMapper.ToObject(http.PostAsync("http://127.0.0.1:3001" + path, content).Result.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>A new user signed up over REST (with money when asked), logged in on the game's LOGIN screen.</summary>
         void LoggedIn(float credit = 0)
         {
             string mobile = "95" + (Environment.ProcessId % 10000).ToString("D4") + (++users).ToString("D4");
-            Post("/signUp", new { userName = "T" + mobile.Substring(6), email = "t" + mobile + "@mail.co", mobile, password = "secret1", countryName = "India", registrationType = "custom" });
-            Post("/OtpVerify", new { mobile, otp = server.LastOtp() });
-            if (credit > 0) Post("/test/credit", new { userId = (int)Post("/test/user", new { mobile })["result"]["userId"], amount = credit });
-            Game.Start(Game.NewDataDir());
-            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "EmailId", mobile);
-            Ui.Type(Ui.Screen(RegistrationScreens.LOGIN), "Password", "secret1");
-            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
-            Game.Until(InMainMenu, "the main menu");
+            Session.SignUp(server, mobile, "T" + mobile.Substring(6), "t" + mobile + "@mail.co");
+            if (credit > 0) Session.Post("/test/credit", new { userId = (int)Session.Post("/test/user", new { mobile })["result"]["userId"], amount = credit });
+            Session.LogInAs(mobile, menu: InMainMenu);
         }
 
-        static bool InMainMenu() => Ui.IsOpen(ScreenType.MAIN_MENU) && !Ui.IsOpen(ScreenType.REGISTRATION) && !Ui.IsOpen(ScreenType.LOADING) && Table == null;
+        static bool InMainMenu() => Session.InMainMenu() && Table == null;
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -152,7 +137,7 @@ namespace Rummy.Tests
             Table.InGameUiManager.HandleUiEvents(InGameUiEvents.Leave_Room);
             Assert.Contains("quit", Confirm());
             Game.Until(InMainMenu, "the lobby", 120);
-            Game.Until(() => Post("/test/table", new { tableId, stack = 0 })["message"].ToString() == "Invalid Table", "the seat given up (leftFromTable)");
+            Game.Until(() => Session.Post("/test/table", new { tableId, stack = 0 })["message"].ToString() == "Invalid Table", "the seat given up (leftFromTable)");
             Game.NoExceptions();
         }
 
@@ -217,7 +202,7 @@ namespace Rummy.Tests
                     MyTurn();
                     Game.Until(() => System.Text.RegularExpressions.Regex.IsMatch(Me.GetTimerText().text, "^[0-9]+$"), "the turn timer");
                     shuffled = false; // the table cards are hidden until the deal
-                    Assert.Equal(6, (int)Post("/test/table", new { tableId = Table.SocketController.GetTableId(), stack = 6 })["stack"]);
+                    Assert.Equal(6, (int)Session.Post("/test/table", new { tableId = Table.SocketController.GetTableId(), stack = 6 })["stack"]);
                     while ((!shuffled || openPicks == 0) && MyTurnOrGameOver())
                     {
                         if (lastDiscard != null) botsMoved |= Pile(CardType.DiscardedCard).GetComponent<Card>().GetCardData().cardIndex != lastDiscard.cardIndex;
