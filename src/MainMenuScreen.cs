@@ -105,13 +105,13 @@ public class MainMenuScreen : MonoBehaviour {
 						MainMenuController.instance.ShowBlockedMessage ();
 						return;
 					}
-					// Private rooms need an OTP-verified player. Login opens registration with "1"
-					// and Register opens it with "0", both as strings.
+					// Private rooms need an OTP-verified player. Login and Register open those
+					// registration screens, their indexes passed as strings.
 					if (!GlobalGameManager.instance.GetPlayerPersonalDetails ().IsOtpVerified) {
 						MainMenuController.instance.ShowMessage ("Please login to continue", () => {
-							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 1 + "", false, true);
+							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.LOGIN + "", false, true);
 						}, () => {
-							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 0 + "", false, true);
+							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.REGISTER + "", false, true);
 						}, "Login", "Register");
 						return;
 					}
@@ -155,9 +155,9 @@ public class MainMenuScreen : MonoBehaviour {
 					// or running-table check.
 					if (!GlobalGameManager.instance.GetPlayerPersonalDetails ().IsOtpVerified) {
 						MainMenuController.instance.ShowMessage ("Please login to continue", () => {
-							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 1 + "", false, true);
+							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.LOGIN + "", false, true);
 						}, () => {
-							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 0 + "", false, true);
+							MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.REGISTER + "", false, true);
 						}, "Login", "Register");
 						return;
 					}
@@ -190,9 +190,9 @@ public class MainMenuScreen : MonoBehaviour {
         }
 		if (!GlobalGameManager.instance.GetPlayerPersonalDetails ().IsOtpVerified) {
 			MainMenuController.instance.ShowMessage ("Please login to continue", () => {
-				MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 1 + "", false, true);
+				MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.LOGIN + "", false, true);
 			}, () => {
-				MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, 0 + "", false, true);
+				MainMenuController.instance.ToggleScreen (ScreenType.REGISTRATION, true, false, (int)LoginType.REGISTER + "", false, true);
 			}, "Login", "Register");
 			return;
 		}

@@ -492,7 +492,7 @@ public class PlayerProfileManager : MonoBehaviour
     public void OnLogoutConfirmed()
     {
         GlobalGameManager.instance.LogOut();
-        MainMenuController.instance.ToggleScreen(ScreenType.REGISTRATION, true, false, "" + 1);
+        MainMenuController.instance.ToggleScreen(ScreenType.REGISTRATION, true, false, "" + (int)LoginType.LOGIN);
     }
 
     public void OnClickOnAddMoney()

@@ -425,6 +425,20 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void LogoutFromTheProfileOpensTheLoginScreen()
+        {
+            LoggedInUser();
+            Session.Open(MainMenuButtonEvent.PLAYER_PROFILE, ScreenType.PLAYER_PROFILE).GetComponent<PlayerProfileManager>().OnClickOnLogOut();
+            ShowsMessage("Are you sure you want to logout?");
+            MessageScript.instance.OnClickOnYes();
+
+            Open(RegistrationScreens.LOGIN);
+            Assert.False(Ui.IsOpen(RegistrationScreens.CHANGE_EMAIL));
+            Assert.Equal("Guest", Player.userName);
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void LobbyRefreshShowsTheBalanceTheServerHolds()
         {
             LoggedInUser(stay: true);

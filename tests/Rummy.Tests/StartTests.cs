@@ -45,5 +45,6 @@ namespace Rummy.Tests
             Assert.Equal(!stayLoggedIn, GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.MUSIC]);
             Game.NoExceptions();
         }
+
     }
 }
