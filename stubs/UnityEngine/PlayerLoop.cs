@@ -119,7 +119,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool Enabled = Environment.GetEnvironmentVariable("RUMMY_QUIET") != "1";
+        public static bool Enabled = true; // tests turn the printing off
         public static readonly List<string> Exceptions = new List<string>();
         public static void Log(object message) { if (Enabled) Console.WriteLine(message); }
         public static void Log(object message, Object context) => Log(message);
