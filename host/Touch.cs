@@ -36,6 +36,7 @@ public static class Touch
                     .GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
             case "reg": RegistrationManager.instance.HandleEvents(Parse<RegistrationButtonEvents>(w[1]), Parse<RegistrationScreens>(w[2])); break;
             case "menu": Find<MainMenuScreen>().OnClickOnButton(w[1]); break;
+            case "mode": MainMenuRoomHandller.instance.OnChangeMode((int)Parse<GameMode>(w[1])); break; // the main menu's mode tabs
             case "room": // game type and seats on the room picker, then Play
                 var rooms = Find<RoomsManager>();
                 rooms.InitSubRoomSelection((int)Parse<GameType>(w[1]));
@@ -58,7 +59,7 @@ public static class Touch
             case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
                 + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
                     .SelectMany(m => m.GetComponentsInChildren<Text>(true)).Select(t => t.text).Where(t => t.Length > 0))); break;
-            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
+            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
         }
     }
 

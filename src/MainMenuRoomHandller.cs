@@ -145,6 +145,10 @@ public class MainMenuRoomHandller : MonoBehaviour
             case GameMode.ONLINE:
                 GlobalGameManager.instance.SetGameMode(GameMode.ONLINE, true);
             break;
+            case GameMode.OFFLINE:
+                GlobalGameManager.instance.SetGameMode(GameMode.OFFLINE,false);
+                MainMenuController.instance.ToggleScreen(ScreenType.ROOM_TYPE_SELECTION, true, true);
+                break;
             case GameMode.PLAY_WITH_FRIENDS:
                 GlobalGameManager.instance.SetGameMode(GameMode.PLAY_WITH_FRIENDS,false);
                 MainMenuController.instance.ToggleScreen(ScreenType.PRIVATE_ROOM, true);

@@ -36,12 +36,11 @@ namespace Rummy.Tests
             throw new System.MissingFieldException(name);
         }
 
-        /// <summary>The practice button, the offline mode, a room of the type (the seat count's button when given) and Play.</summary>
+        /// <summary>The offline tab, a room of the type (the seat count's button when given) and Play.</summary>
         static void Practice(GameType type, int seatsButton = 0, int subTypeButton = 0)
         {
-            Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>().OnClickOnButton("offline");
+            MainMenuRoomHandller.instance.OnChangeMode((int)GameMode.OFFLINE); // the main menu's offline tab
             Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
-            GlobalGameManager.instance.SetGameMode(GameMode.OFFLINE, true); // the offline mode: nothing in the menu sets it
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
             Game.Until(() => Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)type);
