@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,15 +25,6 @@ namespace Rummy.Tests
             Session.LogInAs(mobile);
         }
 
-        static T Field<T>(object o, string name)
-        {
-            for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new System.MissingFieldException(name);
-        }
 
         /// <summary>The offline tab, a room of the type (the seat count's button when given) and Play.</summary>
         static void Practice(GameType type, int seatsButton = 0, int subTypeButton = 0)
@@ -42,12 +32,12 @@ namespace Rummy.Tests
             MainMenuRoomHandller.instance.OnChangeMode((int)GameMode.OFFLINE); // the main menu's offline tab
             Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
-            Game.Until(() => Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)type);
             Game.Run(0.5f);
-            Field<Transform>(rooms, "playersContainer").GetChild(seatsButton).GetComponent<Button>().onClick.Invoke();
-            Field<Transform>(rooms, "subTypeContainer").GetChild(subTypeButton).GetComponent<Button>().onClick.Invoke();
-            Field<Button>(rooms, "playButton").onClick.Invoke();
+            Ui.Field<Transform>(rooms, "playersContainer").GetChild(seatsButton).GetComponent<Button>().onClick.Invoke();
+            Ui.Field<Transform>(rooms, "subTypeContainer").GetChild(subTypeButton).GetComponent<Button>().onClick.Invoke();
+            Ui.Field<Button>(rooms, "playButton").onClick.Invoke();
             Game.Until(() => Table != null && Table.InGameManager.GetCurrentInGameState() == InGameState.GAME_RUNNING && Me != null, "the deal", 60);
         }
 
@@ -80,7 +70,7 @@ namespace Rummy.Tests
         static void MyTurn()
         {
             Game.Until(() => InGame.IsOurPlayerTurn() && Table.DragHandller.playerAction == PlayerAction.TakeCard
-            && !Field<bool>(Table.DragHandller, "isAvoidDragging"), "my turn", 120);
+            && !Ui.Field<bool>(Table.DragHandller, "isAvoidDragging"), "my turn", 120);
             Game.Run(0.5f); // the last discard's flight settles on the pile
         }
 
@@ -155,8 +145,8 @@ namespace Rummy.Tests
             Game.Until(() => Me.GetCards().Count == 14, "the pick");
         }
 
-        static List<CardData> Stack => Field<List<CardData>>(Table.CardsManager, "closeCardsList");
-        static List<CardData> Discards => Field<List<CardData>>(Table.CardsManager, "openCardsList");
+        static List<CardData> Stack => Ui.Field<List<CardData>>(Table.CardsManager, "closeCardsList");
+        static List<CardData> Discards => Ui.Field<List<CardData>>(Table.CardsManager, "openCardsList");
         static bool Same(CardData a, CardData b) => a.cardIcon == b.cardIcon && a.cardNumber == b.cardNumber;
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,7 +35,6 @@ namespace Rummy.Tests
             return id;
         }
 
-        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         static GamePlayManager[] Tables => UnityEngine.Object.FindObjectsOfType<GamePlayManager>();
 
@@ -47,10 +45,10 @@ namespace Rummy.Tests
             Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>().OnClickOnButton("online");
             Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
-            Game.Until(() => Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)type);
             Game.Run(0.5f);
-            Field<Button>(rooms, "playButton").onClick.Invoke();
+            Ui.Field<Button>(rooms, "playButton").onClick.Invoke();
             Game.Until(() => Tables.Except(before).Any(), "the table");
             return Tables.Except(before).First();
         }
@@ -192,10 +190,10 @@ namespace Rummy.Tests
             Game.Until(() => from.InGameUiManager.IsScreenActive(InGameScreens.AddTable), "the room picker on the table");
             Game.Run(0.1f);
             var picker = from.InGameUiManager.GetScreen(InGameScreens.AddTable).GetComponent<AddTableUiManager>();
-            Game.Until(() => Field<System.Collections.IList>(picker, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<System.Collections.IList>(picker, "downloadedRoomDetails").Count > 0, "the room list");
             picker.SelectGameType((int)type);
             Game.Run(0.5f);
-            Field<Button>(picker, "playButton").onClick.Invoke();
+            Ui.Field<Button>(picker, "playButton").onClick.Invoke();
             Game.Until(() => Tables.Except(before).Any(), "the added table", Slow);
             return Tables.Except(before).First();
         }
@@ -215,7 +213,7 @@ namespace Rummy.Tests
             Assert.Equal(second.transform.position.x, Camera.main.transform.position.x);
             Assert.NotEqual(first.SocketController.GetTableId(), second.SocketController.GetTableId());
 
-            Transform thumbs = Field<Transform>(second.InGameUiManager, "smallTableContainer"); // the running tables as thumbnails
+            Transform thumbs = Ui.Field<Transform>(second.InGameUiManager, "smallTableContainer"); // the running tables as thumbnails
             Game.Until(() => thumbs.Find(first.SocketController.GetTableId()) != null, "the first table's thumbnail", Slow);
             thumbs.Find(first.SocketController.GetTableId()).GetComponent<Button>().onClick.Invoke(); // maximise the first
             Game.Until(() => !first.IsMinimized && second.IsMinimized, "the first table in front");
@@ -229,14 +227,14 @@ namespace Rummy.Tests
             Game.Until(() => first.IsMinimized && second.IsMinimized && third.IsMinimized && Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the lobby");
             Assert.Equal(0f, Camera.main.transform.position.x);
             ActiveTablesManager.Instance.ToggleCurrentGamePopUp(true);
-            Transform list = Field<Transform>(ActiveTablesManager.Instance, "container");
+            Transform list = Ui.Field<Transform>(ActiveTablesManager.Instance, "container");
             Game.Until(() => list.childCount == 3 && !ActiveTablesManager.Instance.CanAddMoreTable(), "three rows", Slow);
 
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>(); // no fourth table from the lobby
-            Game.Until(() => Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)GameType.DEAL);
             Game.Run(0.5f);
-            Field<Button>(rooms, "playButton").onClick.Invoke();
+            Ui.Field<Button>(rooms, "playButton").onClick.Invoke();
             Game.Run(1);
             Assert.Equal(3, Tables.Length);
 
@@ -269,10 +267,10 @@ namespace Rummy.Tests
             MainMenuController.instance.HandleUiEvents(MainMenuButtonEvent.CREATE_ROOM);
             Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
-            Game.Until(() => Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<System.Collections.IList>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)GameType.POINT);
             Game.Run(0.5f);
-            Field<Button>(rooms, "playButton").onClick.Invoke();
+            Ui.Field<Button>(rooms, "playButton").onClick.Invoke();
             Game.Until(() => Tables.Length == 1, "the table");
             var t = Tables[0];
             var friends = FriendsScreen(t);
@@ -377,7 +375,7 @@ namespace Rummy.Tests
             var t = PlayCash(GameType.POINT);
             Running(t);
             string table = t.SocketController.GetTableId();
-            Field<BestHTTP.SocketIO.SocketManager>(t.SocketController, "socketManager").Close(); // the network drops
+            Ui.Field<BestHTTP.SocketIO.SocketManager>(t.SocketController, "socketManager").Close(); // the network drops
             Game.Until(() => t.SocketController.GetSocketState() == SocketState.ReConnecting, "the reconnecting state");
             Game.Until(() => t.SocketController.GetSocketState() == SocketState.Game_Running, "the table restored", Slow);
             Assert.Equal(table, t.SocketController.GetTableId());
@@ -483,7 +481,7 @@ namespace Rummy.Tests
         {
             var (t, players) = PoolWithTwoFriends(500);
             var result = OutOfThePool(t); // 120 points; A has 60 (first drops), B none
-            Game.Until(() => Field<int>(result, "rejoinPoint") > 0 && result.rejoinButton.activeSelf, "the rejoin offer", Slow);
+            Game.Until(() => Ui.Field<int>(result, "rejoinPoint") > 0 && result.rejoinButton.activeSelf, "the rejoin offer", Slow);
             result.OnClickOnRejoin();
             Game.Until(() => t.GetComponentInChildren<MessageScript>() != null, "the rejoin confirmation");
             Assert.Contains("you will begin with 61 score", Ui_Texts(t));
@@ -500,7 +498,7 @@ namespace Rummy.Tests
         {
             var (t, players) = PoolWithTwoFriends(15); // the entry fee of 10 leaves 5
             var result = OutOfThePool(t);
-            Game.Until(() => Field<int>(result, "rejoinPoint") > 0 && result.rejoinButton.activeSelf, "the rejoin offer", Slow);
+            Game.Until(() => Ui.Field<int>(result, "rejoinPoint") > 0 && result.rejoinButton.activeSelf, "the rejoin offer", Slow);
             result.OnClickOnRejoin();
             Assert.Contains("You don't have sufficient coins to Rejoin this table", Ui_Texts(t));
             Assert.False(result.rejoinButton.activeSelf);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using DG.Tweening;
 using LitJson;
 using UnityEngine;
@@ -31,9 +30,6 @@ namespace Rummy.Tests
 
         static bool InMainMenu() => Session.InMainMenu() && Table == null;
 
-        static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
         static GamePlayManager Table => UnityEngine.Object.FindObjectOfType<GamePlayManager>();
         static InGameManager InGame => Table.InGameManager;
         static global::Player Me => InGame.GetMyPlayerObject();
@@ -45,13 +41,13 @@ namespace Rummy.Tests
             Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>().OnClickOnButton(button);
             Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
             var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
-            Game.Until(() => Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            Game.Until(() => Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)type);
             Game.Run(0.5f);
-            Transform seatButtons = Field<Transform>(rooms, "playersContainer");
+            Transform seatButtons = Ui.Field<Transform>(rooms, "playersContainer");
             Enumerable.Range(0, seatButtons.childCount).Select(i => seatButtons.GetChild(i).GetComponent<Button>())
                 .First(b => b.GetComponentInChildren<Text>(true).text == seats.ToString()).onClick.Invoke();
-            Field<Button>(rooms, "playButton").onClick.Invoke();
+            Ui.Field<Button>(rooms, "playButton").onClick.Invoke();
             return rooms;
         }
 
@@ -123,10 +119,10 @@ namespace Rummy.Tests
             LoggedIn();
             RoomsManager rooms = Pick("offline", GameType.POINT);
 
-            List<RoomData> shown = Field<List<RoomData>>(rooms, "currentRooms");
+            List<RoomData> shown = Ui.Field<List<RoomData>>(rooms, "currentRooms");
             Assert.NotEmpty(shown);
             Assert.All(shown, r => Assert.True(r.gameTypeEnum == GameType.POINT && r.IsOnlineTableRoom()));
-            Assert.True(shown.Count < Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count);
+            Assert.True(shown.Count < Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count);
             Game.Until(() => Table != null && Table.InGameUiManager.tableMessage.text.StartsWith("Waiting For Opponent"), "the matchmaking countdown", 120);
             Assert.True(Table.RoomData.isFree);
             Assert.Equal(GameType.POINT, Table.RoomData.gameTypeEnum);
@@ -223,7 +219,7 @@ namespace Rummy.Tests
             finally { PlayerLoopStandIn.OnFrame -= watch; }
         }
 
-        static CardData CardsManagerWild() => Field<CardData>(Table.CardsManager, "wildjokerCard");
+        static CardData CardsManagerWild() => Ui.Field<CardData>(Table.CardsManager, "wildjokerCard");
 
         [Fact]
         public void AShowOfAnUnfinishedHandSubmitsTheGroupsAndIsMarkedAWrongShow()
@@ -246,7 +242,7 @@ namespace Rummy.Tests
             Game.Until(() => IsOpen(InGameScreens.ResultScreen) && ResultRows().Count == 2, "the result", 300);
             Assert.Contains(ResultRows(), r => r.name == Me.GetPlayerData().userName && r.message == "Wrong Show" && r.points == "80");
             // the server scored the groups as they were submitted
-            WinnersRecord mine = Field<List<WinnersRecord>>(UnityEngine.Object.FindObjectOfType<ResultScreenManager>(), "winnersList")
+            WinnersRecord mine = Ui.Field<List<WinnersRecord>>(UnityEngine.Object.FindObjectOfType<ResultScreenManager>(), "winnersList")
                 .Single(w => w.playerData.userId == GlobalGameManager.USER_ID);
             Assert.Equal(hand.cardGroup.groups, mine.cardGroups.Select(g => g.Count).ToArray());
             Assert.Equal(hand.cards.Select(c => c.cardIndex), mine.cardGroups.SelectMany(g => g).Select(c => c.cardIndex));
