@@ -70,7 +70,7 @@ namespace UnityEngine
                     case CustomYieldInstruction c: if (c.keepWaiting) { waitingOn = c; return true; } continue;
                     case IEnumerator nested: stack.Push(nested); continue;
                     case Coroutine c: if (!c.done) { waitingOn = c; return true; } continue;
-                    default: waitingOn = y; return true; // WaitForEndOfFrame, AsyncOperation, others: at least one frame
+                    default: waitingOn = y; return true; // WaitForEndOfFrame: after this frame's destroys; AsyncOperation: when done; others: next frame
                 }
             }
             done = true;
@@ -80,6 +80,7 @@ namespace UnityEngine
         bool Ready() => waitingOn switch
         {
             WaitForSeconds _ => Time.time >= resumeAt,
+            WaitForEndOfFrame _ => PlayerLoopStandIn.endOfFrame,
             CustomYieldInstruction c => !c.keepWaiting,
             Coroutine c => c.done,
             AsyncOperation op => op.isDone,
@@ -143,11 +144,13 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        internal void StepCoroutines()
+        /// <summary>Resumes the coroutines whose wait is over; at the end of the frame only those waiting for it.</summary>
+        internal void StepCoroutines(bool endOfFrame = false)
         {
             foreach (Coroutine c in coroutines.ToList())
             {
                 if (c.done || destroyed) { coroutines.Remove(c); continue; }
+                if (endOfFrame && !(c.waitingOn is WaitForEndOfFrame)) continue;
                 if (!c.Step()) coroutines.Remove(c);
             }
         }

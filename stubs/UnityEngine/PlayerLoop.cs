@@ -18,6 +18,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly object NextFrame = new object();
+        internal static bool endOfFrame; // true while end-of-frame waits resume, after the frame's destroys
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly List<(float at, Action action)> scheduled = new List<(float, Action)>();
 
@@ -66,6 +67,10 @@ namespace UnityEngine
             Run(() => OnFrame?.Invoke());
             foreach (Object o in pendingDestroy.ToList()) o.DestroyNow();
             pendingDestroy.Clear();
+            endOfFrame = true;
+            foreach (MonoBehaviour mb in ActiveBehaviours())
+                if (Live(mb)) mb.StepCoroutines(true);
+            endOfFrame = false;
         }
 
         static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.gameObject.activeInHierarchy;

@@ -3,7 +3,7 @@ const fs = require('fs'), path = require('path'), zlib = require('zlib');
 const S = require('./store');
 const { users, getUser } = S;
 
-const SMS_SENDER = 'ELNEBEX', MIN_WITHDRAW = 100, KYC_REVIEW_MS = 10000;
+const SMS_SENDER = 'ELNEBEX', SMS_MS = 1000, MIN_WITHDRAW = 100, KYC_REVIEW_MS = 10000;
 const PHP = '/cardgame/new/phpApi/index.php/', OFFERS = '/cardgame/new/admin/uploads/activeOffer/';
 const PROFILES = '/cardgame/new/admin/uploads/profile/', ADD_CASH = PHP + 'AddCash/action/';
 // what getSettings answers; the version is the game's own (its Application.version) unless a test changes it
@@ -23,16 +23,19 @@ const byEmail = (e, except) => e && find((u) => u !== except && u.emailId.toLowe
 const money = (n) => Math.round(n * 100) / 100;
 const verified = (s) => s === 'Verified';
 
-// a text message: printed, and dropped as {"S","M"} JSON into RUMMY_SMS_INBOX for the device stand-in to deliver
+// a text message, sent a moment after the reply (as a real text arrives): printed, and dropped as {"S","M"} JSON
+// into RUMMY_SMS_INBOX for the device stand-in to deliver
 let smsCount = 0;
 function sms(mobile, text) {
-  console.log(`[sms] ${SMS_SENDER} -> ${mobile}: ${text}`);
-  const dir = process.env.RUMMY_SMS_INBOX;
-  if (!dir) return;
-  fs.mkdirSync(dir, { recursive: true });
-  const name = `${Date.now()}-${String(++smsCount).padStart(6, '0')}`, tmp = path.join(dir, `.${name}.tmp`);
-  fs.writeFileSync(tmp, JSON.stringify({ S: SMS_SENDER, M: text }));
-  fs.renameSync(tmp, path.join(dir, `${name}.json`));
+  S.later(SMS_MS, () => {
+    console.log(`[sms] ${SMS_SENDER} -> ${mobile}: ${text}`);
+    const dir = process.env.RUMMY_SMS_INBOX;
+    if (!dir) return;
+    fs.mkdirSync(dir, { recursive: true });
+    const name = `${Date.now()}-${String(++smsCount).padStart(6, '0')}`, tmp = path.join(dir, `.${name}.tmp`);
+    fs.writeFileSync(tmp, JSON.stringify({ S: SMS_SENDER, M: text }));
+    fs.renameSync(tmp, path.join(dir, `${name}.json`));
+  });
 }
 // a new OTP for the user; the latest one stays valid (the game logs in again with the OTP it kept)
 function sendOtp(u, deviceId, byMail) {

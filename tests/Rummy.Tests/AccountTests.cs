@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -93,6 +92,15 @@ namespace Rummy.Tests
             Game.Until(Session.InMainMenu, "the main menu");
         }
 
+        /// <summary>Waits for the OTP screen to open and fill in the texted OTP by itself.</summary>
+        void TextedOtpFilledIn(string mobile)
+        {
+            Open(RegistrationScreens.ENTER_OTP);
+            InputField otp = Ui.Screen(RegistrationScreens.ENTER_OTP).transform.Find("OTP").GetComponent<InputField>();
+            string texted = server.TextedOtp(mobile);
+            Game.Until(() => otp.text == texted, "the texted OTP in the field");
+        }
+
         static void LoggedInAs(string mobile)
         {
             Assert.True(Player.IsOtpVerified);
@@ -107,10 +115,10 @@ namespace Rummy.Tests
             StartApp();
             string mobile = NewMobile();
             Register(mobile);
-            Open(RegistrationScreens.ENTER_OTP);
+            TextedOtpFilledIn(mobile); // the text comes after the reply, once the OTP screen listens
             Assert.False((bool)ServerUser(mobile)["isOtpVerified"]);
-
-            VerifyOtp(server.LastOtp());
+            Press(RegistrationButtonEvents.VERIFY_OTP, RegistrationScreens.ENTER_OTP);
+            Game.Until(Session.InMainMenu, "the main menu");
 
             LoggedInAs(mobile);
             Assert.Equal("Player" + mobile.Substring(6), Player.userName);
@@ -125,7 +133,7 @@ namespace Rummy.Tests
             StartApp();
             string mobile = NewMobile();
             Register(mobile);
-            Open(RegistrationScreens.ENTER_OTP);
+            TextedOtpFilledIn(mobile);
             string first = server.LastOtp();
 
             Press(RegistrationButtonEvents.RE_SEND_OTP, RegistrationScreens.ENTER_OTP);
@@ -188,12 +196,13 @@ namespace Rummy.Tests
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN);
             Open(RegistrationScreens.LOGIN_WITH_OTP);
             Type(RegistrationScreens.LOGIN_WITH_OTP, "Mobile", mobile);
-            string before = server.LastOtp();
+            string before = server.TextedOtp(mobile);
             Press(RegistrationButtonEvents.RE_SEND_OTP, RegistrationScreens.LOGIN_WITH_OTP); // GET OTP
             ShowsMessage("OTP is sent to +91-" + mobile);
-            Assert.NotEqual(before, server.LastOtp());
+            string otp = server.TextedOtp(mobile);
+            Assert.NotEqual(before, otp);
 
-            Type(RegistrationScreens.LOGIN_WITH_OTP, "OTP", server.LastOtp());
+            Type(RegistrationScreens.LOGIN_WITH_OTP, "OTP", otp);
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN_WITH_OTP);
             Game.Until(Session.InMainMenu, "the main menu");
             LoggedInAs(mobile);
@@ -205,11 +214,12 @@ namespace Rummy.Tests
         {
             string mobile = NewUser();
             Session.Post("/getOtpForLogin", new { mobile, deviceId = "another-phone" });
+            string otp = server.TextedOtp(mobile);
             StartApp();
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN);
             Open(RegistrationScreens.LOGIN_WITH_OTP);
             Type(RegistrationScreens.LOGIN_WITH_OTP, "Mobile", mobile);
-            Type(RegistrationScreens.LOGIN_WITH_OTP, "OTP", server.LastOtp());
+            Type(RegistrationScreens.LOGIN_WITH_OTP, "OTP", otp);
             Press(RegistrationButtonEvents.LOGIN_WITH_OTP, RegistrationScreens.LOGIN_WITH_OTP);
 
             ShowsMessage("Device Id not matched");
@@ -231,8 +241,9 @@ namespace Rummy.Tests
                 string mobile = NewMobile();
                 Type(RegistrationScreens.ENTER_MOBILE, "BG/Mobile", mobile);
                 Press(RegistrationButtonEvents.SUBMIT_MOBILE, RegistrationScreens.ENTER_MOBILE);
-                Open(RegistrationScreens.ENTER_OTP);
-                VerifyOtp(server.LastOtp());
+                TextedOtpFilledIn(mobile);
+                Press(RegistrationButtonEvents.VERIFY_OTP, RegistrationScreens.ENTER_OTP);
+                Game.Until(Session.InMainMenu, "the main menu");
 
                 LoggedInAs(mobile);
                 Assert.Equal("Asha Rao", Player.userName);
@@ -305,7 +316,8 @@ namespace Rummy.Tests
 
             ShowsMessage("A new password is sent");
             Open(RegistrationScreens.LOGIN);
-            string password = Regex.Match(LastSms(), "password is (\\w+)").Groups[1].Value;
+            string password = ServerUser(mobile)["password"].ToString();
+            Game.Until(() => LastSms() == "Your new password is " + password + ". Please change it after you log in.", "the texted password");
             LogIn(mobile, password);
             Game.Until(Session.InMainMenu, "the main menu");
             LoggedInAs(mobile);

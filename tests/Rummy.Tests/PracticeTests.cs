@@ -246,6 +246,28 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void NoToTheShowQuestionLeavesTheHandInPlay()
+        {
+            LoggedIn();
+            Practice(GameType.POINT);
+            Pick();
+            for (int ask = 0; ask < 2; ask++) // the pop-up closed by No no longer blocks the next drag
+            {
+                Drag(Me.GetCards()[0], Pile(CardType.FinishCard));
+                Game.Until(() => Object.FindObjectOfType<InGameMessageScript>() != null, "the show question");
+                Game.Run(0.2f);
+                Object.FindObjectOfType<InGameMessageScript>().OnClickOnNo();
+                Game.Run(0.5f);
+                Assert.False(Ui.Field<bool>(Table.DragHandller, "isAvoidDragging"));
+            }
+            Card card = Me.GetCards()[2];
+            Settle();
+            Tap(card.transform.position);
+            Assert.True(card.IsSelected());
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void DroppingOnTheFirstTurnCostsTwentyPoints()
         {
             LoggedIn();

@@ -25,7 +25,8 @@ namespace Rummy.Tests
         public static (JsonData signUp, JsonData otp) SignUp(ServerFixture server, string mobile, string userName, string email, string password = "secret1", bool verify = true)
         {
             JsonData signUp = Post("/signUp", new { userName, email, mobile, password, countryName = "India", registrationType = "custom" });
-            return (signUp, verify ? Post("/OtpVerify", new { mobile, otp = server.LastOtp() }) : null);
+            string otp = server.TextedOtp(mobile);
+            return (signUp, verify ? Post("/OtpVerify", new { mobile, otp }) : null);
         }
 
         /// <summary>Starts the game (on a new data folder unless given), logs in on its LOGIN screen and waits for the main menu.</summary>
