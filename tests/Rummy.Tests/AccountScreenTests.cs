@@ -36,7 +36,8 @@ namespace Rummy.Tests
             Assert.Equal(mobile, profile.mobileNumber.text);
             Assert.Contains("RUM" + userId, profile.refferalCodeText.text);
             Assert.Equal("370.00", profile.coinsText.text);
-            Assert.Equal("Pending", profile.screens[1].transform.Find("BankDetails/Status").GetComponent<Text>().text);
+            Text bankStatus = profile.screens[1].transform.Find("BankDetails/Status").GetComponent<Text>();
+            Assert.Equal(("Pending", 1f), (bankStatus.text, bankStatus.color.a)); // drawn in the pending colour
 
             // the num pad checks each field before it fills it
             profile.ShowVirtualNumpad("dob");
@@ -62,10 +63,11 @@ namespace Rummy.Tests
 
             profile.cityField.text = "Mysuru";
             profile.stateDropDown.value = 19; // Maharashtra
+            profile.genderDropDown.value = 1;
             WithGalleryPhoto(() =>
             {
                 profile.OnClickOnProfile();
-                Game.Until(() => GlobalGameManager.playerProfileImage.width == 64, "the photo from the gallery");
+                Game.Until(() => GlobalGameManager.playerProfileImage?.width == 64, "the photo from the gallery");
             });
             profile.OnClickOnUpdateProfile2();
             Session.Answer("Profile updated");
@@ -74,6 +76,7 @@ namespace Rummy.Tests
             Assert.Equal("Asha Rao", (string)record["name"]);
             Assert.Equal("15-08-1990", (string)record["dob"]);
             Assert.Equal("Maharashtra", (string)record["state"]);
+            Assert.Equal(("India", "Female"), ((string)record["countryName"], (string)record["gender"]));
             Assert.Equal("560001", (string)record["pincode"]);
             Assert.Equal((64, 48), Session.UploadedPhoto(mobile));
             Assert.Equal("Mysuru", GlobalGameManager.instance.GetPlayerPersonalDetails().city);
@@ -243,6 +246,8 @@ namespace Rummy.Tests
             redeem.amountToWithdraw.text = "99";
             redeem.OnClickOnSubmit();
             Session.Answer("Minimum withdraw limit is 100");
+            redeem.amountToWithdraw.text = "150.5";
+            Assert.Equal("1505", redeem.amountToWithdraw.text); // whole numbers only
             redeem.amountToWithdraw.text = "501";
             redeem.OnClickOnSubmit();
             Session.Answer("Insufficient balance");
@@ -259,6 +264,9 @@ namespace Rummy.Tests
         {
             var (mobile, userId) = Session.LogIn(server, new { mainWallet = 75 });
             var payment = Session.Open(MainMenuButtonEvent.ADD_CASH, ScreenType.PAYMENT).GetComponent<PaymentManager>();
+            Assert.False(payment.virtualNumpad.activeSelf); // until the amount field is tapped
+            payment.amountField.text = "150.5";
+            Assert.Equal("1505", payment.amountField.text); // whole numbers only
             payment.ShowNumpad();
             Session.Pad(payment.virtualNumpad, "500");
             Assert.Equal("500", payment.amountField.text);
@@ -329,6 +337,7 @@ namespace Rummy.Tests
             Session.Answer("canceled successfully");
             Game.Until(() => list.childCount == 1 && list.GetChild(0).Find("Status/Text").GetComponent<Text>().text == "Cancelled", "the reloaded withdrawals");
             Session.Settle();
+            Assert.False(list.GetChild(0).Find("Status/Button").gameObject.activeSelf); // Cancel only on a pending withdrawal
             Assert.Equal("500.00", GlobalGameManager.instance.GetPlayerPersonalDetails().winWallet);
             Assert.Equal(500, (int)Session.Record(mobile)["winWallet"]);
             Game.NoExceptions();
@@ -386,7 +395,11 @@ namespace Rummy.Tests
             SoundManager sound = SoundManager.instance;
             Assert.True(sound.bgSound.isPlaying);
             foreach (string name in Enum.GetNames(typeof(SettingsType)))
+            {
+                Sprite on = settings.Find(name + "/ToggleButton").GetComponent<Image>().sprite;
                 settings.Find(name + "/ToggleButton").GetComponent<Button>().onClick.Invoke();
+                Assert.NotSame(on, settings.Find(name + "/ToggleButton").GetComponent<Image>().sprite); // off looks different
+            }
             Assert.False(sound.bgSound.isPlaying);
             int vibrations = Handheld.Vibrations;
             sound.Vibrate();
@@ -442,6 +455,7 @@ namespace Rummy.Tests
         {
             Session.LogIn(server);
             var guide = Session.Open(MainMenuButtonEvent.HELP, ScreenType.TUTORIAL).GetComponent<GuideManager>();
+            Assert.Equal(new[] { true, false, false }, guide.indications.Select(g => g.activeSelf));
             guide.scrollbar.value = 0.5f;
             Assert.Equal(new[] { false, true, false }, guide.indications.Select(g => g.activeSelf));
             guide.OnClickOnClose();

@@ -122,6 +122,7 @@ namespace Rummy.Tests
 
             LoggedInAs(mobile);
             Assert.Equal("Player" + mobile.Substring(6), Player.userName);
+            Assert.Equal("India", ServerUser(mobile)["countryName"].ToString()); // the REGISTER screen's country
             Assert.Equal("0.00", MainMenuController.instance.coinText.text);
             Assert.Equal(GlobalGameManager.USER_ID, PlayerPrefs.GetInt("UserId"));
             Game.NoExceptions();
