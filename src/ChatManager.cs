@@ -3,13 +3,13 @@ using UnityEngine;
 using LitJson;
 
 /// <summary>
-/// The chat history and the pending count are static, so they outlive this component and are shared
-/// by every instance.
+/// Each table keeps its own chat history. The pending count is static, so it outlives this
+/// component and is shared by every instance.
 /// </summary>
 public class ChatManager : MonoBehaviour
 {
     [SerializeField]
-	public static List<ChatData> chatHistoryData = new List<ChatData>();
+	public List<ChatData> chatHistoryData = new List<ChatData>();
 	[SerializeField]
     GamePlayManager _GamePlayManager;
     static int pendingMessageCount = 0;
@@ -79,7 +79,7 @@ public class ChatManager : MonoBehaviour
         }
 	}
 
-	public static List<ChatData> GetChatHistory()
+	public List<ChatData> GetChatHistory()
 	{
 		return chatHistoryData;
 	}

@@ -14,7 +14,7 @@ public class ChatUiManager : MonoBehaviour
     void Start()
 	{
 		_GamePlayManager = GetComponent<ScreenScript>().GetGamePlayManager();
-		UpdateData(ChatManager.GetChatHistory());
+		UpdateData(_GamePlayManager.ChatManager.GetChatHistory());
 		ChatManager.ResetPendingMessageCounter();
         FireBaseAnalyticsIntegration.LogEvent(FireBaseEvents.Message_View, 0);
     }

@@ -472,7 +472,7 @@ public class GlobalGameManager : MonoBehaviour
             SetCameraPostion(Vector3.zero);
             MainMenuController.instance.FetchUserRecords(false, false);
             MainMenuController.instance.ToggleScreen(ScreenType.MAIN_MENU, true);
-            MainMenuController.instance.ToggleScreen(ScreenType.ROOM_SELECTION);
+            MainMenuController.instance.ToggleScreen(ScreenType.ROOM_SELECTION, false);
             MainMenuController.instance.ToggleScreen(ScreenType.LOADING_EMPTY);
             ToggleCanvasFormenu(mainMenuObject, true);
             return null;

@@ -953,15 +953,14 @@ public class InGameManager : MonoBehaviour {
                             _GamePlayManager.InGameUiManager.ToggleAutoSorting();
                         }
                         _GamePlayManager.InGameUiManager.ToggleAutoSortButton(false);
-                        // The hand is flagged as a wrong show before sending if it still scores
-                        // points.
+                        ToggleCardSubmissionBool(true);
+                        GetMyPlayerObject().PutCard(cardToPut);
+                        // The hand, without the shown card, is flagged as a wrong show before
+                        // sending if it still scores points.
                         if (_GamePlayManager.AIBrainScript.CalculateCardPoints(GetMyPlayerObject().GetAllCardsGroup()).totalCardGroupPoint > 0)
                         {
                             GetMyPlayerObject().ToggleWrongShow(true);
                         }
-
-                        ToggleCardSubmissionBool(true);
-                        GetMyPlayerObject().PutCard(cardToPut);
                         cardToPut.GetComponent<BoxCollider2D>().enabled = false;
                         if (GlobalGameManager.instance.GetGameMode() != GameMode.OFFLINE)
                         {
@@ -2655,6 +2654,7 @@ public class InGameManager : MonoBehaviour {
             if (data.Count > 0 && IsGameStarted(data))
             {
                 ShowPlayerData(data);
+                ValidateUserCards(data); // the new deal's hand, not the last deal's
                 _GamePlayManager.SocketController.SetSocketState(SocketState.InitializingCards);
 
                 StartCoroutine(ParsePlayerData(data));

@@ -733,6 +733,7 @@ public class Player : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         if (isShowing)
         {
+            _GamePlayManager.Timer.ToggleTimer(false);
             yield return new WaitForSeconds(1f);
             _GamePlayManager.InGameManager.SetInGameState(InGameState.CARD_SUBMISSION);
             _GamePlayManager.InGameUiManager.ToggleScreen(InGameScreens.SendCard, true);

@@ -721,7 +721,11 @@ public class ResultScreenManager : MonoBehaviour
             {
                 for (int i = 0; i < winnersList.Count; i++)
                 {
-                    winnersList[i].TotalScore += winnersList[i].cardPoints;
+                    // The local record already holds this round's points (ShowMyPlayerData).
+                    if (winnersList[i].playerData.userId != GlobalGameManager.USER_ID)
+                    {
+                        winnersList[i].TotalScore += winnersList[i].cardPoints;
+                    }
                 }
             }
 
@@ -1376,6 +1380,8 @@ public class ResultScreenManager : MonoBehaviour
                 }
                 else
                 {
+                    // The game is over: the next game starts from fresh totals, as a rematch does.
+                    GlobalGameManager.instance.SetOldMatchData(null);
                     _GamePlayManager.InGameManager.WaitAndLeaveTable("Game over", 2);
                     GlobalGameManager.instance.LoadScene(GameScenes.MainMenu, "");
                 }

@@ -268,6 +268,59 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void AValidDeclareOnTheLastDealIsNoWrongShow()
+        {
+            LoggedIn();
+            Practice(GameType.DEAL); // Deal 2: the first deal dropped, the second declared
+            MyTurn();
+            Table.InGameUiManager.HandleUiEvents(InGameUiEvents.Drop);
+            Confirm();
+            Game.Until(() => Table.ResultManager != null, "the first result");
+            Game.Until(() => Table.ResultManager == null && Me != null, "the last deal", 60);
+            Pick();
+            Deal("3H", "4H", "5H", "6H", "7S", "8S", "9S", "KC", "KD", "KH", "2D", "3D", "4D", "9D");
+            Table.CardsManager.SetWildJokerCard(Data("7C"));
+            Group("3H", "4H", "5H", "6H");
+            Group("7S", "8S", "9S");
+            Group("KC", "KD", "KH");
+            Group("2D", "3D", "4D");
+            Declare("9D");
+            Assert.False(Me.IsWrongShow());
+            Assert.StartsWith("0|", Row(Me.GetPlayerData().userName));
+            Assert.DoesNotContain("Wrong Show", Row(Me.GetPlayerData().userName));
+            Game.NoExceptions();
+        }
+
+        /// <summary>The bot shows on its first turn; my hand holds no meld (80 points).</summary>
+        static void BotShows()
+        {
+            typeof(global::Player).GetField("botShowCardCount", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(Players.First(p => p != Me), 1);
+            Game.Until(() => Me.GetCards().Count == 13, "my hand");
+            Deal("KC", "QD", "JS", "10H", "KS", "QH", "JD", "10C", "AC", "AD", "9S", "9H", "8D");
+            Table.CardsManager.SetWildJokerCard(Data("7C"));
+            Game.Until(() => Table.ResultManager != null, "the bot's show", 120);
+            Game.Run(3); // the result's seconds: the turn timer stopped
+        }
+
+        [Fact]
+        public void PoolRoundsLostToABotsShowCountOnceAndTheNextGameStartsFromZero()
+        {
+            LoggedIn();
+            Practice(GameType.POOL); // Pool 101
+            BotShows();
+            Assert.Equal("80|Lost|80", Row(Me.GetPlayerData().userName));
+            Game.Until(() => Table.ResultManager == null && Me != null && InGame.GetCurrentInGameState() == InGameState.GAME_RUNNING, "the next round", 60);
+            BotShows();
+            Assert.Equal("80|Lost|160", Row(Me.GetPlayerData().userName)); // out at 101
+            Game.Until(() => Session.InMainMenu() && Table == null, "the main menu after the game", 60);
+            Practice(GameType.POOL);
+            BotShows();
+            Assert.Equal("80|Lost|80", Row(Me.GetPlayerData().userName));
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void DroppingOnTheFirstTurnCostsTwentyPoints()
         {
             LoggedIn();

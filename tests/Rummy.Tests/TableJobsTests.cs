@@ -75,7 +75,6 @@ namespace Rummy.Tests
         public void ChatSendsAndListsOthersButNotDropNotices()
         {
             LoggedIn();
-            ChatManager.chatHistoryData.Clear();
             var t = PlayCash(GameType.POINT);
             Press(t, InGameUiEvents.Chat); // not while waiting for the game
             Game.Run(0.5f);
@@ -89,18 +88,18 @@ namespace Rummy.Tests
             chat.inputField.text = "hello table";
             chat.OnClickOnSend();
             string me = t.InGameManager.GetMyPlayerObject().GetPlayerData().userName;
-            Assert.Equal(me + " : hello table", ChatManager.chatHistoryData.Last().message);
+            Assert.Equal(me + " : hello table", t.ChatManager.chatHistoryData.Last().message);
             Game.Until(() => !t.InGameUiManager.IsScreenActive(InGameScreens.Chat), "the chat to close");
             int bot = t.InGameManager.GetMatchDetals().players.Select(p => p.GetPlayerData().userId).First(id => id != GlobalGameManager.USER_ID);
-            Game.Until(() => ChatManager.chatHistoryData.Any(c => c.senderId == bot), "the bot's answer", Slow); // the server took it to the table
+            Game.Until(() => t.ChatManager.chatHistoryData.Any(c => c.senderId == bot), "the bot's answer", Slow); // the server took it to the table
 
             var other = OtherClient(); // a drop notice and a message of another player at the table
             string table = t.SocketController.GetTableId();
             other.Socket.Emit("sendMessage", Map(("from", bot + ""), ("to", bot + ""), ("title", "drop"), ("desc", ""), ("tableId", table)));
             other.Socket.Emit("sendMessage", Map(("from", bot + ""), ("to", "1"), ("title", "1:2:3"), ("desc", "Other : hi all"), ("tableId", table)));
-            Game.Until(() => ChatManager.chatHistoryData.Any(c => c.message == "Other : hi all"), "the other player's message", Slow);
+            Game.Until(() => t.ChatManager.chatHistoryData.Any(c => c.message == "Other : hi all"), "the other player's message", Slow);
             other.Close();
-            Assert.DoesNotContain(ChatManager.chatHistoryData, c => c.title.Contains("drop"));
+            Assert.DoesNotContain(t.ChatManager.chatHistoryData, c => c.title.Contains("drop"));
 
             Press(t, InGameUiEvents.Chat); // the open chat lists every message
             Game.Until(() => t.InGameUiManager.GetChatUiManager() != null, "the chat screen");
@@ -215,6 +214,14 @@ namespace Rummy.Tests
 
             Transform thumbs = Ui.Field<Transform>(second.InGameUiManager, "smallTableContainer"); // the running tables as thumbnails
             Game.Until(() => thumbs.Find(first.SocketController.GetTableId()) != null, "the first table's thumbnail", Slow);
+            foreach (GamePlayManager t in new[] { first, second }) // each thumbnail shows its own table
+                Assert.Equal((Utility.GetHeading(t.RoomData), t.RoomData.requireAmountForEntry.ToString()), (thumbs.Find(t.SocketController.GetTableId()).Find("tableNameText").GetComponent<Text>().text, thumbs.Find(t.SocketController.GetTableId()).Find("tableEntryText").GetComponent<Text>().text));
+            Press(second, InGameUiEvents.Chat); // each table's chat lists its own messages
+            Game.Until(() => second.InGameUiManager.GetChatUiManager() != null, "the chat screen");
+            Game.Run(0.1f);
+            second.InGameUiManager.GetChatUiManager().inputField.text = "at the second table";
+            second.InGameUiManager.GetChatUiManager().OnClickOnSend();
+            Assert.DoesNotContain(first.ChatManager.GetChatHistory(), c => c.message.EndsWith("at the second table"));
             thumbs.Find(first.SocketController.GetTableId()).GetComponent<Button>().onClick.Invoke(); // maximise the first
             Game.Until(() => !first.IsMinimized && second.IsMinimized, "the first table in front");
             Assert.Equal(first.transform.position.x, Camera.main.transform.position.x);
@@ -471,6 +478,7 @@ namespace Rummy.Tests
                 Game.Until(() => !MyTurn(t), "my first turn to run out", Slow);
                 DropOnMyTurn(t);
                 Game.Until(() => t.ResultManager != null, "the result", Slow);
+                if (round == 0) Assert.False(t.ResultManager.rejoinButton.activeSelf); // nobody is out yet
                 if (round < 2) Game.Until(() => t.ResultManager == null, "the next deal", Slow);
             }
             return t.ResultManager;

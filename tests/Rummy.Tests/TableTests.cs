@@ -134,6 +134,9 @@ namespace Rummy.Tests
             Assert.Contains("quit", Confirm());
             Game.Until(InMainMenu, "the lobby", 120);
             Game.Until(() => Session.Post("/test/table", new { tableId, stack = 0 })["message"].ToString() == "Invalid Table", "the seat given up (leftFromTable)");
+            Game.Until(() => !MainMenuController.instance.IsButtonLock(), "the menu buttons");
+            Input.PressKey(KeyCode.Escape); // the lobby, with nothing over it, takes the back key
+            Session.Answer("want to exit");
             Game.NoExceptions();
         }
 
@@ -246,6 +249,33 @@ namespace Rummy.Tests
                 .Single(w => w.playerData.userId == GlobalGameManager.USER_ID);
             Assert.Equal(hand.cardGroup.groups, mine.cardGroups.Select(g => g.Count).ToArray());
             Assert.Equal(hand.cards.Select(c => c.cardIndex), mine.cardGroups.SelectMany(g => g).Select(c => c.cardIndex));
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void OutOfAPoolThePlayerWatchesTheOthersPlayOn()
+        {
+            LoggedIn();
+            Dealt("offline", GameType.POOL, seats: 6); // free Pool 101: five bots
+            for (int show = 0; show < 2; show++) // two wrong shows: 160 points, out
+            {
+                MyTurn();
+                PickFrom(CardType.Stack);
+                Touch(Me.GetCards()[0].gameObject, Pile(CardType.FinishCard));
+                Confirm();
+                Game.Until(() => IsOpen(InGameScreens.SendCard), "the SendCard screen");
+                var send = UnityEngine.Object.FindObjectOfType<CardSubmissionManager>();
+                Game.Until(() => send.remainingTimeText.text.Length > 0, "the show countdown", 120);
+                send.SendCards();
+                Game.Until(() => IsOpen(InGameScreens.ResultScreen), "the result", 300);
+                Game.Until(() => !IsOpen(InGameScreens.ResultScreen) && Table.SocketController.GetSocketState() == SocketState.Game_Running, "the next deal", 600);
+            }
+            Assert.Empty(Me.GetCards().Where(c => c != null)); // dealt no cards
+            for (int turns = 0; turns < 2; turns++) // the turn marker follows the bots
+            {
+                int turn = InGame.GetCurrentTurn();
+                Game.Until(() => InGame.GetCurrentTurn() != turn, "the next turn", 600);
+            }
             Game.NoExceptions();
         }
 
