@@ -1,6 +1,7 @@
 // Stand-in for the phone's touch screen in the host: each console line is a tap or a button press (README "Play a table by hand").
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -37,6 +38,15 @@ public static class Touch
             case "reg": RegistrationManager.instance.HandleEvents(Parse<RegistrationButtonEvents>(w[1]), Parse<RegistrationScreens>(w[2])); break;
             case "menu": Find<MainMenuScreen>().OnClickOnButton(w[1]); break;
             case "mode": MainMenuRoomHandller.instance.OnChangeMode((int)Parse<GameMode>(w[1])); break; // the main menu's mode tabs
+            case "press": MainMenuController.instance.HandleUiEvents(Parse<MainMenuButtonEvent>(w[1])); break; // a main-menu button
+            case "back": Input.PressKey(KeyCode.Escape); break; // the device's back key
+            case "call": // a button of the missing scene: the public method it calls on an open screen's component, with one argument at most
+                var target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Last(m => m.GetType().Name == w[1] && m.gameObject.activeInHierarchy);
+                string[] call = w[2].Split(' ', 2);
+                MethodInfo method = target.GetType().GetMethod(call[0]);
+                method.Invoke(target, method.GetParameters().Select(p => Convert.ChangeType(call[1], p.ParameterType)).ToArray()); break;
+            case "click": Named(w[1]).Last(t => t.gameObject.activeInHierarchy).GetComponent<Button>().onClick.Invoke(); break; // a button by name or path
+            case "show": foreach (Transform t in Named(w[1])) Console.WriteLine(Describe(t)); break; // what the named objects show
             case "room": // game type and seats on the room picker, then Play
                 var rooms = Find<RoomsManager>();
                 rooms.InitSubRoomSelection((int)Parse<GameType>(w[1]));
@@ -59,7 +69,7 @@ public static class Touch
             case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
                 + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
                     .SelectMany(m => m.GetComponentsInChildren<Text>(true)).Select(t => t.text).Where(t => t.Length > 0))); break;
-            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
+            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | press <menu button> | back | call <component> <method> [argument] | click <name> | show <name> | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
         }
     }
 
@@ -73,6 +83,18 @@ public static class Touch
         steps.Enqueue(() => Input.mousePosition = Camera.main.WorldToScreenPoint(to.transform.position));
         steps.Enqueue(() => Input.SetMouseButton(0, false));
     }
+
+    /// <summary>The objects, hidden ones too, whose path ends with the given name or path (e.g. "MUSIC/ToggleButton").</summary>
+    static IEnumerable<Transform> Named(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+        .SelectMany(root => root.GetComponentsInChildren<Transform>(true)).Where(t => ("/" + Path(t)).EndsWith("/" + name));
+
+    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+    static string Describe(Transform t) => Path(t) + (t.gameObject.activeInHierarchy ? " shown" : " hidden")
+        + (t.TryGetComponent(out Text text) ? " text \"" + text.text + "\" " + text.color : "")
+        + (t.TryGetComponent(out InputField field) ? " field \"" + field.text + "\"" : "")
+        + (t.TryGetComponent(out Dropdown choice) ? " choice \"" + choice.captionText?.text + "\"" : "")
+        + (t.TryGetComponent(out Image image) && image.sprite != null ? " sprite #" + image.sprite.GetHashCode() : "");
 
     static string Name(CardData c) => c == null ? "-" : c.cardNumber + " " + c.cardIcon;
 
