@@ -212,11 +212,9 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
-        [Fact]
-        public void DeclaringAValidHandWinsTheDealThenAWrongShowEndsTheGame()
+        /// <summary>On my turn: a pick, then a hand of two sequences, a set and a run grouped, and the 14th card shown.</summary>
+        static void DeclareAValidHand()
         {
-            LoggedIn();
-            Practice(GameType.DEAL); // Deal 2: two deals, each player starts with 2 x 80 points
             Pick();
             Deal("3H", "4H", "5H", "6H", "7S", "8S", "9S", "KC", "KD", "KH", "2D", "3D", "4D", "9D");
             Table.CardsManager.SetWildJokerCard(Data("7C"));
@@ -225,6 +223,14 @@ namespace Rummy.Tests
             Group("KC", "KD", "KH");
             Group("2D", "3D", "4D");
             Declare("9D");
+        }
+
+        [Fact]
+        public void DeclaringAValidHandWinsTheDealThenAWrongShowEndsTheGame()
+        {
+            LoggedIn();
+            Practice(GameType.DEAL); // Deal 2: two deals, each player starts with 2 x 80 points
+            DeclareAValidHand();
             int botPoints = Table.AIBrainScript.CalculateCardPoints(Players.First(p => p != Me).GetAllCardsGroup()).totalCardGroupPoint;
             Assert.InRange(botPoints, 0, 80); // the first bot is dealt a prepared winning hand when its cards are still in the stack
             Assert.Equal("0|Winner|" + (160 + botPoints), Row(Me.GetPlayerData().userName));
@@ -277,14 +283,7 @@ namespace Rummy.Tests
             Confirm();
             Game.Until(() => Table.ResultManager != null, "the first result");
             Game.Until(() => Table.ResultManager == null && Me != null, "the last deal", 60);
-            Pick();
-            Deal("3H", "4H", "5H", "6H", "7S", "8S", "9S", "KC", "KD", "KH", "2D", "3D", "4D", "9D");
-            Table.CardsManager.SetWildJokerCard(Data("7C"));
-            Group("3H", "4H", "5H", "6H");
-            Group("7S", "8S", "9S");
-            Group("KC", "KD", "KH");
-            Group("2D", "3D", "4D");
-            Declare("9D");
+            DeclareAValidHand();
             Assert.False(Me.IsWrongShow());
             Assert.StartsWith("0|", Row(Me.GetPlayerData().userName));
             Assert.DoesNotContain("Wrong Show", Row(Me.GetPlayerData().userName));
