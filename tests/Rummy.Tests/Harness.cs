@@ -77,9 +77,6 @@ namespace Rummy.Tests
             Assert.True(ready.Wait(20000), "the stand-in server did not start");
         }
 
-        /// <summary>How many texts the server has sent (each comes a moment after the reply to its request).</summary>
-        public int Texts() => Directory.GetFiles(SmsInbox, "*.json").Length;
-
         /// <summary>Waits in real time for the text of the user's newest OTP (it comes a moment after the reply), and answers the OTP.</summary>
         public string TextedOtp(string mobile)
         {
