@@ -432,9 +432,9 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
-        /// <summary>A private pool 101 table for three: friend A (who drops at once every deal) and friend B (who draws and
-        /// throws the same card every turn) on plain sockets, then the game joins with the code. Answers A's socket and the
-        /// last playerObject it saw.</summary>
+        /// <summary>A private pool 101 table for three: friend A (who drops at once every deal the player is dealt into, and
+        /// plays as B does once the player is out) and friend B (who draws and throws the same card every turn) on plain
+        /// sockets, then the game joins with the code. Answers A's socket and the last playerObject it saw.</summary>
         (GamePlayManager t, Func<JsonData> players) PoolWithTwoFriends(double cash)
         {
             var (_, a) = NewUser(500);
@@ -445,15 +445,21 @@ namespace Rummy.Tests
             JsonData next = null, seen = null;
             sa.Socket.On("getPrivateRoomDetails", (x, p, args) => code = ((System.Collections.Generic.Dictionary<string, object>)args[0])["tableId"].ToString());
             sa.Socket.On("playerObject", (x, p, args) => { seen = JsonMapper.ToObject(JsonMapper.ToJson(args))[0]; if (seen.Count > 0) table = seen[0]["tableId"].ToString(); });
-            sa.Socket.On("cardDropTimeCount", (x, p, args) => sa.Socket.Emit("dropRound", Map(("userId", a + ""), ("tableId", table), ("cards", new object[0]), ("cardGroup", Map(("groups", new object[0]), ("result", "drop"))))));
-            sb.Socket.On("remainingCardsAndTurn", (x, p, args) => next = JsonMapper.ToObject(JsonMapper.ToJson(args))[0]["turnAndCard"]["nextcard"]);
-            sb.Socket.On("cardDropTimeCount", (x, p, args) =>
+            void DrawAndThrow(BestHTTP.SocketIO.SocketManager s, int id, object[] args)
             {
-                if (args[1].ToString() != b + "" || next == null) return;
+                if (args[1].ToString() != id + "" || next == null) return;
                 var c = Map(("cardIndex", (double)next["cardIndex"]), ("cardTypeValue", (double)next["cardTypeValue"]), ("cardNumber", (double)next["cardNumber"]));
-                sb.Socket.Emit("getCard", Map(("userId", b + ""), ("tableId", table), ("cardThrow", "nextcard")));
-                sb.Socket.Emit("dropCard", Map(("userId", b + ""), ("tableId", table), ("card", c)));
+                s.Socket.Emit("getCard", Map(("userId", id + ""), ("tableId", table), ("cardThrow", "nextcard")));
+                s.Socket.Emit("dropCard", Map(("userId", id + ""), ("tableId", table), ("card", c)));
+            }
+            bool playerOut() => seen.Cast<JsonData>().Any(p => (long)(double)p["userId"] == GlobalGameManager.USER_ID && (bool)p["isGameBlock"]);
+            sa.Socket.On("cardDropTimeCount", (x, p, args) =>
+            {
+                if (playerOut()) DrawAndThrow(sa, a, args);
+                else sa.Socket.Emit("dropRound", Map(("userId", a + ""), ("tableId", table), ("cards", new object[0]), ("cardGroup", Map(("groups", new object[0]), ("result", "drop")))));
             });
+            sb.Socket.On("remainingCardsAndTurn", (x, p, args) => next = JsonMapper.ToObject(JsonMapper.ToJson(args))[0]["turnAndCard"]["nextcard"]);
+            sb.Socket.On("cardDropTimeCount", (x, p, args) => DrawAndThrow(sb, b, args));
             const string pool = "18"; // Pool 101, entry 10
             sa.Socket.Emit("createPrivateRoom", Map(("roomId", pool), ("players", "3"), ("value", "10"), ("userId", a + "")));
             Game.Until(() => code != null, "the room code", Slow);
@@ -513,6 +519,12 @@ namespace Rummy.Tests
             JsonData me = FourthDeal(players); // dealt without the player
             Assert.Equal(0, me["cards"].Count);
             Assert.True((bool)me["isGameBlock"]);
+            Running(t);
+            for (int turns = 0; turns < 2; turns++) // the player watches the friends play on: the turn marker follows them
+            {
+                int turn = t.InGameManager.GetCurrentTurn();
+                Game.Until(() => t.InGameManager.GetCurrentTurn() != turn, "the next turn", Slow);
+            }
             Game.NoExceptions();
         }
 

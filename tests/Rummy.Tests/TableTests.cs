@@ -253,40 +253,6 @@ namespace Rummy.Tests
         }
 
         [Fact]
-        public void OutOfAPoolThePlayerWatchesTheOthersPlayOn()
-        {
-            LoggedIn();
-            for (int game = 1; ; game++) // when the bots go out with the player the game ends: another table
-            {
-                Dealt("offline", GameType.POOL, seats: 6); // free Pool 101: five bots
-                while (Table != null && Me.GetCards().Any(c => c != null)) // wrong shows (or a bot's show) until the player is out
-                {
-                    Game.Until(() => IsOpen(InGameScreens.SendCard) || Table.DragHandller.playerAction == PlayerAction.PickCard && Settled(), "my turn or a show", 600);
-                    if (!IsOpen(InGameScreens.SendCard))
-                    {
-                        PickFrom(CardType.Stack);
-                        Touch(Me.GetCards()[0].gameObject, Pile(CardType.FinishCard));
-                        Confirm();
-                    }
-                    Game.Until(() => Table.CardSubmissionManager != null && Table.CardSubmissionManager.remainingTimeText.text.Length > 0, "the show countdown", 120);
-                    Table.CardSubmissionManager.SendCards();
-                    Game.Until(() => IsOpen(InGameScreens.ResultScreen), "the result", 300);
-                    Game.Until(() => Table == null || Table.SocketController.GetSocketState() == SocketState.InitializingCards, "the next deal", 600);
-                    Game.Until(() => Table == null || Table.SocketController.GetSocketState() == SocketState.Game_Running, "the next deal's turns", 600);
-                }
-                if (Table != null) break;
-                Assert.True(game < 3, "three games ended with the player out");
-                Game.Until(InMainMenu, "the lobby", 120);
-            }
-            for (int turns = 0; turns < 2; turns++) // the turn marker follows the bots
-            {
-                int turn = InGame.GetCurrentTurn();
-                Game.Until(() => InGame.GetCurrentTurn() != turn, "the next turn", 600);
-            }
-            Game.NoExceptions();
-        }
-
-        [Fact]
         public void DropOnACashTableSendsDropRoundAndFoldsTheHand()
         {
             LoggedIn(credit: 100);
