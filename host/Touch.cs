@@ -30,7 +30,7 @@ public static class Touch
 
     static void Do(string[] w)
     {
-        GamePlayManager table = Find<GamePlayManager>();
+        GamePlayManager table = UnityEngine.Object.FindObjectsOfType<GamePlayManager>().LastOrDefault(t => t.gameObject.activeInHierarchy && !t.IsMinimized); // the table in front
         switch (w[0])
         {
             case "type": UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == w[1] && t.gameObject.activeInHierarchy)
@@ -46,6 +46,7 @@ public static class Touch
                 MethodInfo method = target.GetType().GetMethod(call[0]);
                 method.Invoke(target, method.GetParameters().Select(p => Convert.ChangeType(call[1], p.ParameterType)).ToArray()); break;
             case "click": Named(w[1]).Last(t => t.gameObject.activeInHierarchy).GetComponent<Button>().onClick.Invoke(); break; // a button by name or path
+            case "pick": Named(w[1]).Last(t => t.gameObject.activeInHierarchy).GetComponent<Dropdown>().value = int.Parse(w[2]); break; // a dropdown's option by index
             case "show": foreach (Transform t in Named(w[1])) Console.WriteLine(Describe(t)); break; // what the named objects show
             case "room": // game type and seats on the room picker, then Play
                 var rooms = Find<RoomsManager>();
@@ -58,9 +59,9 @@ public static class Touch
                     ((Button)Field(rooms, "playButton")).onClick.Invoke();
                 });
                 break;
-            case "yes": case "no":
+            case "yes": case "no": case "ok": // the open pop-up's button
                 var popup = (MonoBehaviour)Find<InGameMessageScript>() ?? Find<MessageScript>();
-                popup.GetType().GetMethod(w[0] == "yes" ? "OnClickOnYes" : "OnClickOnNo").Invoke(popup, null); break;
+                popup.GetType().GetMethod(w[0] == "yes" ? "OnClickOnYes" : w[0] == "no" ? "OnClickOnNo" : "OnClickOnOk").Invoke(popup, null); break;
             case "ui": table.InGameUiManager.HandleUiEvents(Parse<InGameUiEvents>(w[1])); break;
             case "send": Find<CardSubmissionManager>().SendCards(); break;
             case "tap": Press(Pile(table, w[1]), Pile(table, w[1])); break; // tap stack | open
@@ -69,7 +70,7 @@ public static class Touch
             case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
                 + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
                     .SelectMany(m => m.GetComponentsInChildren<Text>(true)).Select(t => t.text).Where(t => t.Length > 0))); break;
-            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | press <menu button> | back | call <component> <method> [argument] | click <name> | show <name> | room <POINT|DEAL|POOL> [seats] | yes | no | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
+            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | press <menu button> | back | call <component> <method> [argument] | click <name> | pick <dropdown> <n> | show <name> | room <POINT|DEAL|POOL> [seats] | yes | no | ok | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
         }
     }
 
