@@ -24,13 +24,14 @@ public static class Touch
         }) { IsBackground = true }.Start();
     }
 
-    static T Find<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
+    static T Find<T>(Func<T, bool> which = null) where T : Component =>
+        UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy && (which == null || which(c)));
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     static E Parse<E>(string s) where E : struct => Enum.Parse<E>(s, true);
 
     static void Do(string[] w)
     {
-        GamePlayManager table = UnityEngine.Object.FindObjectsOfType<GamePlayManager>().LastOrDefault(t => t.gameObject.activeInHierarchy && !t.IsMinimized); // the table in front
+        GamePlayManager table = Find<GamePlayManager>(t => !t.IsMinimized); // the table in front
         switch (w[0])
         {
             case "type": UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == w[1] && t.gameObject.activeInHierarchy)
@@ -41,12 +42,12 @@ public static class Touch
             case "press": MainMenuController.instance.HandleUiEvents(Parse<MainMenuButtonEvent>(w[1])); break; // a main-menu button
             case "back": Input.PressKey(KeyCode.Escape); break; // the device's back key
             case "call": // a button of the missing scene: the public method it calls on an open screen's component, with one argument at most
-                var target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Last(m => m.GetType().Name == w[1] && m.gameObject.activeInHierarchy);
+                var target = Find<MonoBehaviour>(m => m.GetType().Name == w[1]);
                 string[] call = w[2].Split(' ', 2);
                 MethodInfo method = target.GetType().GetMethod(call[0]);
                 method.Invoke(target, method.GetParameters().Select(p => Convert.ChangeType(call[1], p.ParameterType)).ToArray()); break;
-            case "click": Named(w[1]).Last(t => t.gameObject.activeInHierarchy).GetComponent<Button>().onClick.Invoke(); break; // a button by name or path
-            case "pick": Named(w[1]).Last(t => t.gameObject.activeInHierarchy).GetComponent<Dropdown>().value = int.Parse(w[2]); break; // a dropdown's option by index
+            case "click": Shown(w[1]).GetComponent<Button>().onClick.Invoke(); break; // a button by name or path
+            case "pick": Shown(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); break; // a dropdown's option by index
             case "show": foreach (Transform t in Named(w[1])) Console.WriteLine(Describe(t)); break; // what the named objects show
             case "room": // game type and seats on the room picker, then Play
                 var rooms = Find<RoomsManager>();
@@ -88,6 +89,8 @@ public static class Touch
     /// <summary>The objects, hidden ones too, whose path ends with the given name or path (e.g. "MUSIC/ToggleButton").</summary>
     static IEnumerable<Transform> Named(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
         .SelectMany(root => root.GetComponentsInChildren<Transform>(true)).Where(t => ("/" + Path(t)).EndsWith("/" + name));
+
+    static Transform Shown(string name) => Named(name).Last(t => t.gameObject.activeInHierarchy);
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
