@@ -65,13 +65,15 @@ public static class Touch
                 popup.GetType().GetMethod(w[0] == "yes" ? "OnClickOnYes" : w[0] == "no" ? "OnClickOnNo" : "OnClickOnOk").Invoke(popup, null); break;
             case "ui": table.InGameUiManager.HandleUiEvents(Parse<InGameUiEvents>(w[1])); break;
             case "send": Find<CardSubmissionManager>().SendCards(); break;
-            case "tap": Press(Pile(table, w[1]), Pile(table, w[1])); break; // tap stack | open
+            case "tap": // tap stack | open | <n>: a pile, or hand card n (selects it for Group)
+                GameObject tapped = int.TryParse(w[1], out int n) ? table.InGameManager.GetMyPlayerObject().GetCards()[n].gameObject : Pile(table, w[1]);
+                Press(tapped, tapped); break;
             case "drag": Press(table.InGameManager.GetMyPlayerObject().GetCards()[int.Parse(w[1])].gameObject, Pile(table, w[2])); break; // drag <n> open|finish
             case "hand": Show(table); break;
             case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
                 + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
                     .SelectMany(m => m.GetComponentsInChildren<Text>(true)).Select(t => t.text).Where(t => t.Length > 0))); break;
-            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | press <menu button> | back | call <component> <method> [argument] | click <name> | pick <dropdown> <n> | show <name> | room <POINT|DEAL|POOL> [seats] | yes | no | ok | ui <event> | tap stack|open | drag <n> open|finish | send | hand | look"); break;
+            default: Console.WriteLine("? type <field> <text> | reg <button> <screen> | menu <offline|online> | mode OFFLINE | press <menu button> | back | call <component> <method> [argument] | click <name> | pick <dropdown> <n> | show <name> | room <POINT|DEAL|POOL> [seats] | yes | no | ok | ui <event> | tap stack|open|<n> | drag <n> open|finish | send | hand | look"); break;
         }
     }
 
@@ -106,7 +108,7 @@ public static class Touch
     {
         var game = table.InGameManager;
         var hand = game.GetMyPlayerObject().GetCards();
-        Console.WriteLine(string.Join("\n", hand.Select((c, i) => i + ": " + Name(c.GetCardData()))));
+        Console.WriteLine(string.Join("\n", hand.Select((c, i) => i + ": " + Name(c.GetCardData()) + " (group " + c.GetGroupId() + ")")));
         Console.WriteLine("open: " + Name(game.tableCards[1].GetComponent<Card>().GetCardData()) + " | wild joker: " + Name((CardData)Field(table.CardsManager, "wildjokerCard"))
             + " | your action: " + table.DragHandller.playerAction + " | " + table.InGameUiManager.tableMessage.text);
     }
