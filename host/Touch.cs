@@ -66,9 +66,9 @@ public static class Touch
             case "ui": table.InGameUiManager.HandleUiEvents(Parse<InGameUiEvents>(w[1])); break;
             case "send": Find<CardSubmissionManager>().SendCards(); break;
             case "tap": // tap stack | open | <n>: a pile, or hand card n (selects it for Group)
-                GameObject tapped = int.TryParse(w[1], out int n) ? table.InGameManager.GetMyPlayerObject().GetCards()[n].gameObject : Pile(table, w[1]);
+                GameObject tapped = int.TryParse(w[1], out int n) ? HandCard(table, n) : Pile(table, w[1]);
                 Press(tapped, tapped); break;
-            case "drag": Press(table.InGameManager.GetMyPlayerObject().GetCards()[int.Parse(w[1])].gameObject, Pile(table, w[2])); break; // drag <n> open|finish
+            case "drag": Press(HandCard(table, int.Parse(w[1])), Pile(table, w[2])); break; // drag <n> open|finish
             case "hand": Show(table); break;
             case "look": Console.WriteLine("screens: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ScreenScript>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.name))
                 + " | message: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<MessageScript>().Concat<MonoBehaviour>(UnityEngine.Object.FindObjectsOfType<InGameMessageScript>())
@@ -79,6 +79,8 @@ public static class Touch
 
     static GameObject Pile(GamePlayManager table, string name) =>
         table.InGameManager.tableCards[(int)(name == "stack" ? CardType.Stack : name == "open" ? CardType.DiscardedCard : CardType.FinishCard)];
+
+    static GameObject HandCard(GamePlayManager table, int n) => table.InGameManager.GetMyPlayerObject().GetCards()[n].gameObject;
 
     /// <summary>Finger down on one object, moved over another, lifted: a tap when both are the same.</summary>
     static void Press(GameObject from, GameObject to)
