@@ -34,8 +34,7 @@ public static class Touch
         GamePlayManager table = Find<GamePlayManager>(t => !t.IsMinimized); // the table in front
         switch (w[0])
         {
-            case "type": UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == w[1] && t.gameObject.activeInHierarchy)
-                    .GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
+            case "type": Find<Transform>(t => t.name == w[1]).GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
             case "reg": RegistrationManager.instance.HandleEvents(Parse<RegistrationButtonEvents>(w[1]), Parse<RegistrationScreens>(w[2])); break;
             case "menu": Find<MainMenuScreen>().OnClickOnButton(w[1]); break;
             case "mode": MainMenuRoomHandller.instance.OnChangeMode((int)Parse<GameMode>(w[1])); break; // the main menu's mode tabs
