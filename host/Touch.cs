@@ -107,10 +107,9 @@ public static class Touch
 
     static void Show(GamePlayManager table)
     {
-        var game = table.InGameManager;
-        var hand = game.GetMyPlayerObject().GetCards();
+        var hand = table.InGameManager.GetMyPlayerObject().GetCards();
         Console.WriteLine(string.Join("\n", hand.Select((c, i) => i + ": " + Name(c.GetCardData()) + " (group " + c.GetGroupId() + ")")));
-        Console.WriteLine("open: " + Name(game.tableCards[1].GetComponent<Card>().GetCardData()) + " | wild joker: " + Name((CardData)Field(table.CardsManager, "wildjokerCard"))
+        Console.WriteLine("open: " + Name(Pile(table, "open").GetComponent<Card>().GetCardData()) + " | wild joker: " + Name((CardData)Field(table.CardsManager, "wildjokerCard"))
             + " | your action: " + table.DragHandller.playerAction + " | " + table.InGameUiManager.tableMessage.text);
     }
 }
