@@ -111,10 +111,14 @@ namespace Rummy.Tests
             Game.Run(0.5f);
         }
 
+        /// <summary>The result screen's row of a player.</summary>
+        static Transform RowOf(string name) =>
+            Object.FindObjectsOfType<Text>().Where(t => t.name == "Name" && t.text == name && t.transform.parent.Find("ResultMessage").GetComponent<Text>().text.Length > 0)
+                .Select(t => t.transform.parent).Last();
+
         /// <summary>The result screen's row of a player: points | message | score.</summary>
         static string Row(string name) =>
-            Object.FindObjectsOfType<Text>().Where(t => t.name == "Name" && t.text == name && t.transform.parent.Find("ResultMessage").GetComponent<Text>().text.Length > 0)
-                .Select(t => t.transform.parent).Select(r => r.Find("Points").GetComponent<Text>().text + "|" + r.Find("ResultMessage").GetComponent<Text>().text + "|" + r.Find("Score").GetComponent<Text>().text).Last();
+            string.Join("|", new[] { "Points", "ResultMessage", "Score" }.Select(part => RowOf(name).Find(part).GetComponent<Text>().text));
 
         static string Bot => Players.First(p => p != Me).GetPlayerData().userName;
 
@@ -330,6 +334,8 @@ namespace Rummy.Tests
             Game.Until(() => Table.ResultManager != null, "the result screen");
             Game.Run(0.5f);
             Assert.Equal("20|First-Drop|", Row(Me.GetPlayerData().userName));
+            Assert.Equal(1f, RowOf(Bot).Find("Name").GetComponent<Text>().color.a); // the winner's name is drawn
+            Assert.NotEqual(RowOf(Bot).GetComponent<Image>().color, RowOf(Me.GetPlayerData().userName).GetComponent<Image>().color); // and the winner's row stands out
             Game.NoExceptions();
         }
 
