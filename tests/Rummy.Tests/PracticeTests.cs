@@ -117,8 +117,11 @@ namespace Rummy.Tests
                 .Select(t => t.transform.parent).Last();
 
         /// <summary>The result screen's row of a player: points | message | score.</summary>
-        static string Row(string name) =>
-            string.Join("|", new[] { "Points", "ResultMessage", "Score" }.Select(part => RowOf(name).Find(part).GetComponent<Text>().text));
+        static string Row(string name)
+        {
+            Transform row = RowOf(name);
+            return string.Join("|", new[] { "Points", "ResultMessage", "Score" }.Select(part => row.Find(part).GetComponent<Text>().text));
+        }
 
         static string Bot => Players.First(p => p != Me).GetPlayerData().userName;
 
