@@ -99,7 +99,7 @@ public class CalendarScript : MonoBehaviour
 
 
         index = years.IndexOf(currentYear);
-        if (currentYear == today.Year)
+        if (index == years.Count - 1)
         {
             nextYear.text = "";
         }
@@ -124,8 +124,8 @@ public class CalendarScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Length comes from totalDaysMonth for the current month. In today's month and year, only days
-    /// below today's day number are listed.
+    /// Length comes from totalDaysMonth for the current month. In today's month and year, the days
+    /// up to today's day number are listed.
     /// </summary>
     private void InitDays()
     {
@@ -136,7 +136,7 @@ public class CalendarScript : MonoBehaviour
         int extra = IsLeapMonth(currentYear, months.IndexOf(currentMonth) + 1) ? 1 : 0;
         if (IsSameYearAndMonth())
         {
-            for (int i = 1; i < today.Day; i++)
+            for (int i = 1; i <= today.Day; i++)
             {
                 days.Add(i);
             }
@@ -180,7 +180,7 @@ public class CalendarScript : MonoBehaviour
                 index = years.IndexOf(currentYear);
                 if (index == 0) return;
                 index = index - 1; pre = (index == 0) ? -1 : (index - 1);
-                next = (currentYear == today.Year) ? -1 : (((index + 1) > years.Count - 1) ? -1 : index + 1);
+                next = ((index + 1) > years.Count - 1) ? -1 : index + 1;
                 break;
         }
         SelectData(type, index, pre, next);
@@ -212,11 +212,11 @@ public class CalendarScript : MonoBehaviour
                 break;
             case 2:
                 index = years.IndexOf(currentYear);
-                if (index == years.Count - 1 || (today.Year == currentYear))
+                if (index == years.Count - 1)
                     return;
                 index = index + 1;
                 pre = (index == 0) ? -1 : (index - 1);
-                next = (currentYear == today.Year) ? -1 : (((index + 1) > years.Count - 1) ? -1 : index + 1);
+                next = ((index + 1) > years.Count - 1) ? -1 : index + 1;
                 break;
         }
         SelectData(type, index, pre, next);
@@ -246,8 +246,14 @@ public class CalendarScript : MonoBehaviour
                 preYear.text = (pre < 0) ? "" : years[pre] + "";
                 nextYear.text = (next < 0) ? "" : years[next] + "";
                 InitDays();
+                // In the current year a month after today's month drops to today's month.
+                if (currentYear == today.Year && months.IndexOf(currentMonth) > today.Month - 1)
+                    SelectData(1, today.Month - 1, today.Month - 2, -1);
                 break;
         }
+        // A day that the rebuilt list lacks (31 in a shorter month, or one after today) drops to its last day.
+        if (type != 0 && !days.Contains(currentDay))
+            SelectData(0, days.Count - 1, days.Count - 2, -1);
         UpdateResultText();
         
 

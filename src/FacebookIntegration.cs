@@ -102,6 +102,13 @@ public class FacebookIntegration : MonoBehaviour
     private void OnQueryResponseFound(IGraphResult result)
     {
         Debug.Log("facebook query response = " + result.RawResult);
+        // A failed request (no network, an expired token) carries an error and no profile.
+        if (!string.IsNullOrEmpty(result.Error) || result.ResultDictionary == null)
+        {
+            if (MainMenuController.instance != null)
+                MainMenuController.instance.ShowMessage(string.IsNullOrEmpty(result.Error) ? "Facebook login failed." : result.Error);
+            return;
+        }
         fbName = result.ResultDictionary["name"].ToString();
         fbId = result.ResultDictionary["id"].ToString();
         RegistrationManager.instance.TrySocialLogin(result.ResultDictionary["id"].ToString(), 0);

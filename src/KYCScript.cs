@@ -192,13 +192,14 @@ public class KYCScript : MonoBehaviour
             MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING);
 
             JsonData jsonData = JsonMapper.ToObject(serverResponse);
-            // The reply must be JSON with "message" and "status" keys; the close callback returns
-            // the player to the profile once the dialog is dismissed.
-            MainMenuController.instance.ShowMessage(jsonData["message"].ToString(), () => { OnClickOnClose(); });
-
-            // The message dialog has already been shown with a close callback above; on a non-true
-            // status the same message is shown again without that callback.
-            if (!jsonData["status"].Equals(true))
+            // The reply must be JSON with "message" and "status" keys; once accepted, the close
+            // callback returns the player to the profile when the dialog is dismissed.
+            if (jsonData["status"].Equals(true))
+            {
+                MainMenuController.instance.ShowMessage(jsonData["message"].ToString(), () => { OnClickOnClose(); });
+            }
+            // On a non-true status the message is shown without that callback, and the screen stays.
+            else
             {
                 MainMenuController.instance.ShowMessage(jsonData["message"].ToString());
             }

@@ -426,13 +426,16 @@ public class KYCVerification : MonoBehaviour
         {
             MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING, false, false);
             LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(serverResponse);
-            // Closing the message closes the KYC screen and refreshes the status.
-            MainMenuController.instance.ShowMessage(jsonData["message"].ToString(), () =>
+            // Once accepted, closing the message closes the KYC screen and refreshes the status;
+            // a refusal is shown once and leaves the screen open.
+            if (jsonData["status"].Equals(true))
             {
-                OnClickOnClose();
-            });
-
-            if (!jsonData["status"].Equals(true))
+                MainMenuController.instance.ShowMessage(jsonData["message"].ToString(), () =>
+                {
+                    OnClickOnClose();
+                });
+            }
+            else
             {
                 MainMenuController.instance.ShowMessage(jsonData["message"].ToString());
             }
@@ -479,6 +482,7 @@ public class KYCVerification : MonoBehaviour
     {
         Debug.LogError("imageName = " + imageName);
         capturedImage.texture = image.texture;
+        capturedImage.transform.localScale = Vector3.one;
         switch (imageName)
         {
             case ADHAR_FRONT:

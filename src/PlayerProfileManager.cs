@@ -287,7 +287,7 @@ public class PlayerProfileManager : MonoBehaviour
         {
             string[] nameParts = name.Split(' ');
             firstNameField.text = nameParts[0];
-            lastNameField.text = nameParts.Length > 1 ? nameParts[1] : "";
+            lastNameField.text = nameParts.Length > 1 ? string.Join(" ", nameParts, 1, nameParts.Length - 1) : "";
         }
         dobField.text = playerPersonalDetails.dob;
         cityField.text = playerPersonalDetails.city;
@@ -639,6 +639,14 @@ public class PlayerProfileManager : MonoBehaviour
         }
         OnProgressBarUpdated(www.progress, RequestType.UpdateUserProfile);
         Debug.Log("update profile response found = " + www.text);
+        // An upload that has not finished in time, has failed or got no JSON object back is reported, not parsed.
+        if (!www.isDone || !string.IsNullOrEmpty(www.error) || !www.text.TrimStart().StartsWith("{"))
+        {
+            ToggleLoadingScreen(false);
+            MainMenuController.instance.ShowMessage("Server is not responding please try again later.");
+            www.Dispose();
+            yield break;
+        }
         JsonData updateProfile = JsonMapper.ToObject(www.text);
         ToggleLoadingScreen(false);
         MainMenuController.instance.ShowMessage(updateProfile["message"].ToString());

@@ -623,7 +623,8 @@ public class RegistrationManager : MonoBehaviour
 		string userName = FacebookIntegration.instance.fbName;
 
 		registrationData.userName = userName;
-		registrationData.password = userSocialId;
+		// The account gets a random password of its own: the Facebook id is public, and Facebook logins go by that id.
+		registrationData.password = Guid.NewGuid().ToString("N");
 		registrationData.registrationType = "Facebook";
 		registrationData.deviceId = GlobalGameManager.instance.GetDeviceId();
 		registrationData.countryName = "";

@@ -304,7 +304,7 @@ public class Utility : MonoBehaviour
 
     public static bool IsValidAccountHolderName(string enteredText)
     {
-        if (enteredText.Length < 0)
+        if (enteredText.Length < 1)
             return false;
 
         return true;

@@ -68,6 +68,11 @@ public class VirtualNumPad : MonoBehaviour
             {
                 numField.text += "-";
             }
+            // A dash taken back with backspace comes again before the digit typed in its place.
+            else if ((numField.text.Length == 3 || numField.text.Length == 6) && numField.text[numField.text.Length - 2] != '-')
+            {
+                numField.text = numField.text.Insert(numField.text.Length - 1, "-");
+            }
         }
 
         // Any open payment screen gets every change, including backspaces.

@@ -32,7 +32,7 @@ public class WebCamera : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.L))
         {
-            webcamTexture.Stop();
+            StopCamera();
         }
     }
 
@@ -69,6 +69,8 @@ public class WebCamera : MonoBehaviour
         }
 
         string backCamName = deviceInfo[CameraIndex].name;
+        // The camera that was playing is released before the next one opens.
+        StopCamera();
         webcamTexture = new WebCamTexture(backCamName);
         txt.text = backCamName;
         rawimage.texture = webcamTexture;

@@ -28,11 +28,12 @@ namespace Rummy.Tests
         [Fact]
         public void ProfileShowsTheAccountAndUpdatesItWithAGalleryPhoto()
         {
-            var (mobile, userId) = Session.LogIn(server, new { mainWallet = 250, winWallet = 120 });
+            var (mobile, userId) = Session.LogIn(server, new { mainWallet = 250, winWallet = 120, name = "Asha Devi Rao" });
             Session.Menu(MainMenuButtonEvent.PLAYER_PROFILE);
             Game.Until(() => PlayerProfileManager.instance?.kycStatus != null, "the profile with its KYC state");
             Session.Settle();
             PlayerProfileManager profile = PlayerProfileManager.instance;
+            Assert.Equal(("Asha", "Devi Rao"), (profile.firstNameField.text, profile.lastNameField.text)); // every word after the first is the last name
             Assert.Equal(mobile, profile.mobileNumber.text);
             Assert.Contains("RUM" + userId, profile.refferalCodeText.text);
             Assert.Equal("370.00", profile.coinsText.text);
@@ -99,6 +100,15 @@ namespace Rummy.Tests
             avatar.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), Vector2.zero);
             profile.OnClickOnProfileImages(avatar);
             profile.userNameInputField.text = "AshaR";
+            string url = GameConstants.GAME_URLS[9];
+            GameConstants.GAME_URLS[9] = "http://127.0.0.1:9/updateProfile"; // the upload fails on the network: nothing answers there
+            try
+            {
+                profile.OnClickOnUpdateProfile();
+                Session.Answer("not responding");
+            }
+            finally { GameConstants.GAME_URLS[9] = url; }
+            Assert.False(Ui.IsOpen(ScreenType.LOADING));
             profile.OnClickOnUpdateProfile();
             Session.Answer("Profile updated");
 
@@ -127,6 +137,8 @@ namespace Rummy.Tests
             profile.OnBankDetailsSubmit();
             Session.Answer("does not matched");
             Bank("ConfirmAccountNumber", "123456789");
+            profile.OnBankDetailsSubmit();
+            Session.Answer("valid account holder name");
             Bank("Name", "Asha Rao");
             Bank("IFSC", "SBIN0");
             profile.OnBankDetailsSubmit();
@@ -184,6 +196,10 @@ namespace Rummy.Tests
             kyc.fieldInput.text = "Asha Rao";
             kyc.OnFieldSubmit();
             kyc.OnSelectCaptureType(true);
+            var backCamera = (WebCamTexture)WebCamera.instance.rawimage.texture;
+            WebCamera.instance.ToggleCamera(); // the front camera
+            Assert.False(backCamera.isPlaying);
+            Assert.True(((WebCamTexture)WebCamera.instance.rawimage.texture).isPlaying);
             kyc.OnClickOnCapture();
             Assert.True(kyc.continueButton.interactable);
             kyc.OnClickOnContinue();
@@ -196,6 +212,84 @@ namespace Rummy.Tests
             Assert.Equal("ABCDE1234F", (string)data["panCard_no"]);
             Assert.Equal("123456789", (string)data["accno"]);
             Game.NoExceptions();
+        }
+
+        [Fact]
+        public void KycThatTheServerRefusesIsShownOnceAndStaysOpen()
+        {
+            Session.LogIn(server);
+            Session.Menu(MainMenuButtonEvent.KYC);
+            Game.Until(() => PlayerProfileManager.instance?.kycStatus != null, "the KYC status");
+            Session.Settle();
+            PlayerProfileManager.instance.OnIDSelect(1);
+            Game.Until(() => KYCVerification.instance != null && Ui.IsOpen(ScreenType.KYC_VERIFICATION), "the KYC_VERIFICATION screen");
+            Session.Settle();
+            KYCVerification kyc = KYCVerification.instance;
+            kyc.fieldInput.text = "1234567890"; // ten characters pass the form, the server wants a PAN's letters
+            kyc.OnFieldSubmit();
+            kyc.fieldInput.text = "Asha Rao";
+            kyc.OnFieldSubmit();
+            kyc.OnSelectCaptureType(true);
+            kyc.OnClickOnCapture();
+            kyc.OnClickOnContinue();
+            kyc.OnSubmitDetails();
+            Session.Answer("valid PAN number");
+            Game.Run(0.5f);
+            Assert.Null(Ui.Message()); // shown once
+            Assert.True(Ui.IsOpen(ScreenType.KYC_VERIFICATION));
+            Assert.False(Ui.IsOpen(ScreenType.PLAYER_PROFILE));
+            Game.NoExceptions();
+        }
+
+        /// <summary>The one-page KYC form (no screen of the scene carries it): the server refuses the PAN.</summary>
+        [Fact]
+        public void KycFormThatTheServerRefusesStaysOpen()
+        {
+            Session.LogIn(server);
+            MainMenuController.instance.currentKYCIndex = (int)KYCScript.IDType.PAN;
+            var form = new GameObject("KYC").AddComponent<KYCScript>();
+            Game.Run(1.5f);
+            form.numberField.text = "1234567890";
+            form.nameField.text = "Asha Rao";
+            WithGalleryPhoto(() =>
+            {
+                form.frontPhoto.Find("Upload").GetComponent<Button>().onClick.Invoke();
+                Game.Until(() => form.frontPhoto.Find("Mask/Photo").GetComponent<RawImage>().texture != null, "the photo");
+            });
+            form.OnSubmitDetails();
+            Session.Answer("valid PAN number");
+            Game.Run(0.5f);
+            Assert.Null(Ui.Message()); // shown once
+            Assert.False(Ui.IsOpen(ScreenType.PLAYER_PROFILE));
+            Game.NoExceptions();
+        }
+
+        /// <summary>The profile's birth-date picker (day, month and year columns; pre on the year column is the later year).</summary>
+        [Fact]
+        public void BirthDatePickerMovesAcrossYearsAndMonthsWithoutPassingToday()
+        {
+            DateTime today = DateTime.Now;
+            var months = new System.Collections.Generic.List<string> { "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec" };
+            var calendar = new GameObject("Calendar").AddComponent<CalendarScript>();
+            calendar.months = months;
+            calendar.totalDaysMonth = new System.Collections.Generic.List<int> { 31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };
+            DateTime Picked() => DateTime.ParseExact(calendar.resultText.text, "d-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+
+            calendar.Init("31-Dec-" + (today.Year - 1));
+            calendar.OnClickOnPre(2); // on to this year
+            Assert.Equal(today.Year + "", calendar.yearText.text);
+            Assert.True(Picked() <= today.Date, calendar.resultText.text + " is after today");
+            Assert.Equal(today.Year - 1 + "", calendar.nextYear.text);
+            calendar.OnClickOnNext(2); // and back from this year
+            Assert.Equal((today.Year - 1 + "", today.Year - 2 + ""), (calendar.yearText.text, calendar.nextYear.text));
+            calendar.Init("1-Jan-" + today.Year);
+            Assert.Equal(today.Year - 1 + "", calendar.nextYear.text);
+
+            calendar.Init("31-Jan-" + (today.Year - 1));
+            calendar.OnClickOnNext(1); // February has no 31st
+            Assert.Equal(new DateTime(today.Year - 1, 2, DateTime.DaysInMonth(today.Year - 1, 2)), Picked());
+            calendar.OnClickOnPre(0);
+            Assert.Equal(DateTime.DaysInMonth(today.Year - 1, 2) - 1 + "", calendar.dayText.text);
         }
 
         static readonly object Verified = new { winWallet = 500, kyc = new { is_aadharVerified = "Verified", is_panVerified = "Verified",

@@ -249,6 +249,7 @@ namespace Rummy.Tests
                 LoggedInAs(mobile);
                 Assert.Equal("Asha Rao", Player.userName);
                 Assert.Equal(fbId, ServerUser(mobile)["socialId"].ToString());
+                Assert.NotEqual(fbId, ServerUser(mobile)["password"].ToString()); // the public Facebook id is not the account's password
 
                 StartApp(); // the same Facebook account on a new install logs straight in
                 MainMenuController.instance.HandleUiEvents(MainMenuButtonEvent.FACEBOOK);
@@ -261,6 +262,26 @@ namespace Rummy.Tests
                 Environment.SetEnvironmentVariable("RUMMY_FB_USER", null);
                 Facebook.Unity.FB.LogOut();
             }
+        }
+
+        /// <summary>A Facebook profile request that failed: an error and no profile.</summary>
+        sealed class FailedGraphResult : Facebook.Unity.IGraphResult
+        {
+            public string RawResult => "";
+            public string Error => "Network is unreachable";
+            public bool Cancelled => false;
+            public System.Collections.Generic.IDictionary<string, object> ResultDictionary => null;
+        }
+
+        [Fact]
+        public void FailedFacebookProfileRequestIsShown()
+        {
+            StartApp();
+            typeof(FacebookIntegration).GetMethod("OnQueryResponseFound", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(FacebookIntegration.instance, new object[] { new FailedGraphResult() }); // the SDK's answer to the profile request
+            ShowsMessage("Network is unreachable");
+            Assert.True(Ui.IsOpen(RegistrationScreens.LOGIN));
+            Game.NoExceptions();
         }
 
         [Fact]
