@@ -1037,7 +1037,7 @@ public class ResultScreenManager : MonoBehaviour
                 Image[] cardImage = resultRow.transform.Find("Cards").gameObject.GetComponentsInChildren<Image>();
                 resultRow.transform.Find("Name").gameObject.GetComponent<Text>().text = winnersList[i].playerData.userName;
                 // Rows use the server's strings; any non-zero round points get a "+" in front.
-                resultRow.transform.Find("Points").gameObject.GetComponent<Text>().text = winnersList[i].cardPoints != 0 ? "+" + winnersList[i].currentCardPoint : winnersList[i].currentCardPoint.ToString();
+                resultRow.transform.Find("Points").gameObject.GetComponent<Text>().text = winnersList[i].pointsForSorting != 0 ? "+" + winnersList[i].currentCardPoint : winnersList[i].currentCardPoint.ToString();
                 if (_GamePlayManager.RoomData.gameTypeEnum == GameType.POINT)
                 {
                     // POINT totals are shown multiplied by 10, e.g. "2.5" becomes 25.
@@ -1305,11 +1305,11 @@ public class ResultScreenManager : MonoBehaviour
                 {
                     resultRow.transform.Find("ResultMessage").GetComponent<Text>().text = "Winner";
                 }
-                else if (record.isFirstDrop)
+                else if (playerObject.IsFirstDrop())
                 {
                     resultRow.transform.Find("ResultMessage").GetComponent<Text>().text = "First-Drop";
                 }
-                else if (record.isMiddleDrop)
+                else if (playerObject.IsMiddleDrop())
                 {
                     resultRow.transform.Find("ResultMessage").GetComponent<Text>().text = "Middle-Drop";
                 }
@@ -1339,8 +1339,8 @@ public class ResultScreenManager : MonoBehaviour
             if (!IsInvoking("UpdateCountDown"))
             {
                 // The countdown starts at 11 only when none is running, so a second call keeps the
-                // current count; StoreMatchData may add 5 on top of that.
-                timerCountDown = 11;
+                // current count; the 5 extra seconds that StoreMatchData may have added stay on top.
+                timerCountDown += 11;
                 InvokeRepeating("UpdateCountDown", 0.1f, 1f);
             }
         }
@@ -1606,11 +1606,11 @@ public class ResultScreenManager : MonoBehaviour
                     }
                     recordObject.resultStatus = null;
                     // Sorting uses this round's points, not the running total; in POOL a player
-                    // whose round points reach gameOrPoint is marked out.
+                    // whose total points reach gameOrPoint is marked out.
                     recordObject.pointsForSorting = float.Parse(recordObject.currentCardPoint);
                     if (_GamePlayManager.RoomData.gameTypeEnum == GameType.POOL)
                     {
-                        if (recordObject.pointsForSorting >= _GamePlayManager.RoomData.gameOrPoint)
+                        if (float.Parse(recordObject.totalCardPoint) >= _GamePlayManager.RoomData.gameOrPoint)
                         {
                             recordObject.isOut = true;
                         }
@@ -1865,7 +1865,7 @@ public class ResultScreenManager : MonoBehaviour
             if (float.Parse(GlobalGameManager.instance.GetPlayerPersonalDetails().gamePoints[0]) < float.Parse(_GamePlayManager.RoomData.requireAmountForEntry.ToString()))
             {
                 _GamePlayManager.InGameUiManager.ShowMessage("You don't have enough coins to Replay the game.");
-                isReplay = false;
+                isReplay = wishToReplay = false;
             }
         }
         isReplayActionTaken = true;
@@ -1894,8 +1894,8 @@ public class ResultScreenManager : MonoBehaviour
         {
             replayPopUp.SetActive(isShow);
             // Showing the pop-up resets the wish to false, so the rematch only happens after the
-            // user picks it.
-            wishToReplay = !isShow;
+            // user picks it; hiding it keeps the user's choice.
+            wishToReplay = !isShow && wishToReplay;
             if (isShow)
             {
                 _GamePlayManager.InGameManager.isClickedOnRematched = wishToReplay;

@@ -243,7 +243,7 @@ namespace Rummy.Tests
             send.SendCards();
 
             Game.Until(() => IsOpen(InGameScreens.ResultScreen) && ResultRows().Count == 2, "the result", 300);
-            Assert.Contains(ResultRows(), r => r.name == Me.GetPlayerData().userName && r.message == "Wrong Show" && r.points == "80");
+            Assert.Contains(ResultRows(), r => r.name == Me.GetPlayerData().userName && r.message == "Wrong Show" && r.points == "+80");
             // the server scored the groups as they were submitted
             WinnersRecord mine = Ui.Field<List<WinnersRecord>>(UnityEngine.Object.FindObjectOfType<ResultScreenManager>(), "winnersList")
                 .Single(w => w.playerData.userId == GlobalGameManager.USER_ID);
@@ -266,7 +266,7 @@ namespace Rummy.Tests
             Game.Until(() => Me.IsDrop() && Settled(), "the drop");
             Assert.True(Me.GetCards().Max(c => c.transform.position.x) - Me.GetCards().Min(c => c.transform.position.x) < 2, "the hand is folded");
             Game.Until(() => IsOpen(InGameScreens.ResultScreen) && ResultRows().Count == 2, "the result", 300);
-            Assert.Contains(ResultRows(), r => r.name == Me.GetPlayerData().userName && r.message == "First-Drop" && r.points == "20");
+            Assert.Contains(ResultRows(), r => r.name == Me.GetPlayerData().userName && r.message == "First-Drop" && r.points == "+20");
             Game.NoExceptions();
         }
 
@@ -283,7 +283,7 @@ namespace Rummy.Tests
                 Confirm();
                 Game.Until(() => IsOpen(InGameScreens.ResultScreen) && ResultRows().Count == 2, "the result of deal " + deal, 300);
                 var rows = ResultRows();
-                Assert.Contains(rows, r => r.name == Me.GetPlayerData().userName && r.message == "First-Drop" && r.points == "20");
+                Assert.Contains(rows, r => r.name == Me.GetPlayerData().userName && r.message == "First-Drop" && r.points == "+20");
                 Assert.Contains(rows, r => r.name != Me.GetPlayerData().userName && r.message == "Winner");
                 if (deal == 1)
                 {
