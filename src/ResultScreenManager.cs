@@ -922,9 +922,9 @@ public class ResultScreenManager : MonoBehaviour
             jokerImage.sprite = jokerCard.cardsSprite;
         }
 
-        // If the row count already equals the record count, the rows are not built again; the
-        // joker image is still updated above.
-        if (winnersList.Count == container.childCount)
+        // After the second message (the one that counts a win), if the row count already equals
+        // the record count, the rows are not built again; the joker image is still updated above.
+        if (winnersList.Count == container.childCount && counter > 2)
         {
             return;
         }
