@@ -20,6 +20,14 @@ public class AnimatableObject : MonoBehaviour
 
     public bool isText;
 
+    // The rest scale, kept from Awake, because a SCALE hide leaves the object at zero scale.
+    private Vector3 orignalScale;
+
+    private void Awake()
+    {
+        orignalScale = transform.localScale;
+    }
+
     public void Animate(bool isShowStartAnimation)
     {
         if (isShowStartAnimation)
@@ -57,7 +65,7 @@ public class AnimatableObject : MonoBehaviour
             case AnimationDirection.SCALE:
                 // For SCALE this variable holds the saved scale, not a position. The scale is set
                 // to zero and then tweened back to it.
-                localPosition = transform.localScale;
+                localPosition = orignalScale;
                 transform.localScale = Vector3.zero;
                 break;
             case AnimationDirection.FADE:
@@ -68,26 +76,26 @@ public class AnimatableObject : MonoBehaviour
                     Color color = GetText().color;
                     color.a = 0;
                     GetText().color = color;
-                    GetText().DOFade(1, 0);
+                    GetText().DOFade(1, 0.4f);
                 }
                 else
                 {
                     Color color = GetImage().color;
                     color.a = 0;
                     GetImage().color = color;
-                    GetImage().DOFade(1, 0);
+                    GetImage().DOFade(1, 0.4f);
                 }
                 return;
         }
 
         if (animationDirection == AnimationDirection.SCALE)
         {
-            transform.DOScale(localPosition, 0).SetEase(Ease.OutBack);
+            transform.DOScale(localPosition, 0.4f).SetEase(Ease.OutBack);
         }
         else
         {
             transform.localPosition = localPosition;
-            transform.DOLocalMove(orignalPos, 0).SetEase(Ease.OutBack, 0.8f);
+            transform.DOLocalMove(orignalPos, 0.4f).SetEase(Ease.OutBack, 0.8f);
 
         }
     }
