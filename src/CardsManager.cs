@@ -741,7 +741,8 @@ public class CardsManager : MonoBehaviour
                 }
                 else
                 {
-                    // An empty pile can trigger a reshuffle of the stack.
+                    // A reshuffle needs a discard to keep in view, so an empty pile leaves the
+                    // stack as it is.
                     CheckAvailableCardsInDeck();
                     Debug.LogError("Null reference exception no card available in discarded card .");
                 }
@@ -1341,10 +1342,10 @@ public class CardsManager : MonoBehaviour
 
     public void CheckAvailableCardsInDeck()
     {
-        // A reshuffle only happens offline, when fewer than 8 cards are left in the stack and the
-        // local user holds the turn. The top discard stays in view; every other discarded card is
-        // shuffled back under the stack.
-        if (GlobalGameManager.instance.GetGameMode() == GameMode.OFFLINE && isShuffling == false && closeCardsList.Count() < 8 && _GamePlayManager.InGameManager.GetCurrentTurn() == GlobalGameManager.USER_ID)
+        // A reshuffle only happens offline, when fewer than 8 cards are left in the stack, the
+        // local user holds the turn and a discard is there to keep. The top discard stays in view;
+        // every other discarded card is shuffled back under the stack.
+        if (GlobalGameManager.instance.GetGameMode() == GameMode.OFFLINE && isShuffling == false && closeCardsList.Count() < 8 && openCardsList.Count() > 0 && _GamePlayManager.InGameManager.GetCurrentTurn() == GlobalGameManager.USER_ID)
         {
             _GamePlayManager.Timer.PauseTimer();
             _GamePlayManager.DragHandller.ToggleDragging(false);
