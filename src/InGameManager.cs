@@ -427,6 +427,7 @@ public class InGameManager : MonoBehaviour {
 
     IEnumerator WaitAndShowShuffleCardAnimation()
     {
+        isShuffleAnimationRunning = true;
         float animationTime = 0.3f;
         GameObject stack = Instantiate(tableCards[0], Vector3.zero, Quaternion.identity);
         stack.transform.position = tableCards[0].transform.position;
@@ -469,7 +470,6 @@ public class InGameManager : MonoBehaviour {
         }
 
         Destroy(stack, animationTime / 2);
-        isShuffleAnimationRunning = true;
         yield return new WaitForSeconds(0.1f);
         for (int i = 0; i < tableCards.Length; i++)
         {
@@ -1497,11 +1497,13 @@ public class InGameManager : MonoBehaviour {
                 if (jsonData["status"].Equals(true))
                 {
                     PlayerPersonalDetails playerPersonalDetails = GlobalGameManager.instance.GetPlayerPersonalDetails();
+                    // UpdateData fills this same stored object, so the old balance is read first.
+                    string prevPoints = playerPersonalDetails.gamePoints[0];
                     playerPersonalDetails.UpdateData(jsonData);
 
                     if (GlobalGameManager.instance.GetGameMode() != GameMode.OFFLINE && _GamePlayManager.RoomData.gameTypeEnum != GameType.POINTS)
                     {
-                        int prevBal = (int)float.Parse(GlobalGameManager.instance.GetPlayerPersonalDetails().gamePoints[0]);
+                        int prevBal = (int)float.Parse(prevPoints);
                         int currentBal = (int)float.Parse(playerPersonalDetails.gamePoints[0]);
                         if (prevBal == currentBal)
                         {
