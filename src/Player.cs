@@ -246,10 +246,10 @@ public class Player : MonoBehaviour
             if (isFound == false)
             {
                 Debug.LogError("adding missing card");
-                // The spawned card is not added to availableCards here.
                 var newCard = Instantiate(_GamePlayManager.InGameManager.cardsPrefab, _GamePlayManager.InGameManager.allCardsParent).GetComponent<Card>();
                 newCard.Init(updatedCards[i], null, false, _GamePlayManager);
                 newCard.transform.position = GetCardSpawnTransform().position;
+                availableCards.Add(newCard);
             }
         }
         if (_GamePlayManager.InGameManager.IsUserBlock() == false)
