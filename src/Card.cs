@@ -270,7 +270,7 @@ public class Card : MonoBehaviour
     public void Move(Vector3 pos, float movingSpeed = 0.3f, bool isAnimate = true) {
         pos.z = GetZPos();
         // The position is stored even when no move happens, so cardInitialPos tracks the latest
-        // target either way.
+        // target either way, unless the card is selected.
         if(transform.position != pos) {
             if(isAnimate) {
                 transform.DOMove(pos, movingSpeed, false).SetEase(animationType);
@@ -383,7 +383,10 @@ public class Card : MonoBehaviour
         Invoke("WaitAndStoreCardPos", delay + 0.1f);
     }
     public void WaitAndStoreCardPos() {
-        cardInitialPos = transform.position;
+        // A selected card sits raised, so its place is not kept as the rest position.
+        if(!isSelectedCard) {
+            cardInitialPos = transform.position;
+        }
     }
 
     public Vector3 GetCardInitialPos() {
