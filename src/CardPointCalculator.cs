@@ -274,14 +274,14 @@ public class CardPointCalculator : MonoBehaviour
         bool isDuplicateIconExist = IsDuplicateIconExist(availableCards);
         bool isAllCardsNumberSame = IsAllCardsNumberSame(availableCards);
 
-        if (!isDuplicateIconExist && isAllCardsNumberSame)
-        {
-            return true;
-        }
-
         if (jokerCount == availableCards.Count)
         {
             return false;
+        }
+
+        if (!isDuplicateIconExist && isAllCardsNumberSame)
+        {
+            return true;
         }
 
         if (jokerCount == (availableCards.Count - 1))
