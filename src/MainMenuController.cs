@@ -1612,6 +1612,9 @@ public class MainMenuController : MonoBehaviour
 					ToggleNetCheckRoutine(true);
 				}
 				DestroyOldScreens(ScreenType.LOADING);
+				// A join waiting for this reply is given up.
+				isLoadInGame = false;
+				currentRoomSelection?.HideLoadingScreen(true);
 			}
 			else
 			{
@@ -1713,6 +1716,8 @@ public class MainMenuController : MonoBehaviour
 				{
 					ShowMessage("Server is not responding please try again later.", null, "OK");
 					DestroyOldScreens(ScreenType.LOADING);
+					isLoadInGame = false;
+					currentRoomSelection?.HideLoadingScreen(true);
 				}
 			}
 		}
@@ -2021,11 +2026,10 @@ public class MainMenuController : MonoBehaviour
 	{
 		Action<RequestType, string, bool, string> OnBalanceFetched = (requestType, serverResponse, isShowErrorMessage, errorMessage) =>
 		{
+			// Re-enabled on every reply, an empty one too, after a 2 second delay.
+			SetRefreshInteractable(true);
 			if (serverResponse.Length > 0)
 			{
-				// Re-enabled only when a reply with content arrives, and then only after a 2
-				// second delay. An empty reply leaves the button disabled.
-				SetRefreshInteractable(true);
 				JsonData jsonResponse = JsonMapper.ToObject(serverResponse);
 				// This handler treats only a success value of "1" as valid, unlike the login
 				// handler above, which checks for "6".

@@ -485,6 +485,28 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
+        [Fact]
+        public void LobbyRefreshWithoutInternetCanBePressedAgain()
+        {
+            LoggedInUser();
+            Button refresh = Ui.Field<Button>(MainMenuController.instance, "refreshButton");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                refresh.onClick.Invoke();
+                Game.Run(3);
+                Assert.True(refresh.interactable);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+            Session.Post("/test/credit", new { userId = GlobalGameManager.USER_ID, amount = 500 });
+            refresh.onClick.Invoke(); // online again: the refresh fetches the balance
+            Game.Until(() => MainMenuController.instance.totalBalanceText.text == "500.00", "the balance");
+            Game.NoExceptions();
+        }
+
         /// <summary>The lobby's login on a restart fails: the branches of its reply.</summary>
         [Theory]
         [InlineData("blocked")]

@@ -154,6 +154,30 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void ACashRoomWhoseBalanceCheckFailsIsNotJoinedByALaterRefresh()
+        {
+            LoggedIn(credit: 100);
+            string login = GameConstants.GAME_URLS[(int)RequestType.Login];
+            GameConstants.GAME_URLS[(int)RequestType.Login] = "http://203.0.113.10:3001/login1"; // the server cannot be reached
+            try
+            {
+                Pick("online", GameType.POINT);
+                Game.Until(() => Ui.Message()?.Contains("Unable to reach the server") == true, "the error message");
+            }
+            finally
+            {
+                GameConstants.GAME_URLS[(int)RequestType.Login] = login;
+            }
+            MessageScript.instance.OnClickOnOk();
+
+            MainMenuController.instance.RefreshBalance(); // the lobby's refresh button, the server reached again
+            Game.Until(() => MainMenuController.instance.totalBalanceText.text == "100.00", "the refreshed balance");
+            Game.Run(3);
+            Assert.Null(Table);
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void ARoundDealsPicksDiscardsAndPlaysTheBotsUntilTheStackIsReshuffled()
         {
             var messages = new HashSet<string>();
