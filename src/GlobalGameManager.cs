@@ -158,11 +158,12 @@ public class GlobalGameManager : MonoBehaviour
 
             PlayerPrefsData.SaveData(PrefsKey.PersonalDetails, JsonUtility.ToJson(playerPersonalDetails));
             PlayerPrefsData.SaveData(PrefsKey.Settings, JsonUtility.ToJson(settingsData));
+            PlayerPrefsData.SaveData(PrefsKey.UserId, 0);
             PlayerPrefsData.SaveAll();
         }
 
-        // Read after the branch, so USER_ID comes from prefs whether or not the stay-logged-in
-        // restore ran.
+        // Read after the branch: the saved user's id after the stay-logged-in restore, else the
+        // guest's 0.
         USER_ID = PlayerPrefsData.GetInt(PrefsKey.UserId);
     }
 
@@ -289,9 +290,9 @@ public class GlobalGameManager : MonoBehaviour
             playerDetails.gamePoints = new string[gamePointsLength];
         }
 
+        playerPersonalDetails = playerDetails;
         UserRecordsUpdated_Event?.Invoke();
 
-        // This serializes the field playerPersonalDetails, not the playerDetails argument.
         // Listeners are notified before the save happens.
         PlayerPrefsData.SaveData(PrefsKey.PersonalDetails, JsonUtility.ToJson(playerPersonalDetails));
     }

@@ -185,6 +185,7 @@ namespace Rummy.Tests
                 Open(RegistrationScreens.LOGIN);
                 Assert.Equal("Guest", Player.userName);
                 Assert.False(Player.IsOtpVerified);
+                Assert.Equal(0, GlobalGameManager.USER_ID); // the guest's requests name no account
             }
             Game.NoExceptions();
         }
