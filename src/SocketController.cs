@@ -121,6 +121,8 @@ public class SocketController : MonoBehaviour
     
     private void ReConnect()
     {
+        if (socketManager != null)
+            socketManager.Close();
         socketManager = null;
         BestHTTP.SocketIO.SocketOptions options = new BestHTTP.SocketIO.SocketOptions();
         options.Timeout = new TimeSpan(0, 0, 4);

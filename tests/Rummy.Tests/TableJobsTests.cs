@@ -393,6 +393,24 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void ResumingTwiceWhileReconnectingKeepsOneConnection()
+        {
+            LoggedIn();
+            var t = PlayCash(GameType.POINT);
+            Running(t);
+            PlayerLoopStandIn.SendApplicationMessage("OnApplicationPause", true); // the player switches away and back
+            PlayerLoopStandIn.SendApplicationMessage("OnApplicationPause", false);
+            var first = Ui.Field<BestHTTP.SocketIO.SocketManager>(t.SocketController, "socketManager");
+            PlayerLoopStandIn.SendApplicationMessage("OnApplicationPause", true); // and again, before that connection is up
+            PlayerLoopStandIn.SendApplicationMessage("OnApplicationPause", false);
+            Assert.NotSame(first, Ui.Field<BestHTTP.SocketIO.SocketManager>(t.SocketController, "socketManager"));
+            Game.Until(() => t.SocketController.GetSocketState() == SocketState.Game_Running, "the table restored", Slow);
+            Game.Run(2);
+            Assert.False(first.Socket.IsOpen); // the earlier attempt was closed, not left to connect beside the new one
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void ASecondSessionOfTheSameUserGetsForceLeft()
         {
             int me = LoggedIn();
