@@ -228,12 +228,16 @@ public class NativeFunctionalityIntegration : MonoBehaviour
         imageTexture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         // Apply the changes
         imageTexture.Apply();
+        if (myImage != null)
+        {
+            Destroy(myImage);
+        }
         myImage = imageTexture;
     }
 
     public void PlayVideoFromURL(string m_videoURL)
     {
-        NPBinding.MediaLibrary.PlayYoutubeVideo("z4UDNzXD3qA", PlayVideoFinished);
+        NPBinding.MediaLibrary.PlayVideoFromURL(URL.URLWithString(m_videoURL), PlayVideoFinished);
     }
 
     private void PlayVideoFinished(VoxelBusters.NativePlugins.ePlayVideoFinishReason _reason)

@@ -1,4 +1,4 @@
-// Stand-in for the VoxelBusters native plug-ins' demo base class and the types the demo scripts name, written for this project.
+// Stand-in for the VoxelBusters native plug-ins' demo base class and the types the demo scripts and the game name (URL), written for this project.
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins.Demo
@@ -15,4 +15,11 @@ namespace VoxelBusters.NativePlugins.Common
 namespace VoxelBusters.Utility
 {
     public class GUIScrollView { }
+
+    /// <summary>A URL as the plug-in's media calls take it.</summary>
+    public struct URL
+    {
+        public string URLString;
+        public static URL URLWithString(string _URLString) => new URL { URLString = _URLString };
+    }
 }

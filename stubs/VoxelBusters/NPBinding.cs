@@ -93,9 +93,9 @@ namespace VoxelBusters.NativePlugins
             PlayerLoopStandIn.Post(() => _onCompletion?.Invoke(reason, image));
         }
 
-        public void PlayYoutubeVideo(string _videoID, PlayVideoCompletion _onCompletion)
+        public void PlayVideoFromURL(VoxelBusters.Utility.URL _URL, PlayVideoCompletion _onCompletion)
         {
-            Debug.Log("Video: https://www.youtube.com/watch?v=" + _videoID);
+            Debug.Log("Video: " + _URL.URLString);
             PlayerLoopStandIn.Post(() => _onCompletion?.Invoke(ePlayVideoFinishReason.PLAYBACK_ENDED));
         }
     }
