@@ -155,7 +155,7 @@ public class ActiveOffersManager : MonoBehaviour
 
             yield return www;
 
-            if (www.texture != null)
+            if (string.IsNullOrEmpty(www.error) && www.texture != null)
             {
                 // Copied into a fresh RGBA32 texture without mipmaps before the request is
                 // disposed.

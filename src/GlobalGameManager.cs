@@ -309,12 +309,18 @@ public class GlobalGameManager : MonoBehaviour
     public void SetSettingsData(SettingsData settings)
     {
         int settingsLength = Enum.GetNames(typeof(SettingsType)).Length;
-        // A settings array that is missing or shorter than the enum is replaced with an all-false
-        // array before it is stored.
+        // A settings array that is missing or shorter than the enum is replaced with a full-length
+        // array before it is stored: the saved values are kept and the missing ones are on, as
+        // the defaults are.
         if (settings.settings == null || settings.settings.Length < settingsLength)
         {
             Debug.LogError("Null Reference exception storing null value... settingsLength");
+            bool[] savedSettings = settings.settings ?? new bool[0];
             settings.settings = new bool[settingsLength];
+            for (int i = 0; i < settingsLength; i++)
+            {
+                settings.settings[i] = i < savedSettings.Length ? savedSettings[i] : true;
+            }
         }
         settingsData = settings;
         PlayerPrefsData.SaveData(PrefsKey.Settings, JsonUtility.ToJson(settingsData));

@@ -46,7 +46,7 @@ public class GuideManager : MonoBehaviour
         {
             for (int i = 0; i < scrollBarValues.Count-1; i++)
             {
-                if (CloseEnoughForMe(scrollbar.value, scrollBarValues[i]))
+                if (CloseEnoughForMe(value, scrollBarValues[i]))
                 {
                     ActiveThisIndicator(i);
                     break;
