@@ -158,7 +158,7 @@ namespace Rummy.Tests
         {
             LoggedIn(credit: 100);
             string login = GameConstants.GAME_URLS[(int)RequestType.Login];
-            GameConstants.GAME_URLS[(int)RequestType.Login] = "http://203.0.113.10:3001/login1"; // the server cannot be reached
+            GameConstants.GAME_URLS[(int)RequestType.Login] = "http://127.0.0.1:9/login1"; // nothing answers there
             try
             {
                 Pick("online", GameType.POINT);
