@@ -497,8 +497,8 @@ public class GlobalGameManager : MonoBehaviour
             {
                 Debug.LogWarning("Instantiating game scene === " + TableID);
             }
-            // The prefab is instantiated even when TableID is already registered, and in that case
-            // the existing holder's object is returned rather than the new one.
+            // The prefab is instantiated even when TableID is already registered; in that case the
+            // new one is destroyed and the existing holder's object is returned.
             previousScene = Instantiate(gameScensPrefabs[(int)gameScene], size, Quaternion.identity);
             if (currentScene == GameScenes.MainMenu)
             {
@@ -525,6 +525,7 @@ public class GlobalGameManager : MonoBehaviour
                             {
                                 Scenes.MinimizeScreen(sceneHolder);
                             }
+                            Destroy(previousScene);
                             return sceneHolder.sceneObject;
                         }
                     }

@@ -18,10 +18,11 @@ namespace Rummy.Tests
         public PracticeTests(ServerFixture server) => this.server = server;
 
         /// <summary>A user signed up over REST and verified with the texted OTP, logged in on a new app's LOGIN screen.</summary>
-        void LoggedIn()
+        void LoggedIn(double cash = 0)
         {
             string mobile = "96" + (++users).ToString("D8");
-            Session.SignUp(server, mobile, "Practice" + users, "q" + mobile + "@mail.co");
+            int id = (int)Session.SignUp(server, mobile, "Practice" + users, "q" + mobile + "@mail.co").signUp["lastId"];
+            if (cash > 0) Session.Post("/test/credit", new { userId = id, amount = cash });
             Session.LogInAs(mobile);
         }
 
@@ -339,6 +340,23 @@ namespace Rummy.Tests
             Assert.Equal("20|First-Drop|", Row(Me.GetPlayerData().userName));
             Assert.Equal(1f, RowOf(Bot).Find("Name").GetComponent<Text>().color.a); // the winner's name is drawn
             Assert.NotEqual(RowOf(Bot).GetComponent<Image>().color, RowOf(Me.GetPlayerData().userName).GetComponent<Image>().color); // and the winner's row stands out
+            Game.NoExceptions();
+        }
+
+        [Fact]
+        public void ReplayAfterAPracticeGameReloadsTheSameTable()
+        {
+            LoggedIn(cash: 500); // a replay needs the room's entry in the wallet
+            Practice(GameType.POINT);
+            GamePlayManager table = Table;
+            MyTurn();
+            table.InGameUiManager.HandleUiEvents(InGameUiEvents.Drop);
+            Confirm();
+            Game.Until(() => table.ResultManager != null && table.ResultManager.replayPopUp.activeSelf, "the replay pop-up", 60);
+            table.ResultManager.OnClickOnReplayPopUp(true);
+            Game.Until(() => table.ResultManager == null, "the countdown's end", 60);
+            Game.Run(1); // the table reloads
+            Assert.Same(table, Assert.Single(Object.FindObjectsOfType<GamePlayManager>()));
             Game.NoExceptions();
         }
 
