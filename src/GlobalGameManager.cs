@@ -609,6 +609,10 @@ public class GlobalGameManager : MonoBehaviour
             return;
         }
         var fetchedSceneObject = Scenes.GetGameScene(previousId);
+        if (fetchedSceneObject == null)
+        {
+            return;
+        }
         // The entry is re-keyed under the new id, and listeners get both ids so they can update
         // their own references.
         Scenes?.Remove(previousId);
