@@ -19,9 +19,10 @@ public class SmallTable : MonoBehaviour
     private void Awake()
     {
         // Subscribed in Awake and removed in OnDestroy so a destroyed thumbnail never receives
-        // timer or maximize events.
+        // timer, maximize or table id events.
         GlobalGameManager.PlayerTurnTimer_Event += PlayerTurnTimerFound;
         GlobalGameManager.TableMaximized_Event += OnTableMaximized;
+        GlobalGameManager.TableIDUpdated_Event += OnTableIDUpdated;
     }
 
     public void Init(GamePlayManager.SerializableData table,bool isOnTable)
@@ -31,8 +32,8 @@ public class SmallTable : MonoBehaviour
 
         tableButton = GetComponent<Button>();
         tableButton.onClick.AddListener(delegate () {
-            // change scenes
-            GlobalGameManager.instance.ChangeGameScene(table.socketTableID,true, table);
+            // change scenes; tableId follows a later id change of the table
+            GlobalGameManager.instance.ChangeGameScene(tableId,true, table);
         });
 
         tableId = table.socketTableID;
@@ -50,6 +51,7 @@ public class SmallTable : MonoBehaviour
     {
         GlobalGameManager.PlayerTurnTimer_Event -= PlayerTurnTimerFound;
         GlobalGameManager.TableMaximized_Event -= OnTableMaximized;
+        GlobalGameManager.TableIDUpdated_Event -= OnTableIDUpdated;
     }
 
     private void PlayerTurnTimerFound(string mTableID, int userId, int time)

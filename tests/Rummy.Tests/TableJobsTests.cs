@@ -161,8 +161,13 @@ namespace Rummy.Tests
             var t = PlayCash(GameType.POINT);
             string first = null;
             Game.Until(() => (first = t.SocketController.GetTableId()).Length > 0, "the table id", Slow);
+            Transform thumbs = Ui.Field<Transform>(t.InGameUiManager, "smallTableContainer");
+            string[] Thumbs() => Enumerable.Range(0, thumbs.childCount).Select(i => thumbs.GetChild(i).name).ToArray();
+            Game.Until(() => Thumbs().Contains(first), "the table's thumbnail", Slow);
             ReplayPopUp(t).OnClickOnReplayPopUp(true);
             Game.Until(() => t.InGameManager.isRestartMatch, "reMatchDetails with the bot and me", Slow);
+            Game.Until(() => t.TableID != first && t.TableID.Length > 0, "the new match's id", Slow);
+            Assert.Equal(new[] { t.TableID }, Thumbs().Distinct()); // the thumbnail follows the new id at once
             Game.Until(() => t.SocketController.GetTableId() != first && t.SocketController.GetTableId().Length > 0, "the new match", Slow);
             Running(t);
             Assert.Single(Tables);
