@@ -34,6 +34,8 @@ public class InGameMessageScript : MonoBehaviour {
         descText.text = message;
         okButtonText.text = okButtonMessageText;
         okButtonCallBackMethod = callBackMethod;
+        yesButtonCallbackMethod = null;
+        noButtonCallBackMethod = null;
     }
     public void ShowDualButtonPopUp(string message, Action clickYes, Action clickNo, string yesText, string noText, string head) {
         singleButtonPopUp.SetActive(false);
@@ -42,6 +44,7 @@ public class InGameMessageScript : MonoBehaviour {
         descText.text = message;
         yesButtonCallbackMethod = clickYes;
         noButtonCallBackMethod = clickNo;
+        okButtonCallBackMethod = null;
 
         // An empty label keeps the text the button already has, so callers pass "" to use the
         // default wording.
@@ -64,14 +67,17 @@ public class InGameMessageScript : MonoBehaviour {
         // The X button counts as No when a No callback is set; the early return stops the OK
         // callback from also running.
         if (noButtonCallBackMethod != null) {
-            noButtonCallBackMethod();
-            // Cleared after the call, so a second click does not run the same callback again.
+            Action noCallBack = noButtonCallBackMethod;
+            // Cleared before the call, so a second click does not run the same callback again
+            // and a popup that the callback shows keeps its own callback.
             noButtonCallBackMethod = null;
+            noCallBack();
             return;
         }
         if (okButtonCallBackMethod != null) {
-            okButtonCallBackMethod();
+            Action okCallBack = okButtonCallBackMethod;
             okButtonCallBackMethod = null;
+            okCallBack();
         }
     }
     public void OnClickOnOk() {
@@ -79,24 +85,27 @@ public class InGameMessageScript : MonoBehaviour {
         DestroyScreen();
 
         if (okButtonCallBackMethod != null) {
-            okButtonCallBackMethod();
+            Action okCallBack = okButtonCallBackMethod;
             okButtonCallBackMethod = null;
+            okCallBack();
         }
     }
     public void OnClickOnYes() {
         SoundManager.instance.PlayClickSound();
         DestroyScreen();
         if (yesButtonCallbackMethod != null) {
-            yesButtonCallbackMethod();
+            Action yesCallBack = yesButtonCallbackMethod;
             yesButtonCallbackMethod = null;
+            yesCallBack();
         }
     }
     public void OnClickOnNo() {
         SoundManager.instance.PlayClickSound();
         DestroyScreen();
         if (noButtonCallBackMethod != null) {
-            noButtonCallBackMethod();
+            Action noCallBack = noButtonCallBackMethod;
             noButtonCallBackMethod = null;
+            noCallBack();
         }
     }
     /*  Screen Instance is destroying on this method.
