@@ -163,7 +163,7 @@ public class ScreenScript : MonoBehaviour
         isAnimatingScreen = false;
 
         // Use this to check with cards
-        if (_GamePlayManager.InGameUiManager != null)
+        if (_GamePlayManager != null && _GamePlayManager.InGameUiManager != null)
         {
             _GamePlayManager.InGameUiManager.CheckCardsOnUI();
         }
