@@ -98,6 +98,10 @@ public class GameScenesClass
                 // Uses the indexer rather than Add because the id may already be present.
                 activeTables[id] = gamePlayManager;
             }
+            else
+            {
+                activeTables.Remove(id);
+            }
         }
     }
 
@@ -436,13 +440,16 @@ public class SceneHolder
     /// <param name="gm">gm is GameObject type parameter.</param>
     public void UpdateGameObject(GameObject gm)
     {
-        // Unlike the constructor, this does not write id into the new object's TableID.
+        // Like the constructor, this writes id into the new object's TableID.
         if (sceneObject != null)
         {
             UnityEngine.Object.Destroy(sceneObject);
         }
 
         sceneObject = gm;
+
+        if (sceneObject.GetComponent<GamePlayManager>() != null)
+            sceneObject.GetComponent<GamePlayManager>().TableID = id;
     }
 
     /// <summary>
