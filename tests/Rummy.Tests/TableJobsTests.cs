@@ -262,6 +262,40 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
+        [Fact]
+        public void AfterARestartReopeningOneOfTwoTablesKeepsTheOtherStored()
+        {
+            var (mobile, me) = NewUser(500);
+            string device = Game.NewDataDir();
+            Game.Start(device);
+            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
+            GameObject login = Ui.Screen(RegistrationScreens.LOGIN);
+            login.transform.Find("ToggleStayLogin").GetComponent<Toggle>().isOn = true; // logged in again at the next start
+            Ui.Type(login, "EmailId", mobile);
+            Ui.Type(login, "Password", "secret1");
+            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
+            Game.Until(Session.InMainMenu, "the main menu");
+            Game.Run(0.5f);
+            var first = PlayCash(GameType.POINT);
+            Running(first);
+            var second = AddTable(first, GameType.DEAL);
+            Running(second);
+            Game.Until(() => RunningGames(me).Count == 2, "both running tables stored", Slow);
+            string firstId = first.TableID;
+
+            Game.Start(device); // the app starts again, logged in; the lobby lists both tables
+            Game.Until(Session.InMainMenu, "the main menu");
+            Transform list = Ui.Field<Transform>(ActiveTablesManager.Instance, "container");
+            Game.Until(() => list.childCount == 2, "two rows", Slow);
+            Assert.Equal(firstId, list.GetChild(0).name);
+            list.GetChild(0).GetComponent<Button>().onClick.Invoke(); // reopens the first table, which stores the running tables again
+            Game.Until(() => Tables.Length == 1 && Tables[0].SocketController.GetSocketState() == SocketState.Game_Running, "the first table again", Slow);
+            Game.Run(3);
+            Session.Settle();
+            Assert.Equal(2, RunningGames(me).Count); // the second table can still be reopened
+            Game.NoExceptions();
+        }
+
         static System.Collections.Generic.Dictionary<string, object> Map(params (string k, object v)[] kv) => kv.ToDictionary(x => x.k, x => x.v);
 
         /// <summary>The friends-mode table's screen, once its Start ran.</summary>
