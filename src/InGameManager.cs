@@ -3482,6 +3482,8 @@ public class InGameManager : MonoBehaviour {
         FlushGameData(true);
         yield return new WaitForSeconds(0.2f);
         GlobalGameManager.instance.LoadScene(GameScenes.GamePlay, gamePlayManager.TableID, gamePlayManager.RoomData);
+        // The table's id is registered, so LoadScene hands this same table back: its new match starts here.
+        gamePlayManager.InGameManager.StartLoadingOfflineGame();
     }
 
     public void DestroyAllCards()

@@ -357,6 +357,8 @@ namespace Rummy.Tests
             Game.Until(() => table.ResultManager == null, "the countdown's end", 60);
             Game.Run(1); // the table reloads
             Assert.Same(table, Assert.Single(Object.FindObjectsOfType<GamePlayManager>()));
+            Game.Until(() => Me != null && Me.GetCards().Count == 13, "the new match's deal on that table");
+            Game.Run(20); // its turns run
             Game.NoExceptions();
         }
 
