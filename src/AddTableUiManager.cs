@@ -335,11 +335,21 @@ public class AddTableUiManager : MonoBehaviour
 
         yield return null;
 
-        // Index 0 is used for both players and sub-room, which assumes each list has at least one
-        // entry; with no rooms, availablePlayersCount[0] throws.
-        OnSelectPlayers(0);
+        // Index 0 is used for both players and sub-room; the sub-room index may still point into an
+        // earlier type's longer list, so it starts at 0 too. With no rooms (offline mode, or before
+        // the server reply) there is nothing to select, no entry fee and no room, and Play is off.
+        currentSubRoomIndex = 0;
+        if (currentRooms.Count > 0)
+        {
+            OnSelectPlayers(0);
 
-        OnSelectSubRoom(0);
+            OnSelectSubRoom(0);
+        }
+        else
+        {
+            availableEntryAmounts.Clear();
+            SetPlayButtonInteractable();
+        }
         yield return null;
 
         CheckForTabs();
@@ -429,7 +439,7 @@ public class AddTableUiManager : MonoBehaviour
         currentPlayersIndex = index;
 
         // availableSubGameTypes is never null after the coroutine sets it, so this indexes by
-        // currentSubRoomIndex, which may still point into an earlier type's list on first call.
+        // currentSubRoomIndex, which the coroutine resets to 0 before the first call.
         SubGameTypeAddTable selectedSubGameType = ((availableSubGameTypes != null) ? availableSubGameTypes[currentSubRoomIndex]:null);
 
         availableEntryAmounts = GetListOfAvailableEntryAmounts(currentRooms, availablePlayersCount[currentPlayersIndex], selectedSubGameType);
@@ -443,8 +453,8 @@ public class AddTableUiManager : MonoBehaviour
     {
 
         // The fee index comes from the slider and must be in range for the current fee list;
-        // InitiateSliderValues resets it to 0 before this runs.
-        currentRoom = GetRoomFromList(currentRooms, availablePlayersCount[currentPlayersIndex], availableEntryAmounts[currentEntryFeeIndex], availableSubGameTypes[currentSubRoomIndex]);
+        // InitiateSliderValues resets it to 0 before this runs. No fee means no room.
+        currentRoom = availableEntryAmounts.Count == 0 ? null : GetRoomFromList(currentRooms, availablePlayersCount[currentPlayersIndex], availableEntryAmounts[currentEntryFeeIndex], availableSubGameTypes[currentSubRoomIndex]);
         playButton.interactable = currentRoom != null;
     }
 
@@ -474,12 +484,13 @@ public class AddTableUiManager : MonoBehaviour
 
     private void InitiateSliderValues()
     {
-        if (availableEntryAmounts == null)
+        // An empty list (no room for this player count and sub-type) leaves the slider as it was.
+        if (availableEntryAmounts == null || availableEntryAmounts.Count == 0)
             return;
 
         valueSlider.minValue = 0;
         // Slider steps over list indices 0..Count-1, not fee amounts; e.g. fees [10, 50, 100] give
-        // a range 0..2 with labels 10 and 100. An empty list makes index 0 throw.
+        // a range 0..2 with labels 10 and 100.
         valueSlider.maxValue = availableEntryAmounts.Count - 1;
 
 

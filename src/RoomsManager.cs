@@ -165,7 +165,7 @@ public class RoomsManager : MonoBehaviour
         else { ShowSliderWindow(false); }
 
         // Must run before the button builders and OnSelectPlayers(0), which index these lists;
-        // with no rooms they are empty and index 0 throws.
+        // with no rooms they are empty and nothing is selected below.
         availablePlayersCount = GetListOfAvailablePlayersCount(currentRooms);
         availableSubGameTypes = GetListOfAvailableSubGameTypes(currentRooms);
         yield return null;
@@ -174,20 +174,32 @@ public class RoomsManager : MonoBehaviour
         InitiateSubRoomTypeSelection(mGameType);
         yield return null;
         // Players first, then sub room: both selectors rebuild the fee list from the current index
-        // of the other, and currentSubRoomIndex is still whatever an earlier call left.
-        OnSelectPlayers(0);
-        OnSelectSubRoom(0);
+        // of the other, so both start at 0, as an earlier type's longer lists may have left them.
+        // With no rooms (none of this type, or the list has not arrived or failed) there is no fee
+        // and no room, and Play is off.
+        currentPlayersIndex = 0;
+        currentSubRoomIndex = 0;
+        if (currentRooms.Count > 0)
+        {
+            OnSelectPlayers(0);
+            OnSelectSubRoom(0);
+        }
+        else
+        {
+            availableEntryAmounts.Clear();
+            SetPlayButtonInteractable();
+        }
 
         yield return null;
 
-        headingText.text = currentRoom.gameTypeEnum == GameType.POINT
+        headingText.text = mGameType == GameType.POINT
             ? "Point Rummy"
-            : currentRoom.gameTypeEnum == GameType.POOL
+            : mGameType == GameType.POOL
                 ? "Pool Rummy"
                 : "Deal Rummy";
 
         // Relies on the enum order POINT, DEAL, POOL matching the order of headingSprites.
-        headingImage.sprite = headingSprites[(int) currentRoom.gameTypeEnum];
+        headingImage.sprite = headingSprites[(int) mGameType];
 
 
         CheckForTabs();
@@ -254,7 +266,8 @@ public class RoomsManager : MonoBehaviour
 
     private void InitiateSliderValues()
     {
-        if (availableEntryAmounts == null)
+        // An empty list (no room for this seat count and sub type) leaves the slider as it was.
+        if (availableEntryAmounts == null || availableEntryAmounts.Count == 0)
         {
             return;
         }
@@ -325,7 +338,7 @@ public class RoomsManager : MonoBehaviour
         {
             Debug.Log(currentPlayersIndex + " true");
             // Stepping stops at both ends of the list instead of wrapping around.
-            if (currPlCount == availablePlayersCount.Count - 1) { return; }
+            if (currPlCount >= availablePlayersCount.Count - 1) { return; }
 
             currentPlayersIndex++;
         }
@@ -352,7 +365,7 @@ public class RoomsManager : MonoBehaviour
         var currGamCount = currentSubRoomIndex;
         if (isPlus)
         {
-            if (currGamCount == availableSubGameTypes.Count - 1) { return; }
+            if (currGamCount >= availableSubGameTypes.Count - 1) { return; }
 
             currentSubRoomIndex++;
         }
@@ -374,10 +387,12 @@ public class RoomsManager : MonoBehaviour
 
     private void SetPlayButtonInteractable()
     {
-        // Null when no room has this exact seat, fee and sub type mix, and that is what disables
-        // Play.
-        currentRoom = GetRoomFromList(currentRooms, availablePlayersCount[currentPlayersIndex],
-            availableEntryAmounts[currentEntryFeeIndex], availableSubGameTypes[currentSubRoomIndex]);
+        // Null when no room has this exact seat, fee and sub type mix, or no fee at all, and that
+        // is what disables Play.
+        currentRoom = availableEntryAmounts.Count == 0
+            ? null
+            : GetRoomFromList(currentRooms, availablePlayersCount[currentPlayersIndex],
+                availableEntryAmounts[currentEntryFeeIndex], availableSubGameTypes[currentSubRoomIndex]);
 
         playButton.interactable = currentRoom != null;
     }

@@ -47,6 +47,7 @@ for (const p of [2, 6]) for (const v of [0.25, 0.5, 1, 5]) room('Point', 'Point 
 for (const d of [2, 3]) for (const fee of [10, 50, 100]) room('Deal', 'Deal ' + d, d, fee, 2, 'Both');
 for (const [limit, drops] of [[101, [20, 40]], [201, [25, 50]]])
   for (const p of [2, 6]) for (const fee of [10, 50, 100]) room('Pool', 'Pool ' + limit, limit, fee, p, fee === 100 ? 'Private' : 'Both', drops);
+room('Pool', 'Pool 101', 101, 10, 4, 'Both'); // a seat count that only one pool limit has
 
 module.exports = { users, getUser, adjust, addTransaction, addGameHistory, progress, rooms, speed, wait, later,
   transactions, history, newId, now };

@@ -200,6 +200,22 @@ namespace Rummy.Tests
         }
 
         [Fact]
+        public void ThePickerOfAnotherTableHasNoRoomsAtAPracticeTable()
+        {
+            LoggedIn();
+            Practice(GameType.POINT);
+            Table.InGameUiManager.HandleUiEvents(InGameUiEvents.AddTable);
+            Game.Until(() => Table.InGameUiManager.IsScreenActive(InGameScreens.AddTable), "the room picker on the table");
+            Game.Run(0.1f);
+            var picker = Table.InGameUiManager.GetScreen(InGameScreens.AddTable).GetComponent<AddTableUiManager>();
+            picker.SelectGameType((int)GameType.POINT); // no rooms come in offline mode
+            Game.Run(0.5f);
+            Assert.False(Ui.Field<Button>(picker, "playButton").interactable);
+            Assert.False(picker.sliderWindow.activeSelf);
+            Game.NoExceptions();
+        }
+
+        [Fact]
         public void TheTurnTimerMissesTurnsAndThreeMissesDropThePlayer()
         {
             LoggedIn();

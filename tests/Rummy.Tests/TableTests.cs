@@ -140,6 +140,46 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
+        /// <summary>The picker's button of a seat count or sub type, by its text.</summary>
+        static Button Choice(RoomsManager rooms, string container, string text)
+        {
+            Transform buttons = Ui.Field<Transform>(rooms, container);
+            return Enumerable.Range(0, buttons.childCount).Select(i => buttons.GetChild(i).GetComponent<Button>())
+                .First(b => b.GetComponentInChildren<Text>(true).text == text);
+        }
+
+        [Fact]
+        public void ThePickerTakesATypeBeforeTheRoomListAndSeatsWithoutRoomsOfTheSubType()
+        {
+            LoggedIn();
+            Ui.Screen(ScreenType.MAIN_MENU).GetComponent<MainMenuScreen>().OnClickOnButton("offline");
+            Game.Until(() => Ui.IsOpen(ScreenType.ROOM_TYPE_SELECTION), "the room picker");
+            var rooms = Ui.Screen(ScreenType.ROOM_TYPE_SELECTION).GetComponent<RoomsManager>();
+            Button play = Ui.Field<Button>(rooms, "playButton");
+            Assert.Empty(Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails")); // a tab tapped before the room list came
+            rooms.InitSubRoomSelection((int)GameType.DEAL);
+            Game.Run(0.5f);
+            Assert.Equal("Deal Rummy", rooms.headingText.text);
+            Assert.False(play.interactable);
+
+            Game.Until(() => Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
+            rooms.InitSubRoomSelection((int)GameType.POOL);
+            Game.Run(0.5f);
+            Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke();
+            Choice(rooms, "playersContainer", "4").onClick.Invoke(); // 4 seats only at Pool 101
+            Assert.False(play.interactable);
+            Choice(rooms, "subTypeContainer", "Pool 101").onClick.Invoke();
+            Assert.True(play.interactable);
+            Assert.Equal((4, 101f), (Ui.Field<RoomData>(rooms, "currentRoom").players, Ui.Field<RoomData>(rooms, "currentRoom").gameOrPoint));
+
+            Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke(); // the later sub type, then a type with one
+            rooms.InitSubRoomSelection((int)GameType.POINT);
+            Game.Run(0.5f);
+            Assert.Equal("Point Rummy", rooms.headingText.text);
+            Assert.True(play.interactable);
+            Game.NoExceptions();
+        }
+
         [Fact]
         public void ACashRoomWithoutFundsIsRefusedAndOffersAddCash()
         {
