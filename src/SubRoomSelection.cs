@@ -106,8 +106,8 @@ public class SubRoomSelection : MonoBehaviour
         }
 
         Debug.Log("playerCount at 0 = " + rooms[0].players);
-        // Passing isInit true also selects the first pool or deal sub-type, which may replace
-        // rooms[0] with a better matching room.
+        // Passing isInit true also selects rooms[0]'s own pool or deal sub-type (101 or 201, Bo2
+        // or Bo3), so a player-count switch through SelectPlayers keeps it.
         SetCurrentRoom(rooms[0], true);
 
         // The second player-count button is hidden for deal rooms in online mode; offline leaves
@@ -148,11 +148,11 @@ public class SubRoomSelection : MonoBehaviour
         {
             if (data.gameTypeEnum == GameType.POOL)
             {
-                SelectPoolType(0);
+                SelectPoolType(data.gameOrPoint == 201 ? 1 : 0);
             }
             else if (data.gameTypeEnum == GameType.DEAL)
             {
-                SelectDealType(0);
+                SelectDealType(data.roomTitle == dealRooms[1] ? 1 : 0);
             }
         }
     }
