@@ -75,7 +75,7 @@ public class ScrollScaler : MonoBehaviour
         if (firstPos < 0) { firstPos *= -1; }
         else { secondPos *= -1; }
 
-        return firstPos + secondPos;
+        return Mathf.Abs(firstPos + secondPos);
     }
 
     /// <summary>
