@@ -160,7 +160,7 @@ public class PlayWithFriendsModeManager : MonoBehaviour {
                 }
                 roomCodeScreen.transform.Find("Heading").GetComponent<Text>().text = gameMode;
                 roomCodeScreen.transform.Find("Players").GetComponent<Text>().text = "Players : " + roomData.players;
-                roomCodeScreen.transform.Find("Entry").GetComponent<Text>().text = roomData.entryFee + " : " + roomData.entryFee;
+                roomCodeScreen.transform.Find("Entry").GetComponent<Text>().text = "Entry Fee : " + roomData.entryFee;
                 break;
             case PlayWithFriendsScreen.RoomDetails:
                 var roomDetailsScreen = screens[(int)screenName];
@@ -183,7 +183,7 @@ public class PlayWithFriendsModeManager : MonoBehaviour {
                 }
                 roomDetailsScreen.transform.Find("Heading").GetComponent<Text>().text = gameType;
                 roomDetailsScreen.transform.Find("Players").GetComponent<Text>().text = "Players : " + roomData.players;
-                roomDetailsScreen.transform.Find("Entry").GetComponent<Text>().text = roomData.entryFee + " : " + roomData.entryFee;
+                roomDetailsScreen.transform.Find("Entry").GetComponent<Text>().text = "Entry Fee : " + roomData.entryFee;
                 break;
             case PlayWithFriendsScreen.JoinRoom:
                 break;
