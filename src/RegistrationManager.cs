@@ -799,7 +799,7 @@ public class RegistrationManager : MonoBehaviour
 						{
 							MainMenuController.instance.ShowMessage("Invalid user.", null);
 						}
-						else if (!string.IsNullOrEmpty(playerPersonalDetails.emailId))
+						else if (!string.IsNullOrEmpty(playerPersonalDetails.mobileNo))
 						{
 							MainMenuController.instance.ShowMessage("OTP is sent on " + playerPersonalDetails.mobileNo + " please verify your mobile no.", null);
 						}
