@@ -307,16 +307,14 @@ namespace Rummy.Tests
             var picker = t.InGameUiManager.GetScreen(InGameScreens.AddTable).GetComponent<AddTableUiManager>();
             Game.Until(() => Ui.Field<System.Collections.IList>(picker, "downloadedRoomDetails").Count > 0, "the room list");
             Button play = Ui.Field<Button>(picker, "playButton");
-            Button Choice(string container, string text) => Enumerable.Range(0, Ui.Field<Transform>(picker, container).childCount)
-                .Select(i => Ui.Field<Transform>(picker, container).GetChild(i).GetComponent<Button>()).First(b => b.GetComponentInChildren<Text>(true).text == text);
             picker.SelectGameType((int)GameType.POOL);
             Game.Run(0.5f);
-            Choice("subTypeContainer", "Pool 201").onClick.Invoke();
-            Choice("playersContainer", "4").onClick.Invoke(); // 4 seats only at Pool 101
+            Ui.Choice(picker, "subTypeContainer", "Pool 201").onClick.Invoke();
+            Ui.Choice(picker, "playersContainer", "4").onClick.Invoke(); // 4 seats only at Pool 101
             Assert.False(play.interactable);
-            Choice("subTypeContainer", "Pool 101").onClick.Invoke();
+            Ui.Choice(picker, "subTypeContainer", "Pool 101").onClick.Invoke();
             Assert.True(play.interactable);
-            Choice("subTypeContainer", "Pool 201").onClick.Invoke(); // the later sub-type, then a type with one
+            Ui.Choice(picker, "subTypeContainer", "Pool 201").onClick.Invoke(); // the later sub-type, then a type with one
             picker.SelectGameType((int)GameType.POINT);
             Game.Run(0.5f);
             Assert.True(play.interactable);

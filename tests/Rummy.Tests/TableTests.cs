@@ -140,14 +140,6 @@ namespace Rummy.Tests
             Game.NoExceptions();
         }
 
-        /// <summary>The picker's button of a seat count or sub type, by its text.</summary>
-        static Button Choice(RoomsManager rooms, string container, string text)
-        {
-            Transform buttons = Ui.Field<Transform>(rooms, container);
-            return Enumerable.Range(0, buttons.childCount).Select(i => buttons.GetChild(i).GetComponent<Button>())
-                .First(b => b.GetComponentInChildren<Text>(true).text == text);
-        }
-
         [Fact]
         public void ThePickerTakesATypeBeforeTheRoomListAndSeatsWithoutRoomsOfTheSubType()
         {
@@ -165,14 +157,14 @@ namespace Rummy.Tests
             Game.Until(() => Ui.Field<List<RoomData>>(rooms, "downloadedRoomDetails").Count > 0, "the room list");
             rooms.InitSubRoomSelection((int)GameType.POOL);
             Game.Run(0.5f);
-            Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke();
-            Choice(rooms, "playersContainer", "4").onClick.Invoke(); // 4 seats only at Pool 101
+            Ui.Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke();
+            Ui.Choice(rooms, "playersContainer", "4").onClick.Invoke(); // 4 seats only at Pool 101
             Assert.False(play.interactable);
-            Choice(rooms, "subTypeContainer", "Pool 101").onClick.Invoke();
+            Ui.Choice(rooms, "subTypeContainer", "Pool 101").onClick.Invoke();
             Assert.True(play.interactable);
             Assert.Equal((4, 101f), (Ui.Field<RoomData>(rooms, "currentRoom").players, Ui.Field<RoomData>(rooms, "currentRoom").gameOrPoint));
 
-            Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke(); // the later sub type, then a type with one
+            Ui.Choice(rooms, "subTypeContainer", "Pool 201").onClick.Invoke(); // the later sub type, then a type with one
             rooms.InitSubRoomSelection((int)GameType.POINT);
             Game.Run(0.5f);
             Assert.Equal("Point Rummy", rooms.headingText.text);
