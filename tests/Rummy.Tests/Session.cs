@@ -97,7 +97,8 @@ namespace Rummy.Tests
             var quiet = System.Diagnostics.Stopwatch.StartNew();
             Game.Until(() =>
             {
-                if (Ui.IsOpen(ScreenType.LOADING) || Ui.IsOpen(ScreenType.FETCHING_DATA)) quiet.Restart();
+                // a records reply closes the loading screens while another fetch is still out, and its late reply refills the open form
+                if (Ui.IsOpen(ScreenType.LOADING) || Ui.IsOpen(ScreenType.FETCHING_DATA) || Ui.Field<int>(WebServices.instance, "loadingRequests") > 0) quiet.Restart();
                 return quiet.ElapsedMilliseconds > 300;
             }, "the screens to settle");
         }
