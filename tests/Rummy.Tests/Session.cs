@@ -29,12 +29,13 @@ namespace Rummy.Tests
             return (signUp, verify ? Post("/OtpVerify", new { mobile, otp }) : null);
         }
 
-        /// <summary>Starts the game (on a new data folder unless given), logs in on its LOGIN screen and waits for the main menu.</summary>
-        public static void LogInAs(string mobile, string dataDir = null, Func<bool> menu = null)
+        /// <summary>Starts the game (on a new data folder unless given), logs in on its LOGIN screen (staying logged in, if told) and waits for the main menu.</summary>
+        public static void LogInAs(string mobile, string dataDir = null, Func<bool> menu = null, bool stayLoggedIn = false)
         {
             Game.Start(dataDir ?? Game.NewDataDir());
             Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
             GameObject login = Ui.Screen(RegistrationScreens.LOGIN);
+            if (stayLoggedIn) login.transform.Find("ToggleStayLogin").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
             Ui.Type(login, "EmailId", mobile);
             Ui.Type(login, "Password", "secret1");
             RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);

@@ -267,14 +267,7 @@ namespace Rummy.Tests
         {
             var (mobile, me) = NewUser(500);
             string device = Game.NewDataDir();
-            Game.Start(device);
-            Game.Until(() => Ui.IsOpen(RegistrationScreens.LOGIN), "the LOGIN screen");
-            GameObject login = Ui.Screen(RegistrationScreens.LOGIN);
-            login.transform.Find("ToggleStayLogin").GetComponent<Toggle>().isOn = true; // logged in again at the next start
-            Ui.Type(login, "EmailId", mobile);
-            Ui.Type(login, "Password", "secret1");
-            RegistrationManager.instance.HandleEvents(RegistrationButtonEvents.LOGIN, RegistrationScreens.LOGIN);
-            Game.Until(Session.InMainMenu, "the main menu");
+            Session.LogInAs(mobile, device, stayLoggedIn: true); // logged in again at the next start
             Game.Run(0.5f);
             var first = PlayCash(GameType.POINT);
             Running(first);
