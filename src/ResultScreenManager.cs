@@ -63,7 +63,7 @@ public class ResultScreenManager : MonoBehaviour
     private int rejoinPoint = 0;
 
 
-    int counter;
+    int resultMessageCount;
     private int currentTimer;
     [SerializeField]
 
@@ -912,7 +912,7 @@ public class ResultScreenManager : MonoBehaviour
     {
         JsonData data = JsonMapper.ToObject(serverResponse);
         winnersList = new List<WinnersRecord>(SortWinnersList(data));
-        counter++;
+        resultMessageCount++;
         // The waiting text is only shown while no records have come back.
         waitingForOtherPlayersText.SetActive(winnersList.Count > 0 ? false : true);
         CardData jokerCard = GetJokerCardFromWinnerList(data[0]);
@@ -924,7 +924,7 @@ public class ResultScreenManager : MonoBehaviour
 
         // After the second message (the one that counts a win), if the row count already equals
         // the record count, the rows are not built again; the joker image is still updated above.
-        if (winnersList.Count == container.childCount && counter > 2)
+        if (winnersList.Count == container.childCount && resultMessageCount > 2)
         {
             return;
         }
@@ -1067,7 +1067,7 @@ public class ResultScreenManager : MonoBehaviour
                         {
                             // The win is counted on the second results message, so repeated
                             // updates count it once.
-                            if (counter == 2)
+                            if (resultMessageCount == 2)
                             {
                                 GlobalGameManager.instance.GetPlayerPrgressData().winMatches[(int)(_GamePlayManager.RoomData.gameTypeEnum)]++;    //winning increment
                             }
