@@ -803,14 +803,14 @@ public class ResultScreenManager : MonoBehaviour
 
         RoomData roomData = _GamePlayManager.RoomData;
         bool isWrongsShow = false;
-        bool isWinnrrHadDropped = false;
+        bool isMyPlayerDropped = false;
         for (int i = 0; i < winnersList.Count; i++)
         {
             if (winnersList[i].playerData.userId == GlobalGameManager.USER_ID)
             {
                 if (winnersList[i].isFirstDrop || winnersList[i].isMiddleDrop)
                 {
-                    isWinnrrHadDropped = true;
+                    isMyPlayerDropped = true;
                     break;
                 }
                 isWrongsShow = _GamePlayManager.InGameManager.GetMyPlayerObject().IsWrongShow();
@@ -884,7 +884,7 @@ public class ResultScreenManager : MonoBehaviour
             winnersList[i].firstCardPos = resultRow.transform.Find("FirstPos").gameObject.transform;
             winnersList[i].lastCardPos = resultRow.transform.Find("LastPos").gameObject.transform;
             Image[] cardImage = resultRow.transform.Find("Cards").gameObject.GetComponentsInChildren<Image>();
-            if (!isWinnrrHadDropped)
+            if (!isMyPlayerDropped)
             {
                 if (winnersList[i].playerData.userId == GlobalGameManager.USER_ID)
                 {
@@ -933,7 +933,7 @@ public class ResultScreenManager : MonoBehaviour
 
         int headindAdjustedIndex = AdjustHeading();
         bool isMePlayerWrongShowed = _GamePlayManager.InGameManager.GetMyPlayerObject().IsWrongShow();
-        bool isShowArrangingNeeded = false;
+        bool isAnyPlayerDropped = false;
         bool isThisWrongShow = false;
         int numberOfDropedPlayers = 0;
         int numberOfLeftPlayers = 0;
@@ -944,7 +944,7 @@ public class ResultScreenManager : MonoBehaviour
             if (winnersList[i].isFirstDrop || winnersList[i].isMiddleDrop)
             {
                 numberOfDropedPlayers++;
-                isShowArrangingNeeded = true;
+                isAnyPlayerDropped = true;
             }
             if (winnersList[i].isOut == false)
             {
@@ -1144,7 +1144,7 @@ public class ResultScreenManager : MonoBehaviour
                         }
                         else
                         {
-                            if (isShowArrangingNeeded == false)
+                            if (isAnyPlayerDropped == false)
                             {
                                 ArrangeCardSequence(cardImage, winnersList[i]);
                             }
