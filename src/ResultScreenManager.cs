@@ -402,7 +402,7 @@ public class ResultScreenManager : MonoBehaviour
         }
     }
 
-    public void OnBestSequenceFound(List<List<Card>> availableCards, int calculcatedPoint, Player playerObject, int SCore)
+    public void OnBestSequenceFound(List<List<Card>> availableCards, int calculcatedPoint, Player playerObject, int totalScore)
     {
         WinnersRecord winnerRecord = new WinnersRecord();
         winnerRecord.cardPoints = calculcatedPoint;
@@ -415,7 +415,7 @@ public class ResultScreenManager : MonoBehaviour
         {
             winnerRecord.cardPoints = 80;
         }
-        winnerRecord.TotalScore = SCore;
+        winnerRecord.TotalScore = totalScore;
 
         for (int j = 0; j < availableCards.Count; j++)
         {
@@ -1280,8 +1280,8 @@ public class ResultScreenManager : MonoBehaviour
         Player playerObject = _GamePlayManager.InGameManager.GetMyPlayerObject();
         if (playerObject != null)
         {
-            int h = AdjustHeading();
-            GameObject resultRow = Instantiate(playerResultData[h], container);
+            int headingIndex = AdjustHeading();
+            GameObject resultRow = Instantiate(playerResultData[headingIndex], container);
             Image[] cardImage = resultRow.transform.Find("Cards").gameObject.GetComponentsInChildren<Image>();
             WinnersRecord record = new WinnersRecord();
             record.cardGroups = GetCardDataList(playerObject.GetAllCardsGroup());
@@ -1542,15 +1542,15 @@ public class ResultScreenManager : MonoBehaviour
         return "0";
     }
 
-    private void InitiateWinner(GameObject gm)
+    private void InitiateWinner(GameObject resultRow)
     {
-        gm.GetComponent<Image>().sprite = WiningBg;
-        gm.transform.Find("ResultMessage").GetComponent<Text>().enabled = false;
-        gm.transform.Find("ResultMessage/Win").gameObject.SetActive(true);
-        gm.transform.Find("Coins").GetComponent<Text>().color = normalColor;
-        gm.transform.Find("Points").GetComponent<Text>().color = normalColor;
-        gm.transform.Find("Score").GetComponent<Text>().color = normalColor;
-        gm.transform.Find("Name").GetComponent<Text>().color = normalColor;
+        resultRow.GetComponent<Image>().sprite = WiningBg;
+        resultRow.transform.Find("ResultMessage").GetComponent<Text>().enabled = false;
+        resultRow.transform.Find("ResultMessage/Win").gameObject.SetActive(true);
+        resultRow.transform.Find("Coins").GetComponent<Text>().color = normalColor;
+        resultRow.transform.Find("Points").GetComponent<Text>().color = normalColor;
+        resultRow.transform.Find("Score").GetComponent<Text>().color = normalColor;
+        resultRow.transform.Find("Name").GetComponent<Text>().color = normalColor;
     }
 
     private List<WinnersRecord> SortWinnersList(JsonData data)
@@ -1623,7 +1623,7 @@ public class ResultScreenManager : MonoBehaviour
                     {
                         recordObject.isOut = false;
                     }
-                    bool IsGroupsProcessing = false;
+                    bool isGroupsProcessed = false;
                     if (data[0][i]["cardGroup"] != null)
                     {
                         if (data[0][i]["cardGroup"].Count > 0)
@@ -1650,7 +1650,7 @@ public class ResultScreenManager : MonoBehaviour
                                     }
                                     recordObject.cardGroups.Add(currentGroup);
                                 }
-                                IsGroupsProcessing = true;
+                                isGroupsProcessed = true;
                             }
                             else
                             {
@@ -1668,17 +1668,17 @@ public class ResultScreenManager : MonoBehaviour
                     }
                     // When no group counts came back, all cards go into a single group so the row
                     // still shows the hand.
-                    if (IsGroupsProcessing == false)
+                    if (isGroupsProcessed == false)
                     {
                         Debug.LogError("Card Groups not found In ResultScreenManager.Sortcards for " + recordObject.playerData.userId);
                         recordObject.cardGroups = new List<List<CardData>>();
-                        List<CardData> cardGroups = new List<CardData>();
+                        List<CardData> allCards = new List<CardData>();
                         for (int j = 0; j < data[0][i]["cards"].Count; j++)
                         {
                             CardData card = new CardData(data[0][i]["cards"][j]);
-                            cardGroups.Add(card);
+                            allCards.Add(card);
                         }
-                        recordObject.cardGroups.Add(cardGroups);
+                        recordObject.cardGroups.Add(allCards);
                     }
                     winners.Add(recordObject);
                 }
