@@ -396,7 +396,7 @@ public class ResultScreenManager : MonoBehaviour
         winnersList.Add(winnerRecord);
         // The offline result is built once one record for each seat is in; the local record and
         // each bot's record are added separately.
-        if (winnersList.Count >= int.Parse(_GamePlayManager.RoomData.players.ToString()))
+        if (winnersList.Count >= _GamePlayManager.RoomData.players)
         {
             ShowOfflineMatchDetails();
         }
@@ -835,7 +835,7 @@ public class ResultScreenManager : MonoBehaviour
                     SoundManager.instance.ToggleWinningSound(true);
                 }
                 // In a two-player table the winner's points are shown as 0.
-                if (int.Parse(roomData.players.ToString()) <= 2)
+                if (roomData.players <= 2)
                 {
                     resultRow.transform.Find("Points").gameObject.GetComponent<Text>().text = "0";
                 }
@@ -1501,7 +1501,7 @@ public class ResultScreenManager : MonoBehaviour
 
     private bool IsSplitActive(List<WinnersRecord> onlinePlayersList)
     {
-        if (isGameOver || int.Parse(_GamePlayManager.RoomData.players.ToString()) <= 2)
+        if (isGameOver || _GamePlayManager.RoomData.players <= 2)
         {
             return false;
         }
@@ -1711,7 +1711,7 @@ public class ResultScreenManager : MonoBehaviour
 
     public bool OtherCanRejoin(List<WinnersRecord> winnersRecord)
     {
-        if (isGameOver || int.Parse(_GamePlayManager.RoomData.players.ToString()) <= 2)
+        if (isGameOver || _GamePlayManager.RoomData.players <= 2)
         {
             return false;
         }
