@@ -184,8 +184,8 @@ public class ResultScreenManager : MonoBehaviour
             {
                 // The prize pool is the entry fee times the players, minus the commission
                 // percentage. Example: 100 × 4 with 10% gives 360.00.
-                float amount = float.Parse(_GamePlayManager.RoomData.entryFee.ToString()) * _GamePlayManager.InGameManager.GetMatchDetals().players.Count;
-                float commition = float.Parse(_GamePlayManager.RoomData.adminCommission.ToString());
+                float amount = _GamePlayManager.RoomData.entryFee * _GamePlayManager.InGameManager.GetMatchDetals().players.Count;
+                float commition = _GamePlayManager.RoomData.adminCommission;
                 if (commition >= 0)
                 {
                     commition = (commition / 100);
