@@ -448,14 +448,7 @@ public class ResultScreenManager : MonoBehaviour
                 countOfSameScore++;
             }
         }
-        if (countOfSameScore > 1)
-        {
-            return true;
-        }
-        else
-        {
-            return false;
-        }
+        return countOfSameScore > 1;
     }
 
     private void StoreMatchData()
@@ -914,7 +907,7 @@ public class ResultScreenManager : MonoBehaviour
         winnersList = new List<WinnersRecord>(SortWinnersList(data));
         resultMessageCount++;
         // The waiting text is only shown while no records have come back.
-        waitingForOtherPlayersText.SetActive(winnersList.Count > 0 ? false : true);
+        waitingForOtherPlayersText.SetActive(winnersList.Count == 0);
         CardData jokerCard = GetJokerCardFromWinnerList(data[0]);
         if (jokerCard != null)
         {
@@ -1221,14 +1214,7 @@ public class ResultScreenManager : MonoBehaviour
         isGameOver = isOver;
         if (GlobalGameManager.instance.GetGameMode() == GameMode.OFFLINE)
         {
-            if (isGameOver == false)
-            {
-                isNextRoundStart = true;
-            }
-            else
-            {
-                isNextRoundStart = false;
-            }
+            isNextRoundStart = !isGameOver;
         }
         currentTimer = remainingTime;
         // At five seconds or less the pop-up is closed without changing the time; between 6 and 20
@@ -1524,11 +1510,7 @@ public class ResultScreenManager : MonoBehaviour
                 noOfPlayerLeft++;
             }
         }
-        if (noOfPlayerLeft >= 2 && noOfPlayerLeft <= 4)
-        {
-            return true;
-        }
-        return false;
+        return noOfPlayerLeft >= 2 && noOfPlayerLeft <= 4;
     }
     private string GetMySplitAmount(List<WinnersRecord> playersList)
     {
@@ -1610,14 +1592,7 @@ public class ResultScreenManager : MonoBehaviour
                     recordObject.pointsForSorting = float.Parse(recordObject.currentCardPoint);
                     if (_GamePlayManager.RoomData.gameTypeEnum == GameType.POOL)
                     {
-                        if (float.Parse(recordObject.totalCardPoint) >= _GamePlayManager.RoomData.gameOrPoint)
-                        {
-                            recordObject.isOut = true;
-                        }
-                        else
-                        {
-                            recordObject.isOut = false;
-                        }
+                        recordObject.isOut = float.Parse(recordObject.totalCardPoint) >= _GamePlayManager.RoomData.gameOrPoint;
                     }
                     else
                     {
@@ -1743,14 +1718,7 @@ public class ResultScreenManager : MonoBehaviour
                     count++;
                 }
             }
-            if (count == 1)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return count == 1;
         }
         else
         {
