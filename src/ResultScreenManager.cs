@@ -751,9 +751,7 @@ public class ResultScreenManager : MonoBehaviour
                     }
                 }
             }
-            var localWin = winnersList[minIndex];
-            localWin.isWinner = true;
-            winnersList[minIndex] = localWin;
+            winnersList[minIndex].isWinner = true;
         }
         else
         {
@@ -762,9 +760,7 @@ public class ResultScreenManager : MonoBehaviour
             {
                 if (winnersList[i].playerData.userId == GlobalGameManager.USER_ID)
                 {
-                    var winner = winnersList[i];
-                    winner.isWinner = true;
-                    winnersList[i] = winner;
+                    winnersList[i].isWinner = true;
                 }
             }
 
