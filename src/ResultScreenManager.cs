@@ -1190,11 +1190,11 @@ public class ResultScreenManager : MonoBehaviour
             {
                 if (_GamePlayManager.InGameManager.isRestartMatch)
                 {
-                    timerText.text = string.Format("Loading new match");
+                    timerText.text = "Loading new match";
                 }
                 else
                 {
-                    timerText.text = string.Format("Game starts in " + remainingTime + " Second(s)");
+                    timerText.text = "Game starts in " + remainingTime + " Second(s)";
                 }
             }
             else
