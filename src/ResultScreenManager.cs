@@ -1769,7 +1769,7 @@ public class ResultScreenManager : MonoBehaviour
                 {
                     // Every other player must still be at or below the threshold (79, or 174 when
                     // the pool is above 200); one player above it ends the offer.
-                    if (int.Parse(winnersRecord[i].totalCardPoint) <= newThresholdPoint)
+                    if (score <= newThresholdPoint)
                     {
                         scores.Add(score);
                     }
@@ -1944,7 +1944,7 @@ public class ResultScreenManager : MonoBehaviour
         switch (_GamePlayManager.RoomData.gameTypeEnum)
         {
             case GameType.POINT:
-                details += "Game ID: " + _GamePlayManager.SocketController.GetTableId();
+                details += "Game ID: " + tableId;
                 break;
             case GameType.DEAL:
                 details += "Game ID: " + tableId + " | Deal #:" + roundNo;
