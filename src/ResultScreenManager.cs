@@ -875,14 +875,7 @@ public class ResultScreenManager : MonoBehaviour
             Image[] cardImage = resultRow.transform.Find("Cards").gameObject.GetComponentsInChildren<Image>();
             if (!isMyPlayerDropped)
             {
-                if (winnersList[i].playerData.userId == GlobalGameManager.USER_ID)
-                {
-                    ArrangeCardSequence(cardImage, winnersList[i]);
-                }
-                else
-                {
-                    ArrangeCardSequence(cardImage, winnersList[i]);
-                }
+                ArrangeCardSequence(cardImage, winnersList[i]);
 
             }
 
@@ -1555,7 +1548,6 @@ public class ResultScreenManager : MonoBehaviour
                     // throwing.
                     recordObject.isWinner = data[0][i]["isWinner"].Equals(true);
                     recordObject.isRejoininnig = data[0][i]["isReJoin"].Equals(true);
-                    recordObject.isSplit = data[0][i]["isSplit"].Equals(true);
                     recordObject.isSplit = data[0][i]["isSplit"].Equals(true);
                     recordObject.isFirstDrop = data[0][i]["isFirstDrop"].Equals(true);
                     recordObject.isMiddleDrop = data[0][i]["isMiddleDrop"].Equals(true);
