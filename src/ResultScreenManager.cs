@@ -413,7 +413,7 @@ public class ResultScreenManager : MonoBehaviour
         // A wrong show always counts as 80 points, whatever the hand holds.
         if (playerObject.IsWrongShow())
         {
-            winnerRecord.cardPoints = 80;
+            winnerRecord.cardPoints = GameConstants.MAX_CARDS_POINT;
         }
         winnerRecord.TotalScore = totalScore;
 
@@ -1089,7 +1089,7 @@ public class ResultScreenManager : MonoBehaviour
                     {
                         resultRow.transform.Find("ResultMessage").gameObject.GetComponent<Text>().text = "Wrong Show";
                     }
-                    else if (winnersList[i].resultStatus != null && winnersList[i].resultStatus.result.Contains("drop"))
+                    else if (winnersList[i].resultStatus != null && winnersList[i].resultStatus.result.Contains(GameConstants.DROP_CONSTANT))
                     {
                         resultRow.transform.Find("ResultMessage").gameObject.GetComponent<Text>().text = "Drop";
                     }
@@ -1315,7 +1315,7 @@ public class ResultScreenManager : MonoBehaviour
             {
                 // The countdown starts at 11 only when none is running, so a second call keeps the
                 // current count; the 5 extra seconds that StoreMatchData may have added stay on top.
-                timerCountDown += 11;
+                timerCountDown += GameConstants.RESULT_SCREEN_TIMER_LIMIT;
                 InvokeRepeating("UpdateCountDown", 0.1f, 1f);
             }
         }
