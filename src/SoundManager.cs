@@ -52,7 +52,7 @@ public class SoundManager : MonoBehaviour
         // The winning clip's lifetime is capped at 5 s, so an 8 s clip yields 5.
         winningSoundLength = Mathf.Clamp(winningSoundLength, 0, 5);
 
-        if (GlobalGameManager.instance.GetSettingsData().settings[0])
+        if (GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.MUSIC])
         {
             ToggleBgMusic(true);
             return;
@@ -63,7 +63,7 @@ public class SoundManager : MonoBehaviour
 
     public void Vibrate()
     {
-        if (GlobalGameManager.instance.GetSettingsData().settings[1])
+        if (GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.VIBRATION])
         {
             Handheld.Vibrate();
         }
@@ -71,7 +71,7 @@ public class SoundManager : MonoBehaviour
 
     public void PlayCardMoveSound()
     {
-        if (GlobalGameManager.instance.GetSettingsData().settings[2])
+        if (GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.SOUND_EFFECTS])
         {
             // Each call spawns its own instance, destroyed after the clip length, so overlapping
             // card moves play at the same time.
@@ -82,7 +82,7 @@ public class SoundManager : MonoBehaviour
 
     public void PlayCardDistributeSound()
     {
-        if (GlobalGameManager.instance.GetSettingsData().settings[2])
+        if (GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.SOUND_EFFECTS])
         {
             GameObject sound = Instantiate(cardDistributeSoundPrefab, Vector3.zero, Quaternion.identity);
             Destroy(sound, cardDistributeSoundLength);
@@ -99,7 +99,7 @@ public class SoundManager : MonoBehaviour
 
     public void ToggleTimerSound(bool isShow)
     {
-        if (isShow && GlobalGameManager.instance.GetSettingsData().settings[2])
+        if (isShow && GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.SOUND_EFFECTS])
         {
             // Only one timer sound plays at a time; repeat calls while it plays do nothing.
             if (timerAudioSource != null && timerAudioSource.isPlaying)
