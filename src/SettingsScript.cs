@@ -74,7 +74,7 @@ public class SettingsScript : MonoBehaviour {
 
         // Index 0 is the background music toggle; the other settings only update their stored
         // flag.
-        if(settingsIndex == 0)
+        if(settingsIndex == (int)SettingsType.MUSIC)
         {
             SoundManager.instance.ToggleBgMusic(settingData.settings[settingsIndex]);
         }
