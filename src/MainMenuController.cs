@@ -1347,7 +1347,7 @@ public class MainMenuController : MonoBehaviour
 		}
 		else if (screenType != ScreenType.SPLASH && screenType != ScreenType.LOADING && screenType != ScreenType.MESSAGE && screenType != ScreenType.FETCHING_DATA)
 		{
-			if (GlobalGameManager.instance.GetSettingsData().settings[0])
+			if (GlobalGameManager.instance.GetSettingsData().settings[(int)SettingsType.MUSIC])
 			{
 				SoundManager.instance.ToggleBgMusic(true);
 			}
