@@ -228,15 +228,15 @@ public class MainMenuController : MonoBehaviour
 		// looping over the cached count.
 		for (int i = 0, count = screenLayer[(int)UIScreenLayers.LAYER_1].childCount; i < count; i++)
 		{
-			Destroy(screenLayer[0].GetChild(i).gameObject);
+			Destroy(screenLayer[(int)UIScreenLayers.LAYER_1].GetChild(i).gameObject);
 		}
 		for (int i = 0, count = screenLayer[(int)UIScreenLayers.LAYER_2].childCount; i < count; i++)
 		{
-			Destroy(screenLayer[1].GetChild(i).gameObject);
+			Destroy(screenLayer[(int)UIScreenLayers.LAYER_2].GetChild(i).gameObject);
 		}
 		for (int i = 0, count = screenLayer[(int)UIScreenLayers.LAYER_4].childCount; i < count; i++)
 		{
-			Destroy(screenLayer[3].GetChild(i).gameObject);
+			Destroy(screenLayer[(int)UIScreenLayers.LAYER_4].GetChild(i).gameObject);
 		}
 		// The cover image shown in Start is removed only after the stale screens are queued for
 		// destruction.
@@ -1507,30 +1507,30 @@ public class MainMenuController : MonoBehaviour
 	/// </summary>
 	public ScreenType GetDestroyableActiveScreen()
 	{
-		for (int i = 0; i < screenLayer[5].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_6].childCount; i++)
 		{
-			return (ScreenType)screenLayer[5].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_6].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 
 		}
-		for (int i = 0; i < screenLayer[4].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_5].childCount; i++)
 		{
-			return (ScreenType)screenLayer[4].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_5].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 		}
-		for (int i = 0; i < screenLayer[3].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_4].childCount; i++)
 		{
-			return (ScreenType)screenLayer[3].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_4].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 		}
-		for (int i = 0; i < screenLayer[3].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_4].childCount; i++)
 		{
-			return (ScreenType)screenLayer[3].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_4].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 		}
-		for (int i = 0; i < screenLayer[1].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_2].childCount; i++)
 		{
-			return (ScreenType)screenLayer[1].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_2].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 		}
-		for (int i = 0; i < screenLayer[0].childCount; i++)
+		for (int i = 0; i < screenLayer[(int)UIScreenLayers.LAYER_1].childCount; i++)
 		{
-			return (ScreenType)screenLayer[0].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
+			return (ScreenType)screenLayer[(int)UIScreenLayers.LAYER_1].GetChild(i).gameObject.GetComponent<ScreenScript>().GetScreenType();
 		}
 		return ScreenType.NULL; // this should never happens
 	}
