@@ -1974,7 +1974,7 @@ public class MainMenuController : MonoBehaviour
 			// example, 30 of 120 gives 0.25.
 			int[] lev = Utility.GetUserLevel(GlobalGameManager.instance.GetPlayerPrgressData());
 			levelBar.transform.Find("Text").GetComponent<Text>().text = "Level : " + lev[0];
-			levelBar.transform.Find("Bar").GetComponent<Image>().fillAmount = (float)lev[1] / (float)lev[2];
+			levelBar.transform.Find("Bar").GetComponent<Image>().fillAmount = (float)lev[1] / lev[2];
 		}
 		else
 		{
