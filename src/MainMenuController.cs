@@ -290,11 +290,11 @@ public class MainMenuController : MonoBehaviour
 
 	public void GetKycStatus()
 	{
-		KYCStatusData loginData = new KYCStatusData();
-		PlayerPersonalDetails Data = GlobalGameManager.instance.GetPlayerPersonalDetails();
-		loginData.userId = GlobalGameManager.USER_ID + "";
-		loginData.emailId = Data.emailId;
-		WebServices.instance.SendRequest(RequestType.GetKycDetails, JsonMapper.ToJson(loginData), true, true, OnServerResponseFound);
+		KYCStatusData kycStatusData = new KYCStatusData();
+		PlayerPersonalDetails playerPersonalDetails = GlobalGameManager.instance.GetPlayerPersonalDetails();
+		kycStatusData.userId = GlobalGameManager.USER_ID + "";
+		kycStatusData.emailId = playerPersonalDetails.emailId;
+		WebServices.instance.SendRequest(RequestType.GetKycDetails, JsonMapper.ToJson(kycStatusData), true, true, OnServerResponseFound);
 	}
 
 	/// <summary>
