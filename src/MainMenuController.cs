@@ -1338,8 +1338,8 @@ public class MainMenuController : MonoBehaviour
 	private void SpawnScreen(ScreenType screenType, UIScreenLayers uiLayer, string messageToShow, bool isShowSingleButtonPopUp = true, Action onClickOnMessageOkButton = null, Action onClickOnMessageYesButton = null, Action onClickOnMessageNoButton = null, string messagePopUpYesButtonText = "", string messagePopUpNoButtonText = "")
 	{
 		// Each show creates a fresh copy of the prefab under the layer's transform.
-		GameObject Obj = Instantiate(screens[(int)screenType], screenLayer[(int)uiLayer]);
-		Obj.GetComponent<ScreenScript>().ToggleScreen(true);
+		GameObject spawnedScreen = Instantiate(screens[(int)screenType], screenLayer[(int)uiLayer]);
+		spawnedScreen.GetComponent<ScreenScript>().ToggleScreen(true);
 
 		if (screenType == ScreenType.REGISTRATION || screenType == ScreenType.SPLASH)
 		{
@@ -1361,26 +1361,26 @@ public class MainMenuController : MonoBehaviour
 		{
 			if (isShowSingleButtonPopUp)
 			{
-				Obj.GetComponent<MessageScript>().ShowSingleButtonPopUp(messageToShow, onClickOnMessageOkButton, messagePopUpYesButtonText);
+				spawnedScreen.GetComponent<MessageScript>().ShowSingleButtonPopUp(messageToShow, onClickOnMessageOkButton, messagePopUpYesButtonText);
 			}
 			else
 			{
-				Obj.GetComponent<MessageScript>().ShowDualButtonPopUp(messageToShow, onClickOnMessageYesButton, onClickOnMessageNoButton, messagePopUpYesButtonText, messagePopUpNoButtonText);
+				spawnedScreen.GetComponent<MessageScript>().ShowDualButtonPopUp(messageToShow, onClickOnMessageYesButton, onClickOnMessageNoButton, messagePopUpYesButtonText, messagePopUpNoButtonText);
 			}
 		}
 		else if (screenType == ScreenType.REGISTRATION)
 		{
-			Obj.GetComponent<RegistrationManager>().ShowScreen(messageToShow);
+			spawnedScreen.GetComponent<RegistrationManager>().ShowScreen(messageToShow);
 		}
 		if (screenType == ScreenType.FETCHING_DATA)
 		{
 			// The progress bar reference is kept only from the latest fetching screen. It is reset
 			// at each fetch and updated by OnProgressBarUpdated.
-			progressBarImage = Obj.transform.Find("BarBg/Bar").GetComponent<Image>();
+			progressBarImage = spawnedScreen.transform.Find("BarBg/Bar").GetComponent<Image>();
 		}
 		else if (screenType == ScreenType.REFER_EARN)
 		{
-			Obj.transform.Find("Popup/Code/Text").GetComponent<Text>().text = GlobalGameManager.instance.GetPlayerPersonalDetails().referralCode;
+			spawnedScreen.transform.Find("Popup/Code/Text").GetComponent<Text>().text = GlobalGameManager.instance.GetPlayerPersonalDetails().referralCode;
 		}
 	}
 
