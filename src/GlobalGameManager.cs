@@ -240,7 +240,7 @@ public class GlobalGameManager : MonoBehaviour
     public bool GetStayLoggedIn()
     {
         // Returns false when the key has never been saved.
-        return PlayerPrefsData.HasKey(PrefsKey.StayLoggedIn) ? PlayerPrefsData.GetInt(PrefsKey.StayLoggedIn) == 1 : false;
+        return PlayerPrefsData.HasKey(PrefsKey.StayLoggedIn) && PlayerPrefsData.GetInt(PrefsKey.StayLoggedIn) == 1;
     }
 
     private void SaveAllData()
