@@ -709,18 +709,18 @@ public class GlobalGameManager : MonoBehaviour
     }
     public void RemoveFromAvailableRooms(GamePlayManager.SerializableData serializableData)
     {
-        var temp = availableRooms.Where(o => o.socketTableID == serializableData.socketTableID).FirstOrDefault();
-        if (temp != null)
+        var room = availableRooms.Where(o => o.socketTableID == serializableData.socketTableID).FirstOrDefault();
+        if (room != null)
         {
-            availableRooms.Remove(temp);
+            availableRooms.Remove(room);
         }
     }
     public void RemoveFromAvailableRooms(string mTableID)
     {
-        var temp = availableRooms.Where(o => o.socketTableID == mTableID).FirstOrDefault();
-        if (temp != null)
+        var room = availableRooms.Where(o => o.socketTableID == mTableID).FirstOrDefault();
+        if (room != null)
         {
-            availableRooms.Remove(temp);
+            availableRooms.Remove(room);
         }
     }
     public bool IsTableMinimized(string mTableID)
