@@ -565,9 +565,9 @@ public class GlobalGameManager : MonoBehaviour
         }
     }
 
-    private void ToggleCanvasFormenu(GameObject gm, bool isTrue)
+    private void ToggleCanvasFormenu(GameObject gm, bool isEnabled)
     {
-        gm.transform.Find("Canvas").GetComponent<Canvas>().enabled = isTrue;
+        gm.transform.Find("Canvas").GetComponent<Canvas>().enabled = isEnabled;
     }
 
     public void ChangeGameScene(string tableID, bool IsChangingFromLobby = false, GamePlayManager.SerializableData serializableData = null)
