@@ -301,11 +301,11 @@ public class GameScenesClass
     /// Method for the set the canvas is true or not based on the boolean parameter.
     /// </summary>
     /// <param name="gm">GameObject type parameter.</param>
-    /// <param name="isTrue">isTrue is boolean type parameter.</param>
-    private void ToggleCanvasFormenu(GameObject gm, bool isTrue)
+    /// <param name="isEnabled">isEnabled is boolean type parameter.</param>
+    private void ToggleCanvasFormenu(GameObject gm, bool isEnabled)
     {
         // The object needs a direct child named "Canvas" with a Canvas component, or this throws.
-        gm.transform.Find("Canvas").GetComponent<Canvas>().enabled = isTrue;
+        gm.transform.Find("Canvas").GetComponent<Canvas>().enabled = isEnabled;
     }
 
     /// <summary>
