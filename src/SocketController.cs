@@ -160,7 +160,7 @@ public class SocketController : MonoBehaviour
         socketManager.Socket.On("forceLeft",OnForceLeftResponseFound);
         socketManager.Socket.On("joinRoomMessage",OnTableJoinStatusFound);
         socketManager.Socket.On("shuffleCards",OnShuffleCardResponseFound);
-        socketManager.Socket.On("showTime",OnCorrcetShowCountDownFound);
+        socketManager.Socket.On("showTime",OnCorrectShowCountDownFound);
         socketManager.Open();
 
 
@@ -615,7 +615,7 @@ public class SocketController : MonoBehaviour
         socketResponse.Add(res);
     }
     
-    private void OnCorrcetShowCountDownFound(BestHTTP.SocketIO.Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
+    private void OnCorrectShowCountDownFound(BestHTTP.SocketIO.Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
     {
         string dataFromServer = JsonMapper.ToJson(args);
         SocketResponse res = new SocketResponse();
