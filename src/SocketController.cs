@@ -809,7 +809,7 @@ public class SocketController : MonoBehaviour
     {
         sendCardRequest.tableId = tableId;
         sendCardRequest.userId = ""+GlobalGameManager.USER_ID;
-        sendCardRequest.isCard = sendCardRequest.point > 0 ? false : true;
+        sendCardRequest.isCard = sendCardRequest.point <= 0;
         
         string dataToBeSend = JsonMapper.ToJson(sendCardRequest);
         var plainData = Json.Decode(dataToBeSend);
