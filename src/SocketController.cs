@@ -697,11 +697,11 @@ public class SocketController : MonoBehaviour
     public void SendGameJoinRequest()
     {
         JoiningRequestData jData = new JoiningRequestData();
-        RoomData r = _GamePlayManager.RoomData;
+        RoomData roomData = _GamePlayManager.RoomData;
         jData.userId = "" + GlobalGameManager.USER_ID;
-        jData.players = r.players.ToString();
-        jData.roomId = r.roomId.ToString();
-        jData.value = r.entryFee.ToString();
+        jData.players = roomData.players.ToString();
+        jData.roomId = roomData.roomId.ToString();
+        jData.value = roomData.entryFee.ToString();
         jData.userName = GlobalGameManager.instance.GetPlayerPersonalDetails().userName;
 
 
@@ -997,10 +997,10 @@ public class SocketController : MonoBehaviour
                 else
                 {
                     RoomCodeRequestData jData = new RoomCodeRequestData();
-                    RoomData r = _GamePlayManager.RoomData;
-                    jData.roomId = r.roomId.ToString();
-                    jData.players = r.players.ToString();
-                    jData.value = r.entryFee.ToString();
+                    RoomData roomData = _GamePlayManager.RoomData;
+                    jData.roomId = roomData.roomId.ToString();
+                    jData.players = roomData.players.ToString();
+                    jData.value = roomData.entryFee.ToString();
                     jData.userId = "" + GlobalGameManager.USER_ID;
 
                     string dataToBeSend = JsonMapper.ToJson(jData);
