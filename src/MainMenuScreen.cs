@@ -181,7 +181,7 @@ public class MainMenuScreen : MonoBehaviour {
     /// <summary>
     /// Onlines the click on play.
     /// </summary>
-	private void OnlineClickOnPlay (bool isOffline = false) {
+	private void OnlineClickOnPlay (bool isFree = false) {
         // Internet is checked before login so an offline player gets the connection message rather
         // than a registration screen that would fail.
         if (!WebServices.instance.IsInternetAvailable ()) {
@@ -199,7 +199,7 @@ public class MainMenuScreen : MonoBehaviour {
         // Internet is checked a second time because the login prompt above may run in between, so
         // this branch protects the mode change.
         if (WebServices.instance.IsInternetAvailable ()) {
-            GlobalGameManager.instance.SetGameMode (GameMode.ONLINE, isOffline);
+            GlobalGameManager.instance.SetGameMode (GameMode.ONLINE, isFree);
             MainMenuController.instance.ToggleScreen (ScreenType.ROOM_TYPE_SELECTION, true, true);
         } else {
             MainMenuController.instance.ShowMessage ("Please check your internet connection", null, "OK");
