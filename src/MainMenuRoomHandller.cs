@@ -177,10 +177,10 @@ public class MainMenuRoomHandller : MonoBehaviour
             }
             else
             {
-                float tempFillAmount = progressBarImage.fillAmount;
-                if (tempFillAmount <= .8f)
+                float currentFillAmount = progressBarImage.fillAmount;
+                if (currentFillAmount <= .8f)
                 {
-                    progressBarImage.DOFillAmount(tempFillAmount + .1f, .1f);
+                    progressBarImage.DOFillAmount(currentFillAmount + .1f, .1f);
                 }
             }
         }
