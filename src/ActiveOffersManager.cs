@@ -25,12 +25,12 @@ public class ActiveOffersManager : MonoBehaviour
         WebServices.instance.SendRequest(RequestType.GetActiveOffers, "{}", true, true, OnServerResponseFound);
     }
 
-    void ClearChildren(Transform t)
+    void ClearChildren(Transform parent)
     {
         // Destroy is deferred to the end of the frame, so child indexes stay valid while looping.
-        for(int i = 0; i < t.childCount; i++)
+        for(int i = 0; i < parent.childCount; i++)
         {
-            Destroy(t.GetChild(i).gameObject);
+            Destroy(parent.GetChild(i).gameObject);
         }
     }
 
@@ -39,7 +39,7 @@ public class ActiveOffersManager : MonoBehaviour
     /// </summary>
     Sprite GetBGSprite()
     {
-        int t = currentBgSpriteIndex;
+        int spriteIndex = currentBgSpriteIndex;
 
         currentBgSpriteIndex++;
         if(currentBgSpriteIndex >= offerBgSprites.Length)
@@ -47,7 +47,7 @@ public class ActiveOffersManager : MonoBehaviour
             currentBgSpriteIndex = 0;
         }
 
-        return offerBgSprites[t];
+        return offerBgSprites[spriteIndex];
     }
 
     public void OnServerResponseFound(RequestType requestType, string serverResponse,
@@ -66,12 +66,12 @@ public class ActiveOffersManager : MonoBehaviour
             // Each array entry in the response becomes one offer card, in server order.
             for(int i = 0; i < data.Count; i++)
             {
-                Transform t = Instantiate(offerObj, container).transform;
-                ActiveOffer tOffer = new ActiveOffer(data[i]);
-                tOffer.FillData(t);
-                StartCoroutine(tOffer.DownloadImage());
-                t.GetComponent<Image>().sprite = GetBGSprite();
-                offers.Add(tOffer);
+                Transform offerTransform = Instantiate(offerObj, container).transform;
+                ActiveOffer offer = new ActiveOffer(data[i]);
+                offer.FillData(offerTransform);
+                StartCoroutine(offer.DownloadImage());
+                offerTransform.GetComponent<Image>().sprite = GetBGSprite();
+                offers.Add(offer);
             }
         }
     }
@@ -159,10 +159,10 @@ public class ActiveOffersManager : MonoBehaviour
             {
                 // Copied into a fresh RGBA32 texture without mipmaps before the request is
                 // disposed.
-                Texture2D t = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGBA32, false);
-                www.LoadImageIntoTexture(t);
+                Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGBA32, false);
+                www.LoadImageIntoTexture(texture);
 
-                SetTexture(t);
+                SetTexture(texture);
             }
             else
             {
