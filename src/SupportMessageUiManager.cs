@@ -43,13 +43,13 @@ public class SupportMessageUiManager : MonoBehaviour
     private void SendSupportMessages()
     {
         ToggleLoadingScreen(true);
-        SendSupportMessageData getSupportMessageData = new SendSupportMessageData
+        SendSupportMessageData sendSupportMessageData = new SendSupportMessageData
         {
             userId = "" + GlobalGameManager.USER_ID,
             message = inputField.text,
             requestFrom = "custom"
         };
-        string jsonData = JsonMapper.ToJson(getSupportMessageData);
+        string jsonData = JsonMapper.ToJson(sendSupportMessageData);
         WebServices.instance.SendRequest(RequestType.SendSupportMessage, jsonData, true, true, OnServerResponseFound);
     }
 
