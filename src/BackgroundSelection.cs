@@ -53,23 +53,23 @@ public class BackgroundSelection : MonoBehaviour
     /// </summary>
     void ChangeSideTables()
     {
-        int t = currentBgIndex + 1;
+        int sideIndex = currentBgIndex + 1;
 
-        Debug.LogError("rightIndex = " + t);
+        Debug.LogError("rightIndex = " + sideIndex);
 
-        if (t >= tableSprites.Length) t = 0;
-        if (t < 0) t = tableSprites.Length - 1;
+        if (sideIndex >= tableSprites.Length) sideIndex = 0;
+        if (sideIndex < 0) sideIndex = tableSprites.Length - 1;
 
-        rightTableImage.sprite = tableSprites[t];
+        rightTableImage.sprite = tableSprites[sideIndex];
 
-        t = currentBgIndex - 1;
+        sideIndex = currentBgIndex - 1;
 
-        if (t >= tableSprites.Length) t = 0;
-        if (t < 0) t = tableSprites.Length - 1;
+        if (sideIndex >= tableSprites.Length) sideIndex = 0;
+        if (sideIndex < 0) sideIndex = tableSprites.Length - 1;
 
-        Debug.LogError("leftIndex = " + t);
+        Debug.LogError("leftIndex = " + sideIndex);
 
-        leftTableImage.sprite = tableSprites[t];
+        leftTableImage.sprite = tableSprites[sideIndex];
     }
 
     public void OnClickOnPlay()
