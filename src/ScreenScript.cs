@@ -20,13 +20,13 @@ public class ScreenScript : MonoBehaviour
     private bool isAnimatingScreen = false;
     private bool isWaitingForMethodToCallAgain = false;
     private bool isShowCurrentScreen;
-    private bool isDestroyCurrentScren;
+    private bool isAvoidDestroyCurrentScreen;
     /// <summary>
     /// Method for the call the method again after 0 sec.
     /// </summary>
     private void WaitAndCallMethodAgain()
     {
-        ToggleScreen(isShowCurrentScreen, isDestroyCurrentScren);
+        ToggleScreen(isShowCurrentScreen, isAvoidDestroyCurrentScreen);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public class ScreenScript : MonoBehaviour
     {
         // The latest arguments are stored so a deferred retry carries out the newest request.
         isShowCurrentScreen = isShow;
-        isDestroyCurrentScren = isAvoidDestroy;
+        isAvoidDestroyCurrentScreen = isAvoidDestroy;
 
         // While busy, at most one retry is queued with Invoke. Calls in the meantime only update
         // the stored arguments.
