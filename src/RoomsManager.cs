@@ -234,8 +234,7 @@ public class RoomsManager : MonoBehaviour
         {
             var index = i;
             var o = availablePlayersCount[i];
-            var instantiate = Instantiate(buttonPrefab, playersContainer);
-            var button = instantiate.GetComponent<Button>();
+            var button = Instantiate(buttonPrefab, playersContainer).GetComponent<Button>();
             button.GetComponentInChildren<Text>().text = o.ToString();
             button.onClick.AddListener(() => OnSelectPlayers(index));
         }
@@ -257,8 +256,7 @@ public class RoomsManager : MonoBehaviour
         {
             var index = i;
             var o = availableSubGameTypes[i];
-            var instantiate = Instantiate(buttonPrefab, subTypeContainer);
-            var button = instantiate.GetComponent<Button>();
+            var button = Instantiate(buttonPrefab, subTypeContainer).GetComponent<Button>();
             button.GetComponentInChildren<Text>(true).text = o.GetDisplayeName();
             button.onClick.AddListener(() => OnSelectSubRoom(index));
         }
@@ -408,7 +406,6 @@ public class RoomsManager : MonoBehaviour
             return;
         }
 
-        var roomGameMode = currentRoom.gameMode;
         GamePlayManager gamePlayManager = transform.GetComponentInParent<GamePlayManager>();
         MainMenuController.instance.StartGame(currentRoom, gamePlayManager);
     }
