@@ -145,9 +145,9 @@ public class RoomsManager : MonoBehaviour
 
             // Offline rooms are marked here so the room handed to StartGame carries the offline
             // mode and not the default ONLINE.
-            foreach (var x in currentRooms)
+            foreach (var room in currentRooms)
             {
-                x.gameMode = GameMode.OFFLINE;
+                room.gameMode = GameMode.OFFLINE;
             }
         }
         else
@@ -233,9 +233,9 @@ public class RoomsManager : MonoBehaviour
         for (var i = 0; i < availablePlayersCount.Count; i++)
         {
             var index = i;
-            var o = availablePlayersCount[i];
+            var playerCount = availablePlayersCount[i];
             var button = Instantiate(buttonPrefab, playersContainer).GetComponent<Button>();
-            button.GetComponentInChildren<Text>().text = o.ToString();
+            button.GetComponentInChildren<Text>().text = playerCount.ToString();
             button.onClick.AddListener(() => OnSelectPlayers(index));
         }
     }
@@ -255,9 +255,9 @@ public class RoomsManager : MonoBehaviour
         for (var i = 0; i < availableSubGameTypes.Count; i++)
         {
             var index = i;
-            var o = availableSubGameTypes[i];
+            var subGameType = availableSubGameTypes[i];
             var button = Instantiate(buttonPrefab, subTypeContainer).GetComponent<Button>();
-            button.GetComponentInChildren<Text>(true).text = o.GetDisplayeName();
+            button.GetComponentInChildren<Text>(true).text = subGameType.GetDisplayeName();
             button.onClick.AddListener(() => OnSelectSubRoom(index));
         }
     }
@@ -330,20 +330,20 @@ public class RoomsManager : MonoBehaviour
 
     public void OnClickOnPlayerCount(bool isPlus)
     {
-        var currPlCount = currentPlayersIndex;
+        var previousIndex = currentPlayersIndex;
         Debug.Log(availablePlayersCount.Count + " is available player count " + isPlus + " " + currentPlayersIndex);
         if (isPlus)
         {
             Debug.Log(currentPlayersIndex + " true");
             // Stepping stops at both ends of the list instead of wrapping around.
-            if (currPlCount >= availablePlayersCount.Count - 1) { return; }
+            if (previousIndex >= availablePlayersCount.Count - 1) { return; }
 
             currentPlayersIndex++;
         }
         else
         {
             Debug.Log(currentPlayersIndex + " false ");
-            if (currPlCount == 0) { return; }
+            if (previousIndex == 0) { return; }
 
             currentPlayersIndex--;
         }
@@ -360,16 +360,16 @@ public class RoomsManager : MonoBehaviour
 
     public void OnClickOnGameTypeCount(bool isPlus)
     {
-        var currGamCount = currentSubRoomIndex;
+        var previousIndex = currentSubRoomIndex;
         if (isPlus)
         {
-            if (currGamCount >= availableSubGameTypes.Count - 1) { return; }
+            if (previousIndex >= availableSubGameTypes.Count - 1) { return; }
 
             currentSubRoomIndex++;
         }
         else
         {
-            if (currGamCount == 0) { return; }
+            if (previousIndex == 0) { return; }
 
             currentSubRoomIndex--;
         }
