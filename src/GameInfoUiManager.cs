@@ -53,7 +53,7 @@ public class GameInfoUiManager : MonoBehaviour
             gameId!.text = "" + Random.Range(1000,9999);            
             // The full drop value is always shown as 80; only the first and middle values come
             // from the room data.
-            dropPoints!.text = "First : " + roomData.firstDropPoint + " Mid : " + roomData.middleDropPoint +" Full : "  + 80;
+            dropPoints!.text = "First : " + roomData.firstDropPoint + " Mid : " + roomData.middleDropPoint +" Full : "  + GameConstants.MAX_CARDS_POINT;
             if(roomData.gameTypeEnum == GameType.POINTS){
                 gameVarient.text += " 1";
             }
@@ -63,7 +63,7 @@ public class GameInfoUiManager : MonoBehaviour
         }else{
             tableId!.text = "" + roomData.roomId;
             gameId!.text = "" + _GamePlayManager.SocketController.GetTableId();
-            dropPoints!.text =  "First : " + roomData.firstDropPoint + " Mid : " + roomData.middleDropPoint +" Full : "  + 80 ;
+            dropPoints!.text =  "First : " + roomData.firstDropPoint + " Mid : " + roomData.middleDropPoint +" Full : "  + GameConstants.MAX_CARDS_POINT ;
             turnTime!.text = "" + GameConstants.TURN_TIMER;
             if(roomData.gameTypeEnum == GameType.POINTS){
                 // For POINTS games the heading gets the room's gameOrPoint added; offline it gets
