@@ -203,6 +203,6 @@ public class ActiveTablesManager : MonoBehaviour
 
     public bool CanAddMoreTable()
     {
-        return activeTables.Count < 3;
+        return activeTables.Count < GameConstants.MAX_CONCURRENT_TABLES_ALLOWED;
     }
 }
