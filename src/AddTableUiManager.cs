@@ -199,22 +199,22 @@ public class AddTableUiManager : MonoBehaviour
 
     public void OnClickOnPlus(bool isPlus)
     {
-        float faceValue = valueSlider.value;
+        float value = valueSlider.value;
         if (isPlus)
         {
             // The slider holds list indices, so stepping by one moves to the neighbouring entry
             // fee; at either end the press is ignored.
-            if (faceValue == valueSlider.maxValue)
+            if (value == valueSlider.maxValue)
                 return;
-            faceValue++;
+            value++;
         }
         else
         {
-            if (faceValue == valueSlider.minValue)
+            if (value == valueSlider.minValue)
                 return;
-            faceValue--;
+            value--;
         }
-        valueSlider.value = faceValue;
+        valueSlider.value = value;
     }
 
 
@@ -395,9 +395,9 @@ public class AddTableUiManager : MonoBehaviour
             // Copied per iteration so each listener captures its own index instead of the final
             // loop value.
             int index = i;
-            SubGameTypeAddTable mSubGameTypes = availableSubGameTypes[i];
+            SubGameTypeAddTable subGameType = availableSubGameTypes[i];
             Button mBtn = Instantiate(buttonPrefab,subTypeContainer).GetComponent<Button>();
-            mBtn.GetComponentInChildren<Text>(true).text = mSubGameTypes.GetDisplayeName(); // the row may be hidden (points)
+            mBtn.GetComponentInChildren<Text>(true).text = subGameType.GetDisplayeName(); // the row may be hidden (points)
             mBtn.onClick.AddListener(() =>
             {
                 OnSelectSubRoom(index);
@@ -525,10 +525,10 @@ public class AddTableUiManager : MonoBehaviour
         {
             int index = i;
 
-            int curItem = availablePlayersCount[i];
+            int playerCount = availablePlayersCount[i];
 
             Button mBtn = Instantiate(buttonPrefab, playersContainer).GetComponent<Button>();
-            mBtn.GetComponentInChildren<Text>().text = "" + curItem;
+            mBtn.GetComponentInChildren<Text>().text = "" + playerCount;
             mBtn.onClick.AddListener(() =>
             {
                 OnSelectPlayers(index);
