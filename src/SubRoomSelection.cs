@@ -326,7 +326,7 @@ public class SubRoomSelection : MonoBehaviour
     /// </summary>
     public void OnSliderValueChanged(float value)
     {
-        valueSlider.value = (float)((int)value);
+        valueSlider.value = (int)value;
     }
 
     /// <summary>
