@@ -176,31 +176,31 @@ public class SubRoomSelection : MonoBehaviour
     /// </summary>
     public void SelectPoolType(int type)
     {
-        int gameType = 101;
+        int poolPoints = 101;
         if(type == 0)
         {
-            gameType = 101;
+            poolPoints = 101;
         }
         else
         {
-            gameType = 201;
+            poolPoints = 201;
         }
 
-        Debug.LogError($"Searching for {gameType}");
-        bool isExit = false;
+        Debug.LogError($"Searching for {poolPoints}");
+        bool isFound = false;
         for (int i = 0; i < selectedRooms.Count; i++)
         {
-            if (selectedRooms[i].gameOrPoint == gameType && selectedRooms[i].players == currentRoom.players)
+            if (selectedRooms[i].gameOrPoint == poolPoints && selectedRooms[i].players == currentRoom.players)
             {
                 SetCurrentRoom(selectedRooms[i]);
-                isExit = true;
+                isFound = true;
                 break;
             }
         }
 
         // The pool buttons are only re-highlighted when a room was found; otherwise the previous
         // highlight stays.
-        if(isExit)
+        if(isFound)
         {
             if (type == 0)
             {
@@ -270,12 +270,12 @@ public class SubRoomSelection : MonoBehaviour
                     // The matching room is moved to the front of the list and Init is run again,
                     // because Init always starts from rooms[0]. This reorders selectedRooms in
                     // place.
-                    List<RoomData> tempAllRoomData = new List<RoomData>();
-                    tempAllRoomData.Add(selectedRooms[i]);
+                    List<RoomData> reorderedRooms = new List<RoomData>();
+                    reorderedRooms.Add(selectedRooms[i]);
                     selectedRooms.RemoveAt(i);
                     for (int j = 0; j < selectedRooms.Count; j++)
                     {
-                        tempAllRoomData.Add(selectedRooms[j]);
+                        reorderedRooms.Add(selectedRooms[j]);
                     }
 
                     if (playerIndex == 0)
@@ -293,7 +293,7 @@ public class SubRoomSelection : MonoBehaviour
                         playersTransform[0].Find("Text").GetComponent<Text>().color = Color.white;
                     }
 
-                    Init(selectedType, tempAllRoomData);
+                    Init(selectedType, reorderedRooms);
                     return;
                 }
             }
