@@ -416,7 +416,7 @@ public class SubRoomSelection : MonoBehaviour
 /// <summary>
 /// Plain data holder for room details; counts and amounts are kept as strings.
 /// </summary>
-public class GG
+public class RoomDetails
 {
     public string roomId;
     public string roomIdToShow;
