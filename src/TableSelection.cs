@@ -42,7 +42,7 @@ public class TableSelection : MonoBehaviour {
             optionTables[i].Find("Select").gameObject.SetActive(optionTables[i].name == name);
             // The chosen table's button is disabled so clicking it again does nothing; all the
             // others stay clickable.
-            optionTables[i].GetComponent<Button>().enabled = (optionTables[i].name == name) ? false : true;
+            optionTables[i].GetComponent<Button>().enabled = optionTables[i].name != name;
             if (optionTables[i].name == name)
             {
                 // Saving and applying the sprite happen only for a matching name, so an unknown
