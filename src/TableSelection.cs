@@ -18,14 +18,14 @@ public class TableSelection : MonoBehaviour {
         Sprite[] allTableSprite = GlobalGameManager.instance.tableSprites;
         for (int i = 0; i < allTableSprite.Length; i++)
         {
-            GameObject temp = Instantiate(tableObj, container);
-            temp.GetComponent<Image>().sprite = allTableSprite[i];
-            temp.name = "" + i;
-            optionTables.Add(temp.transform);
+            GameObject option = Instantiate(tableObj, container);
+            option.GetComponent<Image>().sprite = allTableSprite[i];
+            option.name = "" + i;
+            optionTables.Add(option.transform);
             // The name is copied into a local so each listener captures its own index, not the
             // shared loop variable.
-            string optionName = temp.name;
-            temp.GetComponent<Button>().onClick.AddListener(() =>
+            string optionName = option.name;
+            option.GetComponent<Button>().onClick.AddListener(() =>
             {
                 SelectTableOption(optionName);
             });
