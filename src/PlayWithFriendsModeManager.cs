@@ -139,26 +139,26 @@ public class PlayWithFriendsModeManager : MonoBehaviour {
             case PlayWithFriendsScreen.RoomCode:
                 var roomCodeScreen = screens[(int)screenName];
                 roomCodeScreen.transform.Find("RoomCode/Text").GetComponent<Text>().text = roomCode;
-                string gameMode = "";
+                string heading = "";
                 // DEAL and POOL append gameOrPoint to the heading, for example POOL and 101 give
                 // "POOL-101".
                 switch (roomData.gameTypeEnum)
                 {
                     case GameType.DEAL:
-                        gameMode = "DEAL " + roomData.gameOrPoint;
+                        heading = "DEAL " + roomData.gameOrPoint;
                         break;
                     case GameType.POOL:
-                        gameMode = "POOL-" + roomData.gameOrPoint;
+                        heading = "POOL-" + roomData.gameOrPoint;
                         break;
                     case GameType.POINT:
-                        gameMode = "POINT";
+                        heading = "POINT";
                         break;
                     default:
-                        gameMode = "UNKNOWN";
+                        heading = "UNKNOWN";
                         Debug.LogError("UNKNOWN game type found  = " + roomData.gameTypeEnum);
                         break;
                 }
-                roomCodeScreen.transform.Find("Heading").GetComponent<Text>().text = gameMode;
+                roomCodeScreen.transform.Find("Heading").GetComponent<Text>().text = heading;
                 roomCodeScreen.transform.Find("Players").GetComponent<Text>().text = "Players : " + roomData.players;
                 roomCodeScreen.transform.Find("Entry").GetComponent<Text>().text = "Entry Fee : " + roomData.entryFee;
                 break;
