@@ -663,11 +663,11 @@ public class RegistrationManager : MonoBehaviour
 	}
 
 
-	public void ReSendOtp(string emailId)
+	public void ReSendOtp(string mobileNo)
 	{
 		MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING, true);
 		EmailIdData reSendData = new EmailIdData();
-		reSendData.mobile = emailId;
+		reSendData.mobile = mobileNo;
 
 		string postData = JsonMapper.ToJson(reSendData);
 		WebServices.instance.SendRequest(RequestType.ResendOTP, postData, true, true, OnServerResponseFound);
