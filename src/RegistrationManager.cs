@@ -433,8 +433,8 @@ public class RegistrationManager : MonoBehaviour
 
 	void SpawnScreen(RegistrationScreens screenName)
 	{
-		GameObject instance = Instantiate(registrationScreens[(int)screenName], background);
-		instance.GetComponent<ScreenScript>().ToggleScreen(true, false);
+		GameObject screen = Instantiate(registrationScreens[(int)screenName], background);
+		screen.GetComponent<ScreenScript>().ToggleScreen(true, false);
 		selectedUIIndex = -1;
 		if (screenName == RegistrationScreens.REGISTER)
 		{
@@ -443,16 +443,16 @@ public class RegistrationManager : MonoBehaviour
 			{
 				uiObjects.Add(new UIObjects());
 			}
-			uiObjects[0].inputField = instance.transform.Find("UserName").gameObject.GetComponent<InputField>();
-			uiObjects[1].inputField = instance.transform.Find("Password").gameObject.GetComponent<InputField>();
-			uiObjects[2].inputField = instance.transform.Find("Re_Enter_Password").gameObject.GetComponent<InputField>();
-			uiObjects[3].inputField = instance.transform.Find("Email_ID").gameObject.GetComponent<InputField>();
-			uiObjects[4].inputField = instance.transform.Find("Mobile_No").gameObject.GetComponent<InputField>();
-			uiObjects[5].inputField = instance.transform.Find("Referral_Code").gameObject.GetComponent<InputField>();
-			uiObjects[6].dropDown = instance.transform.Find("Country").gameObject.GetComponent<Dropdown>();
-			defaultButton = instance.transform.Find("Registration").gameObject.GetComponent<Button>();
+			uiObjects[0].inputField = screen.transform.Find("UserName").gameObject.GetComponent<InputField>();
+			uiObjects[1].inputField = screen.transform.Find("Password").gameObject.GetComponent<InputField>();
+			uiObjects[2].inputField = screen.transform.Find("Re_Enter_Password").gameObject.GetComponent<InputField>();
+			uiObjects[3].inputField = screen.transform.Find("Email_ID").gameObject.GetComponent<InputField>();
+			uiObjects[4].inputField = screen.transform.Find("Mobile_No").gameObject.GetComponent<InputField>();
+			uiObjects[5].inputField = screen.transform.Find("Referral_Code").gameObject.GetComponent<InputField>();
+			uiObjects[6].dropDown = screen.transform.Find("Country").gameObject.GetComponent<Dropdown>();
+			defaultButton = screen.transform.Find("Registration").gameObject.GetComponent<Button>();
 
-			Button helpButton = instance.transform.Find("Help").GetComponent<Button>();
+			Button helpButton = screen.transform.Find("Help").GetComponent<Button>();
 			helpButton.onClick.AddListener(()=>
 			{
 				helpButton.GetComponent<HelpScript>().ToggleHelpScreen(true);
@@ -482,10 +482,10 @@ public class RegistrationManager : MonoBehaviour
 				{
 					uiObjects.Add(new UIObjects());
 				}
-				uiObjects[0].inputField = instance.transform.Find("OldPassword").gameObject.GetComponent<InputField>();
-				uiObjects[1].inputField = instance.transform.Find("NewPassword").gameObject.GetComponent<InputField>();
-				uiObjects[2].inputField = instance.transform.Find("ConfirmPassword").gameObject.GetComponent<InputField>();
-				defaultButton = instance.transform.Find("Submit").gameObject.GetComponent<Button>();
+				uiObjects[0].inputField = screen.transform.Find("OldPassword").gameObject.GetComponent<InputField>();
+				uiObjects[1].inputField = screen.transform.Find("NewPassword").gameObject.GetComponent<InputField>();
+				uiObjects[2].inputField = screen.transform.Find("ConfirmPassword").gameObject.GetComponent<InputField>();
+				defaultButton = screen.transform.Find("Submit").gameObject.GetComponent<Button>();
 			}
 			else if (screenName == RegistrationScreens.LOGIN)
 			{
@@ -495,17 +495,17 @@ public class RegistrationManager : MonoBehaviour
 					uiObjects.Add(new UIObjects());
 				}
 
-				instance.transform.Find("ToggleStayLogin").GetComponent<Toggle>().isOn = GlobalGameManager.instance.GetStayLoggedIn();
-				instance.transform.Find("ToggleStayLogin").GetComponent<Toggle>().onValueChanged.AddListener(StayLoginValueChanged);
+				screen.transform.Find("ToggleStayLogin").GetComponent<Toggle>().isOn = GlobalGameManager.instance.GetStayLoggedIn();
+				screen.transform.Find("ToggleStayLogin").GetComponent<Toggle>().onValueChanged.AddListener(StayLoginValueChanged);
 
-				Button helpButton = instance.transform.Find("Help").GetComponent<Button>();
+				Button helpButton = screen.transform.Find("Help").GetComponent<Button>();
 				helpButton.onClick.AddListener(()=>
 				{
 					helpButton.GetComponent<HelpScript>().ToggleHelpScreen(true);
 				});
 
-				uiObjects[0].inputField = instance.transform.Find("EmailId").gameObject.GetComponent<InputField>();
-				uiObjects[1].inputField = instance.transform.Find("Password").gameObject.GetComponent<InputField>();
+				uiObjects[0].inputField = screen.transform.Find("EmailId").gameObject.GetComponent<InputField>();
+				uiObjects[1].inputField = screen.transform.Find("Password").gameObject.GetComponent<InputField>();
 
 				if (GlobalGameManager.instance.GetStayLoggedIn())
 				{
@@ -513,28 +513,28 @@ public class RegistrationManager : MonoBehaviour
 					uiObjects[1].inputField.text = playerPersonalDetails.password;
 				}
 
-				defaultButton = instance.transform.Find("Login").gameObject.GetComponent<Button>();
+				defaultButton = screen.transform.Find("Login").gameObject.GetComponent<Button>();
 			}
 			else if (screenName == RegistrationScreens.ENTER_OTP)
 			{
 				uiObjects.Clear();
 				uiObjects.Add(new UIObjects());
-				uiObjects[0].inputField = instance.transform.Find("OTP").gameObject.GetComponent<InputField>();
-				defaultButton = instance.transform.Find("Verify").gameObject.GetComponent<Button>();
+				uiObjects[0].inputField = screen.transform.Find("OTP").gameObject.GetComponent<InputField>();
+				defaultButton = screen.transform.Find("Verify").gameObject.GetComponent<Button>();
 			}
 			else if (screenName == RegistrationScreens.CHANGE_EMAIL)
 			{
 				uiObjects.Clear();
 				uiObjects.Add(new UIObjects());
-				uiObjects[0].inputField = instance.transform.Find("EmailId").gameObject.GetComponent<InputField>();
-				defaultButton = instance.transform.Find("Submit").gameObject.GetComponent<Button>();
+				uiObjects[0].inputField = screen.transform.Find("EmailId").gameObject.GetComponent<InputField>();
+				defaultButton = screen.transform.Find("Submit").gameObject.GetComponent<Button>();
 			}
 			else if (screenName == RegistrationScreens.FORGOT_PASSWORD)
 			{
 				uiObjects.Clear();
 				uiObjects.Add(new UIObjects());
-				uiObjects[0].inputField = instance.transform.Find("EmailId").gameObject.GetComponent<InputField>();
-				defaultButton = instance.transform.Find("Submit").gameObject.GetComponent<Button>();
+				uiObjects[0].inputField = screen.transform.Find("EmailId").gameObject.GetComponent<InputField>();
+				defaultButton = screen.transform.Find("Submit").gameObject.GetComponent<Button>();
 			}
 			else if (screenName == RegistrationScreens.LOGIN_WITH_OTP)
 			{
@@ -543,9 +543,9 @@ public class RegistrationManager : MonoBehaviour
 				{
 					uiObjects.Add(new UIObjects());
 				}
-				uiObjects[0].inputField = instance.transform.Find("Mobile").gameObject.GetComponent<InputField>();
-				uiObjects[1].inputField = instance.transform.Find("OTP").gameObject.GetComponent<InputField>();
-				defaultButton = instance.transform.Find("GetOtp").gameObject.GetComponent<Button>();
+				uiObjects[0].inputField = screen.transform.Find("Mobile").gameObject.GetComponent<InputField>();
+				uiObjects[1].inputField = screen.transform.Find("OTP").gameObject.GetComponent<InputField>();
+				defaultButton = screen.transform.Find("GetOtp").gameObject.GetComponent<Button>();
 			}
 
 		}
