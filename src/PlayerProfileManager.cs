@@ -139,7 +139,7 @@ public class PlayerProfileManager : MonoBehaviour
             return;
         }
         string[] dobArray = value.Split('-');
-        if (int.Parse(dobArray[0].ToString()) <= 0 || int.Parse(dobArray[0]) > 31)
+        if (int.Parse(dobArray[0]) <= 0 || int.Parse(dobArray[0]) > 31)
         {
             MainMenuController.instance.ShowMessage("Please enter valid date");
             return;
