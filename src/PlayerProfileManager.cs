@@ -268,9 +268,7 @@ public class PlayerProfileManager : MonoBehaviour
         {
             if (i == 0)
             {
-                var _value= playerPersonalDetails.gamePoints[i] == null ? "" : playerPersonalDetails.gamePoints[i];
-                var conve=  Utility.ConvertAmountText(_value);
-                coinsText.text = conve;
+                coinsText.text = Utility.ConvertAmountText(playerPersonalDetails.gamePoints[i] == null ? "" : playerPersonalDetails.gamePoints[i]);
             }
             if (i == 3)
             {
@@ -502,8 +500,7 @@ public class PlayerProfileManager : MonoBehaviour
 
     public void OnClickOnProfileImages(Image img)
     {
-        Sprite sp1 = img.sprite;
-        OnImageLoadedFromGallary(sp1);
+        OnImageLoadedFromGallary(img.sprite);
     }
     public void OnClickOnProfile()
     {
