@@ -407,7 +407,7 @@ public class PlayerProfileManager : MonoBehaviour
         }
         string data = JsonMapper.ToJson(param);
         ToggleLoadingScreen(true);
-        Debug.Log(GameConstants.GAME_URLS[20]);
+        Debug.Log(GameConstants.GAME_URLS[(int)RequestType.SetKycDetails]);
         WebServices.instance.SendRequest(RequestType.SetKycDetails, data, true, true, OnServerResponseFound);
     }
 
@@ -557,7 +557,7 @@ public class PlayerProfileManager : MonoBehaviour
                 byte[] bytes = Utility.DuplicateTexture(GlobalGameManager.playerProfileImage).EncodeToPNG();
                 wwwForm.AddBinaryData("profileImage", bytes);
             }
-            WWW www = new WWW(GameConstants.GAME_URLS[9], wwwForm);
+            WWW www = new WWW(GameConstants.GAME_URLS[(int)RequestType.UpdateUserProfile], wwwForm);
             ToggleLoadingScreen(true);
             StartCoroutine(WaitForFormData(www));
             FireBaseAnalyticsIntegration.LogEvent(FireBaseEvents.Update_Profile);
@@ -614,7 +614,7 @@ public class PlayerProfileManager : MonoBehaviour
                 wwwForm.AddBinaryData("profileImage", bytes);
             }
             Debug.LogError("form data " + wwwForm.data);
-            WWW www = new WWW(GameConstants.GAME_URLS[9], wwwForm);
+            WWW www = new WWW(GameConstants.GAME_URLS[(int)RequestType.UpdateUserProfile], wwwForm);
             ToggleLoadingScreen(true);
             StartCoroutine(WaitForFormData(www));
         }
