@@ -154,7 +154,7 @@ public class KYCScript : MonoBehaviour
         string jsonString = JsonMapper.ToJson(data);
 
         MainMenuController.instance.ToggleScreen(ScreenType.LOADING, true);
-        Debug.Log(GameConstants.GAME_URLS[20]);
+        Debug.Log(GameConstants.GAME_URLS[(int)RequestType.SetKycDetails]);
 
         // The response arrives through OnServerResponseFound, which also removes the loading
         // screen shown just above.
