@@ -76,11 +76,11 @@ public class KYCScript : MonoBehaviour
     Texture2D frontTex;
     Texture2D backTex;
 
-    void ShowPhoto(Transform photoType, Texture2D tex)
+    void ShowPhoto(Transform photoSlot, Texture2D tex)
     {
-        photoType.Find("Mask/Photo").gameObject.SetActive(true);
-        photoType.Find("Mask/Photo").GetComponent<RawImage>().texture = tex;
-        photoType.Find("Mask/Hide").gameObject.SetActive(false);
+        photoSlot.Find("Mask/Photo").gameObject.SetActive(true);
+        photoSlot.Find("Mask/Photo").GetComponent<RawImage>().texture = tex;
+        photoSlot.Find("Mask/Hide").gameObject.SetActive(false);
     }
     #region Public Funtions
 
