@@ -178,7 +178,7 @@ public class KYCVerification : MonoBehaviour
         {
             captureBtText.text = "Upload New Image";
             // Index 3 is CaptureScreen in the KYCScreen order.
-            screens[3].transform.Find("Camera/Preview").gameObject.SetActive(false);
+            screens[(int)KYCScreen.CaptureScreen].transform.Find("Camera/Preview").gameObject.SetActive(false);
         }
 
         switch (type)
@@ -200,7 +200,7 @@ public class KYCVerification : MonoBehaviour
 
         photoLabelText.text = (type == IDType.Aadhaar ? "Aadhaar Front :-" : "PAN Frontl");
         // Index 4 is Preview; the back photo is shown only for Aadhaar.
-        screens[4].transform.Find("Photos/Back").gameObject.SetActive(type == IDType.Aadhaar);
+        screens[(int)KYCScreen.Preview].transform.Find("Photos/Back").gameObject.SetActive(type == IDType.Aadhaar);
 
         if (type == IDType.Aadhaar)
         {
