@@ -339,14 +339,12 @@ public class KYCVerification : MonoBehaviour
                 if (adharImgIndex == 0)
                 {
                     imgData = adharFrontTex.EncodeToPNG();
-                    string MyB64String = System.Convert.ToBase64String(imgData);
-                    updateKYCData.aadharFrontImg = MyB64String;
+                    updateKYCData.aadharFrontImg = System.Convert.ToBase64String(imgData);
                 }
                 else
                 {
                     imgData = adharBackTex.EncodeToPNG();
-                    string MyB64String = System.Convert.ToBase64String(imgData);
-                    updateKYCData.aadharBackImg = MyB64String;
+                    updateKYCData.aadharBackImg = System.Convert.ToBase64String(imgData);
                 }
 
                 // Index 0 is front and 1 is back; after both, the flow moves on to preview.
@@ -363,8 +361,7 @@ public class KYCVerification : MonoBehaviour
                 break;
             case IDType.PAN:
                 imgData = panTex.EncodeToPNG();
-                string b64PanIMg = System.Convert.ToBase64String(imgData);
-                updateKYCData.panImg = b64PanIMg;
+                updateKYCData.panImg = System.Convert.ToBase64String(imgData);
 
                 ShowScreen(KYCScreen.Preview);
                 break;
