@@ -117,9 +117,9 @@ public class CalendarScript : MonoBehaviour
     private void InitYears(int currentYear)
     {
         years = new List<int>();
-        for (int year = 0; year < 70; year++)
+        for (int yearsBack = 0; yearsBack < 70; yearsBack++)
         {
-            years.Add(currentYear - year);
+            years.Add(currentYear - yearsBack);
         }
     }
 
