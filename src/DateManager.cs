@@ -29,8 +29,8 @@ public class DateManager : MonoBehaviour
 
         // With current year Y the list runs from Y-12 down to Y-91: 80 entries, newest first, so
         // index 0 is the most recent year allowed.
-        int yearCount = System.DateTime.Now.Year - 92;
-        for (int i = System.DateTime.Now.Year - 12; i > yearCount; i--)
+        int stopYear = System.DateTime.Now.Year - 92;
+        for (int i = System.DateTime.Now.Year - 12; i > stopYear; i--)
         {
             yearOptions.Add("" + i);
         }
