@@ -79,7 +79,7 @@ public class OtpVerificationUiManager : MonoBehaviour
             return;
         Debug.LogError("SMS Recieved = " + arg.Sender);
 
-        if (arg.Sender.Contains("ELNEBEX"))
+        if (arg.Sender.Contains(GameConstants.SMS_SENDER))
         {
             otpField.text = Regex.Match(arg.Message, "\\d+").Value;
         }
