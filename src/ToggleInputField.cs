@@ -34,10 +34,10 @@ public class ToggleInputField : MonoBehaviour
     /// </summary>
     IEnumerator RefreshPassword()
     {
-        string gg = password.text;
+        string passwordText = password.text;
         yield return null;
-        password.text = gg + " ";
+        password.text = passwordText + " ";
         yield return null;
-        password.text = gg;
+        password.text = passwordText;
     }
 }
