@@ -68,26 +68,26 @@ public class MyTransactionScript : MonoBehaviour
                 ToggleScreen(true);
                 for (int i = 0; i < jsonData["response"].Count; i++)
                 {
-                    var t = Instantiate(transactionDataObj, transactionDataContainer);
-                    t.GetComponent<RectTransform>().sizeDelta = transactionDataSize;
-                    t.transform.Find("SrNo").GetComponent<Text>().text = (i + 1) + "";
-                    t.transform.Find("Type").GetComponent<Text>().text = jsonData["response"][i]["type"].ToString()+"\n("+ jsonData["response"][i]["paymentType"].ToString()+")";
-                    t.transform.Find("Amount").GetComponent<Text>().text = jsonData["response"][i]["amount"].ToString();
-                    t.transform.Find("TransactionId").GetComponent<Text>().text = jsonData["response"][i]["orderId"].ToString();
-                    t.transform.Find("Status/Text").GetComponent<Text>().text = jsonData["response"][i]["status"].ToString();
+                    var row = Instantiate(transactionDataObj, transactionDataContainer);
+                    row.GetComponent<RectTransform>().sizeDelta = transactionDataSize;
+                    row.transform.Find("SrNo").GetComponent<Text>().text = (i + 1) + "";
+                    row.transform.Find("Type").GetComponent<Text>().text = jsonData["response"][i]["type"].ToString()+"\n("+ jsonData["response"][i]["paymentType"].ToString()+")";
+                    row.transform.Find("Amount").GetComponent<Text>().text = jsonData["response"][i]["amount"].ToString();
+                    row.transform.Find("TransactionId").GetComponent<Text>().text = jsonData["response"][i]["orderId"].ToString();
+                    row.transform.Find("Status/Text").GetComponent<Text>().text = jsonData["response"][i]["status"].ToString();
 
                     DateTime _date = DateTime.Parse(jsonData["response"][i]["created"].ToString());
                     Debug.Log(_date);
-                    t.transform.Find("Date").GetComponent<Text>().text = Utility.ParseTimeToString(_date);
+                    row.transform.Find("Date").GetComponent<Text>().text = Utility.ParseTimeToString(_date);
                     if (jsonData["response"][i]["type"].ToString().Contains("Withdraw") && jsonData["response"][i]["status"].ToString().Contains("Pending"))
                     {
-                        Button b = t.transform.Find("Status/Button").GetComponent<Button>();
-                        b.gameObject.SetActive(true);
+                        Button cancelButton = row.transform.Find("Status/Button").GetComponent<Button>();
+                        cancelButton.gameObject.SetActive(true);
                         string orderId = jsonData["response"][i]["orderId"].ToString();
-                        b.onClick.AddListener(() => CancelThisOrder(orderId));
+                        cancelButton.onClick.AddListener(() => CancelThisOrder(orderId));
                     }
 
-                    t.transform.SetAsFirstSibling();
+                    row.transform.SetAsFirstSibling();
                 }
             }
             else
