@@ -55,19 +55,19 @@ public class GameHistoryScript : MonoBehaviour
                 // gametype, betvalue, winloss, amount and date. Rows are numbered from 1.
                 for (int i = 0; i < serverData["result"].Count; i++)
                 {
-                    GameObject obj = Instantiate(gameHistoryObj, gameHistoryContainer);
-                    obj.transform.Find("sr").GetComponent<Text>().text = (i + 1) + "";
-                    obj.transform.Find("tableid").GetComponent<Text>().text = serverData["result"][i]["tableId"].ToString();
-                    obj.transform.Find("gametype").GetComponent<Text>().text = ParseGameName(serverData["result"][i]["gameType"].ToString());
-                    obj.transform.Find("betvalue").GetComponent<Text>().text = serverData["result"][i]["betValue"].ToString();
-                    obj.transform.Find("winloss").GetComponent<Text>().text = serverData["result"][i]["isWin"].ToString();
+                    GameObject row = Instantiate(gameHistoryObj, gameHistoryContainer);
+                    row.transform.Find("sr").GetComponent<Text>().text = (i + 1) + "";
+                    row.transform.Find("tableid").GetComponent<Text>().text = serverData["result"][i]["tableId"].ToString();
+                    row.transform.Find("gametype").GetComponent<Text>().text = ParseGameName(serverData["result"][i]["gameType"].ToString());
+                    row.transform.Find("betvalue").GetComponent<Text>().text = serverData["result"][i]["betValue"].ToString();
+                    row.transform.Find("winloss").GetComponent<Text>().text = serverData["result"][i]["isWin"].ToString();
                     // Only the exact text "Loss" gets a minus sign; any other value is shown with
                     // "+".
                     string sign = serverData["result"][i]["isWin"].ToString() == "Loss" ? "-" : "+";
-                    obj.transform.Find("amount").GetComponent<Text>().text = sign + serverData["result"][i]["winOrLossAmount"].ToString();
+                    row.transform.Find("amount").GetComponent<Text>().text = sign + serverData["result"][i]["winOrLossAmount"].ToString();
                     // DateTime.Parse reads the string with the device's current culture.
                     DateTime date = DateTime.Parse(serverData["result"][i]["dateAndTime"].ToString());
-                    obj.transform.Find("date").GetComponent<Text>().text= Utility.ParseTimeToString(date);
+                    row.transform.Find("date").GetComponent<Text>().text= Utility.ParseTimeToString(date);
                 }
                 
             }
