@@ -21,7 +21,7 @@ public class AccountSummaryScreen : MonoBehaviour
         bonusText.text = playerPersonalDetails.bonus;
         // Total is the sum of the three wallets as floats, shown with two decimals, e.g. 10.5 + 20
         // + 0 gives 30.50; a value that cannot be parsed throws.
-        totalAmount.text = (float.Parse(playerPersonalDetails.winWallet) + float.Parse(playerPersonalDetails.mainWallet) + float.Parse(playerPersonalDetails.bonus)).ToString("0.00") + "";
+        totalAmount.text = (float.Parse(playerPersonalDetails.winWallet) + float.Parse(playerPersonalDetails.mainWallet) + float.Parse(playerPersonalDetails.bonus)).ToString("0.00");
             
     }
 
