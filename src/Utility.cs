@@ -242,22 +242,22 @@ public class Utility : MonoBehaviour
         }
 
         bool levelFound = false;
-        int pointsToLerVerset = 10;
+        int pointsForNextLevel = 10;
         int levelCalculated = 1;
 
         while (!levelFound)
         {
-            if (totalWinPoints >= pointsToLerVerset)
+            if (totalWinPoints >= pointsForNextLevel)
             {
                 levelCalculated++;
-                pointsToLerVerset *= 2;
+                pointsForNextLevel *= 2;
                 continue;
             }
 
             levelFound = true;
         }
 
-        return new int[] { levelCalculated, totalWinPoints, pointsToLerVerset };
+        return new int[] { levelCalculated, totalWinPoints, pointsForNextLevel };
     }
 
     /// <summary>
