@@ -158,9 +158,9 @@ public class Utility : MonoBehaviour
     /// </summary>
     public static string GetHeading(GamePlayManager gamePlayManager)
     {
-        GameType gameIndex = gamePlayManager.RoomData.gameTypeEnum;
+        GameType gameType = gamePlayManager.RoomData.gameTypeEnum;
 
-        switch (gameIndex)
+        switch (gameType)
         {
             case GameType.POOL:
                 return "Pool-" + gamePlayManager.RoomData.gameOrPoint;
@@ -179,9 +179,9 @@ public class Utility : MonoBehaviour
         if (mRoomData == null)
             return "";
 
-        GameType gameIndex = mRoomData.gameTypeEnum;
+        GameType gameType = mRoomData.gameTypeEnum;
 
-        switch (gameIndex)
+        switch (gameType)
         {
             case GameType.POOL:
                 return "Pool-" + mRoomData.gameOrPoint;
