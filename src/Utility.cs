@@ -36,8 +36,7 @@ public class Utility : MonoBehaviour
 
     public static bool IsValidEmailId(string enteredText)
     {
-        string email = enteredText;
-        return new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(email).Success;
+        return new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(enteredText).Success;
     }
 
     /// <summary>
