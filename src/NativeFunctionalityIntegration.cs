@@ -48,10 +48,10 @@ public class NativeFunctionalityIntegration : MonoBehaviour
 
     IEnumerator CameraPermission()
     {
-        var gm = Instantiate(webCamPrefab);
-        gm.GetComponent<WebCamera>().StartCamera();
+        var webCam = Instantiate(webCamPrefab);
+        webCam.GetComponent<WebCamera>().StartCamera();
         yield return new WaitForSeconds(2f);
-        Destroy(gm);
+        Destroy(webCam);
 
     }
 
