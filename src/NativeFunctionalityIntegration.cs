@@ -189,8 +189,7 @@ public class NativeFunctionalityIntegration : MonoBehaviour
         SetFrame();
         webViewObject.LoadRequest(urlToLoad);
 
-        Rect _frame = new Rect(0, (int)(Screen.height * 0.07f), Screen.width, Screen.height - (int)(Screen.height * 0.07f));
-        webViewObject.Frame = _frame;
+        webViewObject.Frame = new Rect(0, (int)(Screen.height * 0.07f), Screen.width, Screen.height - (int)(Screen.height * 0.07f));
         webViewObject.CanHide = true;
 
         webViewObject.Show();
@@ -308,8 +307,7 @@ public class NativeFunctionalityIntegration : MonoBehaviour
     void LoadWebView()
     {
         UnLoadWebView();
-        var go = Instantiate(webViewPrefab, Vector3.zero, Quaternion.identity);
-        webViewObject = go.GetComponent<WebView>();
+        webViewObject = Instantiate(webViewPrefab, Vector3.zero, Quaternion.identity).GetComponent<WebView>();
 
     }
 
