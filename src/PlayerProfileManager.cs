@@ -509,9 +509,9 @@ public class PlayerProfileManager : MonoBehaviour
 
     private void OnImageLoadedFromGallary(Sprite image)
     {
-        Texture2D tempImage = image.texture;
-        profileImage.transform.Find("Mask/Photo").GetComponent<RawImage>().texture = tempImage;
-        GlobalGameManager.playerProfileImage = tempImage;
+        Texture2D profileTexture = image.texture;
+        profileImage.transform.Find("Mask/Photo").GetComponent<RawImage>().texture = profileTexture;
+        GlobalGameManager.playerProfileImage = profileTexture;
         Debug.Log(GlobalGameManager.playerProfileImage.name);
     }
 
@@ -526,9 +526,9 @@ public class PlayerProfileManager : MonoBehaviour
                 return;
             }
         }
-        Texture2D tempImage = NativeFunctionalityIntegration.SharedInstance.ParseFilePath(imagePath, "profileImage");
-        profileImage.transform.Find("Mask/Photo").GetComponent<RawImage>().texture = tempImage;
-        GlobalGameManager.playerProfileImage = tempImage;
+        Texture2D profileTexture = NativeFunctionalityIntegration.SharedInstance.ParseFilePath(imagePath, "profileImage");
+        profileImage.transform.Find("Mask/Photo").GetComponent<RawImage>().texture = profileTexture;
+        GlobalGameManager.playerProfileImage = profileTexture;
     }
 
     public void OnClickOnUpdateProfile()
