@@ -698,15 +698,15 @@ public class RegistrationManager : MonoBehaviour
 		{
 			case RequestType.GetOTPForLogin:
 				MainMenuController.instance.ToggleScreen(ScreenType.LOADING, false);
-				JsonData jsonObject2 = JsonMapper.ToObject(serverResponse);
-				if (jsonObject2["success"].ToString().Contains("1"))
+				JsonData otpResponse = JsonMapper.ToObject(serverResponse);
+				if (otpResponse["success"].ToString().Contains("1"))
 				{
 					MainMenuController.instance.ShowMessage(string.Format("OTP is sent to +91-{0}.", playerPersonalDetails.mobileNo), null);
 					uiObjects[1].inputField.interactable = true;
 				}
 				else
 				{
-					MainMenuController.instance.ShowMessage(jsonObject2["message"].ToString(),null);
+					MainMenuController.instance.ShowMessage(otpResponse["message"].ToString(),null);
 				}
 				break;
 
