@@ -45,9 +45,9 @@ public class WebCamera : MonoBehaviour
         }
 
         // CameraIndex is not range-checked here; it must be below the device count.
-        string backCamName = deviceInfo[CameraIndex].name;
+        string cameraName = deviceInfo[CameraIndex].name;
 
-        webcamTexture = new WebCamTexture(backCamName);
+        webcamTexture = new WebCamTexture(cameraName);
         rawimage.texture = webcamTexture;
         rawimage.material.mainTexture = webcamTexture;
         webcamTexture.Play();
@@ -68,11 +68,11 @@ public class WebCamera : MonoBehaviour
             CameraIndex = 0;
         }
 
-        string backCamName = deviceInfo[CameraIndex].name;
+        string cameraName = deviceInfo[CameraIndex].name;
         // The camera that was playing is released before the next one opens.
         StopCamera();
-        webcamTexture = new WebCamTexture(backCamName);
-        txt.text = backCamName;
+        webcamTexture = new WebCamTexture(cameraName);
+        txt.text = cameraName;
         rawimage.texture = webcamTexture;
         rawimage.material.mainTexture = webcamTexture;
         webcamTexture.Play();
