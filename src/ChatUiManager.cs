@@ -41,7 +41,7 @@ public class ChatUiManager : MonoBehaviour
 
             // Assumes the prefab has child objects named "Text" and "Time"; if either is missing,
             // this throws.
-            GameObject go = Instantiate(type, container) as GameObject;
+            GameObject go = Instantiate(type, container);
 			Text msgText = go.transform.Find("Text").GetComponent<Text>();
             Text time = go.transform.Find("Time").GetComponent<Text>();
             msgText.text = chatData[i].message;
