@@ -32,16 +32,16 @@ public class ChatUiManager : MonoBehaviour
 		for (int i = 0; i < chatData.Count; i++)
         {
             Debug.Log("Chat data  " + i + "    title =   " + chatData[i].title + "  message " + chatData[i].message);
-            GameObject type = null;
+            GameObject messagePrefab = null;
 
 			if (chatData[i].senderId == GlobalGameManager.USER_ID)
-			{ type = myMsg; }
+			{ messagePrefab = myMsg; }
             else
-            { type = opMsg; }
+            { messagePrefab = opMsg; }
 
             // Assumes the prefab has child objects named "Text" and "Time"; if either is missing,
             // this throws.
-            GameObject go = Instantiate(type, container);
+            GameObject go = Instantiate(messagePrefab, container);
 			Text msgText = go.transform.Find("Text").GetComponent<Text>();
             Text time = go.transform.Find("Time").GetComponent<Text>();
             msgText.text = chatData[i].message;
