@@ -3432,7 +3432,7 @@ public class InGameManager : MonoBehaviour {
             cardsData.cardGroup.result = "";
         }
 
-        cardsData.isCard = ((cardsData.point == 0) ? true : false);
+        cardsData.isCard = cardsData.point == 0;
         return cardsData;
     }
 
