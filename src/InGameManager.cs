@@ -279,7 +279,7 @@ public class InGameManager : MonoBehaviour {
 
     public void StartLoadingOfflineGame(List<AllPlayersCard> previousMatchData = null)
     {
-        _GamePlayManager.CardsManager.InitializeOfflineGame(int.Parse(_GamePlayManager.RoomData.players.ToString()), Init, previousMatchData);
+        _GamePlayManager.CardsManager.InitializeOfflineGame(_GamePlayManager.RoomData.players, Init, previousMatchData);
     }
 
     /// <summary>
@@ -1794,7 +1794,7 @@ public class InGameManager : MonoBehaviour {
             }
             // Seat layouts are chosen by player count, with prefab index = players - 2. For
             // example, a 2-player room uses UiTablePrefab[0].
-            Transform tableTransform = Instantiate(UiTablePrefab[int.Parse(_GamePlayManager.RoomData.players.ToString()) - 2], boardParent).transform;
+            Transform tableTransform = Instantiate(UiTablePrefab[_GamePlayManager.RoomData.players - 2], boardParent).transform;
             int anotherPlayerUiIndex = 1;
             for (int i = 0; i < tableTransform.childCount; i++)
             {
@@ -3257,11 +3257,11 @@ public class InGameManager : MonoBehaviour {
             int point = 0;
             if (GetMyPlayerObject().GetMyTurnCount() > 1)
             {
-                point = int.Parse(_GamePlayManager.RoomData.middleDropPoint.ToString());
+                point = _GamePlayManager.RoomData.middleDropPoint;
             }
             else
             {
-                point = int.Parse(_GamePlayManager.RoomData.firstDropPoint.ToString());
+                point = _GamePlayManager.RoomData.firstDropPoint;
             }
 
             // There is room for 13 sprites only, matching a 13-card hand.
