@@ -2470,7 +2470,7 @@ public class InGameManager : MonoBehaviour {
             // When the last action took the open card and the player holds at most 13 cards, the
             // new open card is shown. Other values that are neither false nor "nextcard" fall back
             // to oldOpenCard.
-            if (jsonData[0]["turnAndCard"]["whichCard"].ToString() == "openCard" && GetPlayerObject(playerIdWhosTurn).GetCardCount() <= 13)
+            if (jsonData[0]["turnAndCard"]["whichCard"].ToString() == "openCard" && GetPlayerObject(playerIdWhosTurn).GetCardCount() <= GameConstants.CARDS_COUNT_FOR_PLAYERS)
             {
                 _GamePlayManager.CardsManager.SetDiscardedCard(discardedCardData, true);
             }
@@ -2861,11 +2861,11 @@ public class InGameManager : MonoBehaviour {
 
                 }
 
-                if (onlinePlayer.cardObjectList.Count < 13)
+                if (onlinePlayer.cardObjectList.Count < GameConstants.CARDS_COUNT_FOR_PLAYERS)
                 {
                     // Pads each hand with null entries so every player has at least 13 slots for
                     // the deal animation. Both the deal and show loops skip null entries.
-                    for (int j = onlinePlayer.cardObjectList.Count - 1; j < 13; j++)
+                    for (int j = onlinePlayer.cardObjectList.Count - 1; j < GameConstants.CARDS_COUNT_FOR_PLAYERS; j++)
                     {
                         onlinePlayer.cardObjectList.Add(null);
                     }
@@ -3265,7 +3265,7 @@ public class InGameManager : MonoBehaviour {
             }
 
             // There is room for 13 sprites only, matching a 13-card hand.
-            Sprite[] sprites = new Sprite[13];
+            Sprite[] sprites = new Sprite[GameConstants.CARDS_COUNT_FOR_PLAYERS];
             
             List<List<Card>> cardGrp = GetMyPlayerObject().GetAllCardsGroup();
             int[] cardsInGroup = new int[cardGrp.Count];
@@ -3349,7 +3349,7 @@ public class InGameManager : MonoBehaviour {
         List<ServerCardObject> allCards = new List<ServerCardObject>();
         // There are room for 13 sprites only, so a hand with more cards than that in its groups
         // overflows this array.
-        Sprite[] sprites = new Sprite[13];
+        Sprite[] sprites = new Sprite[GameConstants.CARDS_COUNT_FOR_PLAYERS];
         int index = 0;
         List<List<Card>> cardGroup = GetMyPlayerObject().GetAllCardsGroup();
         int[] cardCountInGroup = new int[cardGroup.Count];
