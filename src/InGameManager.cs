@@ -3343,7 +3343,7 @@ public class InGameManager : MonoBehaviour {
         cardsData.cardGroup.result = "";
 
         // 80 is only returned as is when a group is null and the method exits early.
-        cardsData.point = 80;
+        cardsData.point = GameConstants.MAX_CARDS_POINT;
 
 
         List<ServerCardObject> allCards = new List<ServerCardObject>();
@@ -3382,7 +3382,7 @@ public class InGameManager : MonoBehaviour {
             {
                 if (cardsData.point > 0)
                 {
-                    cardsData.point = 80;
+                    cardsData.point = GameConstants.MAX_CARDS_POINT;
                 }
             }
             else
