@@ -3234,7 +3234,7 @@ public class InGameManager : MonoBehaviour {
         GetMyPlayerObject().ToggleFoldCard(true);
         if (GlobalGameManager.instance.GetGameMode() != GameMode.OFFLINE)
         {
-            _GamePlayManager.SocketController.SendChatMessage(GlobalGameManager.USER_ID, "drop", "");
+            _GamePlayManager.SocketController.SendChatMessage(GlobalGameManager.USER_ID, GameConstants.DROP_CONSTANT, "");
         }
 
 
@@ -3412,7 +3412,7 @@ public class InGameManager : MonoBehaviour {
             {
                 if (isSendDropEvent)
                 {
-                    cardsData.cardGroup.result = "drop";
+                    cardsData.cardGroup.result = GameConstants.DROP_CONSTANT;
                 }
             }
         }
