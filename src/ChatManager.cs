@@ -51,7 +51,7 @@ public class ChatManager : MonoBehaviour
         if (chatData.senderId != GlobalGameManager.USER_ID) 
         {
             // Messages whose title contains "drop" are never added to the history.
-            if (chatData.title.Contains("drop"))
+            if (chatData.title.Contains(GameConstants.DROP_CONSTANT))
             {
                 if (_GamePlayManager.InGameManager.GetPlayerObject(chatData.senderId) == null)
                 {
