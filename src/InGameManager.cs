@@ -107,10 +107,10 @@ public class InGameManager : MonoBehaviour {
         cardsDeck.SetActive(false);
         // tableCards must have the stack at 0, discard at 1 and finish at 2, each with HighLight
         // or Glow children.
-        discardedCardHighLight = tableCards[1].transform.Find("HighLight").gameObject;
-        finishCardHighLight = tableCards[2].transform.Find("HighLight").gameObject;
-        discardedCardGlow = tableCards[1].transform.Find("Glow").gameObject;
-        stackCardGlow = tableCards[0].transform.Find("Glow").gameObject;
+        discardedCardHighLight = tableCards[(int)CardType.DiscardedCard].transform.Find("HighLight").gameObject;
+        finishCardHighLight = tableCards[(int)CardType.FinishCard].transform.Find("HighLight").gameObject;
+        discardedCardGlow = tableCards[(int)CardType.DiscardedCard].transform.Find("Glow").gameObject;
+        stackCardGlow = tableCards[(int)CardType.Stack].transform.Find("Glow").gameObject;
 
         if (!GlobalGameManager.instance.IsPreviousTableAvailable() && GlobalGameManager.instance.GetGameMode() == GameMode.OFFLINE)
         {
@@ -429,17 +429,17 @@ public class InGameManager : MonoBehaviour {
     {
         isShuffleAnimationRunning = true;
         float animationTime = 0.3f;
-        GameObject stack = Instantiate(tableCards[0], Vector3.zero, Quaternion.identity);
-        stack.transform.position = tableCards[0].transform.position;
-        stack.transform.localScale = tableCards[0].transform.localScale;
+        GameObject stack = Instantiate(tableCards[(int)CardType.Stack], Vector3.zero, Quaternion.identity);
+        stack.transform.position = tableCards[(int)CardType.Stack].transform.position;
+        stack.transform.localScale = tableCards[(int)CardType.Stack].transform.localScale;
 
         GameObject joker = Instantiate(tableCards[3], Vector3.zero, Quaternion.identity);
         joker.transform.position = tableCards[3].transform.position;
         joker.transform.localScale = tableCards[3].transform.localScale;
 
-        GameObject discardedCard = Instantiate(tableCards[1], Vector3.zero, Quaternion.identity);
-        discardedCard.transform.position = tableCards[1].transform.position;
-        discardedCard.transform.localScale = tableCards[1].transform.localScale;
+        GameObject discardedCard = Instantiate(tableCards[(int)CardType.DiscardedCard], Vector3.zero, Quaternion.identity);
+        discardedCard.transform.position = tableCards[(int)CardType.DiscardedCard].transform.position;
+        discardedCard.transform.localScale = tableCards[(int)CardType.DiscardedCard].transform.localScale;
 
         for (int i = 0; i < tableCards.Length; i++)
         {
@@ -502,7 +502,7 @@ public class InGameManager : MonoBehaviour {
 
             cardsDeck.SetActive(true);
             _GamePlayManager.PlayCardMoveSound();
-            cardsDeck.transform.DOMove(tableCards[0].transform.position, 0.3f);
+            cardsDeck.transform.DOMove(tableCards[(int)CardType.Stack].transform.position, 0.3f);
             Transform leftJokerImageTransform = tableCards[tableCards.Length-1].transform;
             // 1.62864 is the scale the deck grows to on the table.
             cardsDeck.transform.DOScale(Vector3.one * 1.62864f, .5f);
@@ -533,7 +533,7 @@ public class InGameManager : MonoBehaviour {
             rightWildJoker.GetComponent<BoxCollider2D>().enabled = false;
             rightWildJoker.transform.localScale = cardsDeck.transform.localScale;
             rightWildJoker.transform.Rotate(0, -180, 0);
-            rightWildJoker.gameObject.transform.DOMove(tableCards[1].transform.position, 0.3f);
+            rightWildJoker.gameObject.transform.DOMove(tableCards[(int)CardType.DiscardedCard].transform.position, 0.3f);
             rightWildJoker.transform.DORotate(new Vector3(0, 180, 0), 0.3f, RotateMode.LocalAxisAdd);
             _GamePlayManager.PlayCardMoveSound();
             yield return new WaitForSeconds(.15f);
@@ -546,7 +546,7 @@ public class InGameManager : MonoBehaviour {
             }
 
             // The finish slot (tableCards[2]) stays hidden after the intro.
-            tableCards[2].SetActive(false);
+            tableCards[(int)CardType.FinishCard].SetActive(false);
 
             Destroy(leftWildJoker.gameObject);
             Destroy(rightWildJoker.gameObject);
@@ -935,8 +935,8 @@ public class InGameManager : MonoBehaviour {
                             CalculateCardPointsForSubmission(false, false, true));
 
                     _GamePlayManager.PlayCardMoveSound();
-                    cardToPut.Move(tableCards[1].transform.position, 0.3f);
-                    cardToPut.Scale(tableCards[1].transform.localScale.x, 0.3f);
+                    cardToPut.Move(tableCards[(int)CardType.DiscardedCard].transform.position, 0.3f);
+                    cardToPut.Scale(tableCards[(int)CardType.DiscardedCard].transform.localScale.x, 0.3f);
                 }
                 else if (tableCardType == CardType.FinishCard)
                 {
@@ -970,8 +970,8 @@ public class InGameManager : MonoBehaviour {
 
                         }
 
-                        cardToPut.Move(tableCards[2].transform.position, 0.3f);
-                        cardToPut.Scale(tableCards[2].transform.localScale.x, 0.3f);
+                        cardToPut.Move(tableCards[(int)CardType.FinishCard].transform.position, 0.3f);
+                        cardToPut.Scale(tableCards[(int)CardType.FinishCard].transform.localScale.x, 0.3f);
 
                         if(GlobalGameManager.instance.GetGameMode() == GameMode.OFFLINE)
                         {
@@ -1051,14 +1051,14 @@ public class InGameManager : MonoBehaviour {
     IEnumerator WaitAndShowFinishCardAnimation(Player user, CardData cardData)
     {
         Debug.LogError("Showing Finish card animation");
-        Card card = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, tableCards[2].transform,
+        Card card = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, tableCards[(int)CardType.FinishCard].transform,
             cardData, allCardsParent, GetMyPlayerObject().GetNextCardLayer(), true);
         card.GetComponent<BoxCollider2D>().enabled = false;
         finishedCard = card.gameObject;
         card.Move(user.GetCardPos(), 1, false);
         yield return null;
-        card.Move(tableCards[2].transform.position, 0.3f);
-        card.Scale(tableCards[2].transform.localScale.x, 0.3f);
+        card.Move(tableCards[(int)CardType.FinishCard].transform.position, 0.3f);
+        card.Scale(tableCards[(int)CardType.FinishCard].transform.localScale.x, 0.3f);
     }
 
     /// <summary>
