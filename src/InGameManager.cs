@@ -527,17 +527,17 @@ public class InGameManager : MonoBehaviour {
             leftWildJoker.ShowCardPicture(false);
             yield return new WaitForSeconds(.15f);
 
-            Card rightWildJoker = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, cardsDeck.transform, _GamePlayManager.CardsManager.GetDiscardedCardObject(),
+            Card discardedCard = _GamePlayManager.CardsManager.SpawnCard(cardsPrefab, cardsDeck.transform, _GamePlayManager.CardsManager.GetDiscardedCardObject(),
                 allCardsParent, 10, false, true);
 
-            rightWildJoker.GetComponent<BoxCollider2D>().enabled = false;
-            rightWildJoker.transform.localScale = cardsDeck.transform.localScale;
-            rightWildJoker.transform.Rotate(0, -180, 0);
-            rightWildJoker.gameObject.transform.DOMove(tableCards[(int)CardType.DiscardedCard].transform.position, 0.3f);
-            rightWildJoker.transform.DORotate(new Vector3(0, 180, 0), 0.3f, RotateMode.LocalAxisAdd);
+            discardedCard.GetComponent<BoxCollider2D>().enabled = false;
+            discardedCard.transform.localScale = cardsDeck.transform.localScale;
+            discardedCard.transform.Rotate(0, -180, 0);
+            discardedCard.gameObject.transform.DOMove(tableCards[(int)CardType.DiscardedCard].transform.position, 0.3f);
+            discardedCard.transform.DORotate(new Vector3(0, 180, 0), 0.3f, RotateMode.LocalAxisAdd);
             _GamePlayManager.PlayCardMoveSound();
             yield return new WaitForSeconds(.15f);
-            rightWildJoker.ShowCardPicture(false);
+            discardedCard.ShowCardPicture(false);
             yield return new WaitForSeconds(.3f);
 
             for (int i = 0; i < tableCards.Length; i++)
@@ -549,7 +549,7 @@ public class InGameManager : MonoBehaviour {
             tableCards[(int)CardType.FinishCard].SetActive(false);
 
             Destroy(leftWildJoker.gameObject);
-            Destroy(rightWildJoker.gameObject);
+            Destroy(discardedCard.gameObject);
 
             for (int i = 0; i < playersInGame.Count; i++)
             {
