@@ -2534,11 +2534,11 @@ public class InGameManager : MonoBehaviour {
 
                 // On a drop, playerIdWhosTurn is already the next player. The discarding player is
                 // found by walking back from it past players who dropped or showed wrongly.
-                int backPlayer = GetPreviousPlayerId(playerIdWhosTurn);
+                int discardingPlayerId = GetPreviousPlayerId(playerIdWhosTurn);
 
-                if (backPlayer != GlobalGameManager.USER_ID)
+                if (discardingPlayerId != GlobalGameManager.USER_ID)
                 {
-                    ShowOpponentCardAnimation(backPlayer, cardPutType, stackCardData, discardedCardData, false);
+                    ShowOpponentCardAnimation(discardingPlayerId, cardPutType, stackCardData, discardedCardData, false);
                 }
                 else
                 {
