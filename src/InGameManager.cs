@@ -3516,9 +3516,9 @@ public class InGameManager : MonoBehaviour {
         for (int i = 0; i < tableCards.Length; i++)
         {
             var card = tableCards[i];
-            var B2D = card.GetComponent<Collider2D>();
-            if (B2D != null)
-                B2D.enabled = enable;
+            var cardCollider = card.GetComponent<Collider2D>();
+            if (cardCollider != null)
+                cardCollider.enabled = enable;
         }
     }
 
