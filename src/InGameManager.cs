@@ -2084,15 +2084,15 @@ public class InGameManager : MonoBehaviour {
     IEnumerator WaitAndCalculateBotPoints(string serverResponse)
     {
         yield return new WaitForSeconds(1);
-        bool IsjokerCardInititalise = false;
+        bool isFinished = false;
         int counter = 0;
         int maxCounter = 10;
-        while (!IsjokerCardInititalise) {
+        while (!isFinished) {
             yield return new WaitForSeconds(1);
             if (_GamePlayManager.CardsManager.GetWildJokerCard() != null)
             {
                 BotsCardData cardDataToSend = new BotsCardData();
-                IsjokerCardInititalise = true;
+                isFinished = true;
                 JsonData data = JsonMapper.ToObject(serverResponse);
                 cardDataToSend.userId = data[0]["userId"].ToString();
                 cardDataToSend.reservePoint = 0;
@@ -2211,7 +2211,7 @@ public class InGameManager : MonoBehaviour {
             counter++;
             if(counter >= maxCounter)
             {
-                IsjokerCardInititalise = true;
+                isFinished = true;
             }
         }
     }
