@@ -91,7 +91,7 @@ public class Timer : MonoBehaviour
 
             timerBar.fillAmount = (float)currentTime / maxCountDown;
             if (fillCoroutine != null) StopCoroutine(fillCoroutine);
-            fillCoroutine = StartCoroutine(FillAmouont(currentTime, currentTime - 1));
+            fillCoroutine = StartCoroutine(AnimateFillAmount(currentTime, currentTime - 1));
             timerText.text = currentTime + "";
 
             // The end callback runs once, on the tick that reaches zero; later ticks do nothing.
@@ -163,7 +163,7 @@ public class Timer : MonoBehaviour
 
             timerText.text = remainingTime + "";
             if (fillCoroutine != null) StopCoroutine(fillCoroutine);
-            fillCoroutine = StartCoroutine(FillAmouont(remainingTime, remainingTime - 1));
+            fillCoroutine = StartCoroutine(AnimateFillAmount(remainingTime, remainingTime - 1));
         }
         else
         {
@@ -198,7 +198,7 @@ public class Timer : MonoBehaviour
     /// Smooths the bar from one whole second down to the next over real frame time instead of
     /// jumping.
     /// </summary>
-    IEnumerator FillAmouont(float initial, float final)
+    IEnumerator AnimateFillAmount(float initial, float final)
     {
         isFilling = true;
         do
