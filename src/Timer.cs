@@ -203,10 +203,10 @@ public class Timer : MonoBehaviour
         isFilling = true;
         do
         {
-            timerBar.fillAmount = ((float)initial / maxCountDown);
+            timerBar.fillAmount = initial / maxCountDown;
             yield return null;
             initial -= Time.deltaTime;
-            timerBar.fillAmount = ((float)initial / maxCountDown);
+            timerBar.fillAmount = initial / maxCountDown;
         } while (initial > final);
         isFilling = false;
     }
