@@ -25,7 +25,7 @@ public class Timer : MonoBehaviour
     bool isFilling = false;
 
     public void ToggleTimer(bool isStart, bool isTurnMissed = false,
-         Text timerText1 = null, Image timerBar1 = null, System.Action timeOverMethod = null)
+         Text playerTimerText = null, Image playerTimerBar = null, System.Action timeOverMethod = null)
     {
         if (isTurnMissed)
         {
@@ -54,8 +54,8 @@ public class Timer : MonoBehaviour
 
         if (isStart)
         {
-            timerBar = timerBar1;
-            timerText = timerText1;
+            timerBar = playerTimerBar;
+            timerText = playerTimerText;
             // Starts one above the limit because the first tick fires almost at once and
             // decrements before showing, so 45 is shown first.
             currentTime = maxCountDown + 1;
@@ -107,10 +107,10 @@ public class Timer : MonoBehaviour
         }
     }
 
-    public void SetTimerText(Text timerText1, Image timerBar1)
+    public void SetTimerText(Text playerTimerText, Image playerTimerBar)
     {
-        timerText = timerText1;
-        timerBar = timerBar1;
+        timerText = playerTimerText;
+        timerBar = playerTimerBar;
 
         timerText.text = "";
         timerBar.fillAmount = 0;
