@@ -179,13 +179,13 @@ public class OpenCardHistoryUIManager : MonoBehaviour
         
         // The reply must be a JSON array whose first element is the list of player entries;
         // parsing and indexing throw on anything else.
-        JsonData ulJsonObj = JsonMapper.ToObject(serverResponse);
+        JsonData jsonData = JsonMapper.ToObject(serverResponse);
         DestroyAllChild(playerRecordsParentTransform);       
-        for (int i = 0; i < ulJsonObj[0].Count; i++)
+        for (int i = 0; i < jsonData[0].Count; i++)
         {
             // userId arrives as JSON and is parsed through its string form, so a non-numeric id
             // throws and stops building the rest of the list.
-            Player playerObject = _GamePlayManager.InGameManager.GetPlayerObject(int.Parse(ulJsonObj[0][i]["userId"].ToString()));
+            Player playerObject = _GamePlayManager.InGameManager.GetPlayerObject(int.Parse(jsonData[0][i]["userId"].ToString()));
             if (playerObject != null)
             {
                 GameObject playerRecordsObject = Instantiate(playerRecordsPrefab, playerRecordsParentTransform);
@@ -196,14 +196,14 @@ public class OpenCardHistoryUIManager : MonoBehaviour
                 playerRecordsObject.transform.Find("Name").gameObject.GetComponent<Text>().text = playerObject.GetPlayerData().userName;
                 Transform cardContentField = playerRecordsObject.transform.Find("ScrollRect/Cards");                
                 DestroyAllChild(cardContentField);                 
-                for (int j = 0; j < ulJsonObj[0][i]["allDisCards"].Count; j++)
+                for (int j = 0; j < jsonData[0][i]["allDisCards"].Count; j++)
                 {                    
                     GameObject newCardObject = Instantiate(cardsRecordPrefab, cardContentField);                    
-                    CardData cardData = new CardData(ulJsonObj[0][i]["allDisCards"][j]);
+                    CardData cardData = new CardData(jsonData[0][i]["allDisCards"][j]);
                     Image cardImage = newCardObject.GetComponent<Image>();
                     cardImage.sprite = cardData.cardsSprite;
                     // Any isRemove value containing "Yes" counts as removed; a missing key throws.
-                    if (ulJsonObj[0][i]["allDisCards"][j]["isRemove"].ToString().Contains("Yes"))
+                    if (jsonData[0][i]["allDisCards"][j]["isRemove"].ToString().Contains("Yes"))
                     {
                         cardImage.color = _GamePlayManager.CardsManager.discardedCardColor;
                     }
@@ -211,7 +211,7 @@ public class OpenCardHistoryUIManager : MonoBehaviour
             }
             else
             {
-                Debug.LogError("Null Reference exception found player not available with id = " + ulJsonObj[0][i]["userId"]);
+                Debug.LogError("Null Reference exception found player not available with id = " + jsonData[0][i]["userId"]);
             }
         }
     }
