@@ -59,12 +59,12 @@ public class OpenCardHistoryUIManager : MonoBehaviour
         // Also hides the loader, so this path can be called while a request is in flight.
         ToggleLoadingScreen(false);
         DestroyAllChild(playerRecordsParentTransform);
-        DiscardedCardHistoryData inGamePlayerData =  _GamePlayManager.DiscardedCardHistoryManager.GetDiscardedCardHistoryData();
-        for (int i =0;i< inGamePlayerData.playerDiscardedCardHistory.Count; i++)
+        DiscardedCardHistoryData historyData =  _GamePlayManager.DiscardedCardHistoryManager.GetDiscardedCardHistoryData();
+        for (int i =0;i< historyData.playerDiscardedCardHistory.Count; i++)
         {
             // History entries whose user is no longer in the game are logged and skipped, so the
             // panel can list fewer players than the history holds.
-            Player playerObject = _GamePlayManager.InGameManager.GetPlayerObject(inGamePlayerData.playerDiscardedCardHistory[i].userId);
+            Player playerObject = _GamePlayManager.InGameManager.GetPlayerObject(historyData.playerDiscardedCardHistory[i].userId);
             if (playerObject != null)
             {
                 GameObject playerRecordsObject = Instantiate(playerRecordsPrefab, playerRecordsParentTransform);
@@ -76,13 +76,13 @@ public class OpenCardHistoryUIManager : MonoBehaviour
                 Transform cardContentField = playerRecordsObject.transform.Find("ScrollRect/Cards");
                 // Clears any placeholder cards the prefab ships with before filling in real ones.
                 DestroyAllChild(cardContentField);
-                Debug.LogError(playerObject.GetPlayerData().userId + " : " + inGamePlayerData.playerDiscardedCardHistory[i].cards.Count);
-                for (int j = 0; j < inGamePlayerData.playerDiscardedCardHistory[i].cards.Count; j++)
+                Debug.LogError(playerObject.GetPlayerData().userId + " : " + historyData.playerDiscardedCardHistory[i].cards.Count);
+                for (int j = 0; j < historyData.playerDiscardedCardHistory[i].cards.Count; j++)
                 {
                     GameObject newCardObject = Instantiate(cardsRecordPrefab, cardContentField);
-                    newCardObject.GetComponent<Image>().sprite = inGamePlayerData.playerDiscardedCardHistory[i].cards[j].cardsSprite;
+                    newCardObject.GetComponent<Image>().sprite = historyData.playerDiscardedCardHistory[i].cards[j].cardsSprite;
 
-                    if (inGamePlayerData.playerDiscardedCardHistory[i].cards[j].isDiscarded ==true)
+                    if (historyData.playerDiscardedCardHistory[i].cards[j].isDiscarded ==true)
                     {
                         // Cards flagged isDiscarded are tinted with the shared discarded colour
                         // instead of being hidden.
@@ -92,7 +92,7 @@ public class OpenCardHistoryUIManager : MonoBehaviour
             }
             else
             {
-                Debug.LogError("Null Reference exception found player not available with id = " + inGamePlayerData.playerDiscardedCardHistory[i].userId);
+                Debug.LogError("Null Reference exception found player not available with id = " + historyData.playerDiscardedCardHistory[i].userId);
             }
         }
     }
