@@ -126,9 +126,9 @@ public class InGameUiManager : MonoBehaviour
 
         // Clears anything left under the LAYER_2 transform (index 1) so the table starts with no
         // settings, result or send-card screen.
-        for (int i = 0; i < screenLayers[1].childCount; i++)
+        for (int i = 0; i < screenLayers[(int)UIScreenLayers.LAYER_2].childCount; i++)
         {
-            Destroy(screenLayers[1].GetChild(i).gameObject);
+            Destroy(screenLayers[(int)UIScreenLayers.LAYER_2].GetChild(i).gameObject);
         }
 
         AdjustTablePos();
