@@ -54,7 +54,7 @@ public class TableStatusManager : MonoBehaviour
 
     IEnumerator WaitAndDownloadPendingMatchDetails()
     {
-        RequestData<string> newPara = new RequestData<string>(GlobalGameManager.USER_ID + "");
+        RequestData<string> requestData = new RequestData<string>(GlobalGameManager.USER_ID + "");
 
         // Polls once a second until the device reports any network, so the request is not sent
         // offline.
@@ -62,7 +62,7 @@ public class TableStatusManager : MonoBehaviour
             yield return new WaitForSeconds(1);
 
         WebServices.instance.SendRequest(RequestType.GetPlayerProgressData,
-            LitJson.JsonMapper.ToJson(newPara), true, true, OnServerRes);
+            LitJson.JsonMapper.ToJson(requestData), true, true, OnServerRes);
         yield return new WaitForEndOfFrame();
     }
 
