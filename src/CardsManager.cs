@@ -236,36 +236,36 @@ public class CardsManager : MonoBehaviour
         finalDeckWidth /= 2;
         Vector3 xPos = cardMidlePos;
         xPos.x -= finalDeckWidth;
-        float defaultXPos = xPos.y;
+        float rowY = xPos.y;
         int cardLayer = 10;
         List<List<Card>> fullSetOfGroupOrder = new List<List<Card>>();
-        for (int cardIndex = 0; cardIndex < cardGroups.Count; cardIndex++)
+        for (int groupIndex = 0; groupIndex < cardGroups.Count; groupIndex++)
         {
             float minPos = float.PositiveInfinity;
             float maxPos = float.NegativeInfinity;
             int submittedCard = 0;
             List<Card> orderedCard = new List<Card>();
-            for (int card = 0; card < cardGroups[cardIndex].Count; card++)
+            for (int cardIndex = 0; cardIndex < cardGroups[groupIndex].Count; cardIndex++)
             {
                 // Submitted cards are skipped and leave no gap in the row.
-                if (cardGroups[cardIndex][card].ISSubmited() == false)
+                if (cardGroups[groupIndex][cardIndex].ISSubmited() == false)
                 {
-                    cardGroups[cardIndex][card].SetLayer(cardLayer);
+                    cardGroups[groupIndex][cardIndex].SetLayer(cardLayer);
                     cardLayer++;
-                    orderedCard.Add(cardGroups[cardIndex][card]);
-                    if (cardGroups[cardIndex][card].IsSelected())
+                    orderedCard.Add(cardGroups[groupIndex][cardIndex]);
+                    if (cardGroups[groupIndex][cardIndex].IsSelected())
                     {
                         // A selected card is raised 0.5 above the row.
-                        xPos.y = defaultXPos + 0.5f;
+                        xPos.y = rowY + 0.5f;
                     }
                     else
                     {
-                        xPos.y = defaultXPos;
+                        xPos.y = rowY;
                     }
                     // Any card being dragged is released first so the drag does not fight the
                     // move.
-                    _GamePlayManager.DragHandller.RemoveIfDragging(cardGroups[cardIndex][card]);
-                    cardGroups[cardIndex][card].Move(xPos, 0.3f, isAnimate);
+                    _GamePlayManager.DragHandller.RemoveIfDragging(cardGroups[groupIndex][cardIndex]);
+                    cardGroups[groupIndex][cardIndex].Move(xPos, 0.3f, isAnimate);
                     if (xPos.x < minPos)
                     {
                         minPos = xPos.x;
@@ -276,12 +276,12 @@ public class CardsManager : MonoBehaviour
                     }
                     // The step is added after every card except the last in a group, so the group
                     // gap is measured from the last card placed.
-                    if (card < cardGroups[cardIndex].Count - 1)
+                    if (cardIndex < cardGroups[groupIndex].Count - 1)
                     {
                         xPos.x += cardDistance;
                     }
                     // A card flagged this way reserves one extra card slot after itself.
-                    if (cardGroups[cardIndex][card].IsMakeForSpaceForDummyCard())
+                    if (cardGroups[groupIndex][cardIndex].IsMakeForSpaceForDummyCard())
                     {
                         xPos.x += cardDistance;
                     }
@@ -307,7 +307,7 @@ public class CardsManager : MonoBehaviour
                 stripPos.x += 0.053f;
                 CardStrip newStrip = Instantiate(cardGroupStripPrefab, allStripsParent).GetComponent<CardStrip>();
                 CardsGroupType cardGroupType = GetGroupType(orderedCard);
-                newStrip.groupPoints = CalculateCardPoints(cardGroups[cardIndex]);
+                newStrip.groupPoints = CalculateCardPoints(cardGroups[groupIndex]);
                 totalGroupsCount[((int)cardGroupType)] += 1;
                 newStrip.SetStrip(stripPos, lengthHeightRatio, minPos + -0.86f - 0.5f, maxPos + 0.956f + 0.5f - 0.42f, cardGroupType, _GamePlayManager);
                 allStripList.Add(newStrip);
@@ -388,8 +388,8 @@ public class CardsManager : MonoBehaviour
         // Sprite order is spades, hearts, clubs, diamonds in blocks of 13, each running from ace
         // down to two. The index is 12 minus the enum value. This matches getCardDataBySpriteIndex
         // only while ACE is 12 and TWO is 0 in CardNumber.
-        int positionOut = ((int)cardData.cardNumber);
-        int cardIndex = 12 - positionOut;
+        int numberValue = ((int)cardData.cardNumber);
+        int cardIndex = 12 - numberValue;
         switch (cardData.cardIcon)
         {
             case CardIcon.HEART: cardIndex += 13; break;
@@ -403,7 +403,7 @@ public class CardsManager : MonoBehaviour
         {
             return cardSprites[cardIndex];
         }
-        Debug.LogError("Index out of range exception found cardSprite not found for icon = " + cardData.cardIcon + "  cardNumber = " + cardData.cardNumber + "  index = " + cardIndex + "  calculated cardIndex = " + positionOut);
+        Debug.LogError("Index out of range exception found cardSprite not found for icon = " + cardData.cardIcon + "  cardNumber = " + cardData.cardNumber + "  index = " + cardIndex + "  calculated cardIndex = " + numberValue);
         return null;
     }
 
@@ -413,14 +413,14 @@ public class CardsManager : MonoBehaviour
     /// </summary>
     private static bool IsAceWillBeAtLeft(List<Card> availableCards)
     {
-        int distanceOfAceWith3 = 0;
-        int distanceOfAceWith5 = 0;
+        int missingLowCount = 0;
+        int missingHighCount = 0;
         CardNumber cardNumberToCheck = CardNumber.TWO;
         for (int i = 0; i < 6; i++)
         {
             if (IsNumberExist(availableCards, cardNumberToCheck) == false)
             {
-                distanceOfAceWith3++;
+                missingLowCount++;
             }
             cardNumberToCheck++;
         }
@@ -429,11 +429,11 @@ public class CardsManager : MonoBehaviour
         {
             if (IsNumberExist(availableCards, cardNumberToCheck) == false)
             {
-                distanceOfAceWith5++;
+                missingHighCount++;
             }
             cardNumberToCheck--;
         }
-        if (distanceOfAceWith3 < distanceOfAceWith5)
+        if (missingLowCount < missingHighCount)
         {
             return true;
         }
@@ -485,12 +485,12 @@ public class CardsManager : MonoBehaviour
         }
         if (isShortInAscendingOrder == false)
         {
-            List<Card> fullciton = new List<Card>();
+            List<Card> reversedCards = new List<Card>();
             for (int i = listOfCards.Count - 1; i >= 0; i--)
             {
-                fullciton.Add(listOfCards[i]);
+                reversedCards.Add(listOfCards[i]);
             }
-            return fullciton;
+            return reversedCards;
         }
         else
         {
@@ -669,19 +669,19 @@ public class CardsManager : MonoBehaviour
                         // When jokers are to be avoided, the first non-joker from the bottom is
                         // taken instead of the top card. If every card is a joker, the top card is
                         // taken.
-                        int indexToAvoid = -1;
+                        int nonJokerIndex = -1;
                         for (int i = 0; i < closeCardsList.Count; i++)
                         {
                             if (IsJokerCard(closeCardsList[i]) == false)
                             {
-                                indexToAvoid = i;
+                                nonJokerIndex = i;
                                 break;
                             }
                         }
-                        if (indexToAvoid >= 0)
+                        if (nonJokerIndex >= 0)
                         {
-                            cardData = closeCardsList[indexToAvoid];
-                            closeCardsList.RemoveAt(indexToAvoid);
+                            cardData = closeCardsList[nonJokerIndex];
+                            closeCardsList.RemoveAt(nonJokerIndex);
                         }
                         else
                         {
@@ -884,16 +884,16 @@ public class CardsManager : MonoBehaviour
 
         if (firstCard == CardNumber.KING || secondCard == CardNumber.KING)
         {
-            CardNumber cardNot = firstCard;
+            CardNumber otherCard = firstCard;
             if (firstCard == CardNumber.KING)
             {
-                cardNot = secondCard;
+                otherCard = secondCard;
             }
-            if (cardNot == CardNumber.ACE)
+            if (otherCard == CardNumber.ACE)
             {
                 return 0;
             }
-            return (11 - (int)cardNot) - 1;
+            return (11 - (int)otherCard) - 1;
         }
         if (firstCard == CardNumber.JOKER || secondCard == CardNumber.JOKER)
         {
@@ -1349,9 +1349,7 @@ public class CardsManager : MonoBehaviour
         {
             _GamePlayManager.Timer.PauseTimer();
             _GamePlayManager.DragHandller.ToggleDragging(false);
-            // This local variable shadows the field. this.discardedCard below refers to the table
-            // card object.
-            CardData discardedCard = openCardsList[openCardsList.Count() - 1];
+            CardData currentDiscardedCard = openCardsList[openCardsList.Count() - 1];
             openCardsList.RemoveAt(openCardsList.Count() - 1);
             closeCardsList.AddRange(openCardsList);
             openCardsList.Clear();
@@ -1370,8 +1368,8 @@ public class CardsManager : MonoBehaviour
                 Debug.LogError("Something went wrong card shuffling not succed");
             }
             closeCardsList.AddRange(list);
-            openCardsList.Add(discardedCard);
-            this.discardedCard.ShowCardPicture(discardedCard.cardsSprite);
+            openCardsList.Add(currentDiscardedCard);
+            discardedCard.ShowCardPicture(currentDiscardedCard.cardsSprite);
 
             _GamePlayManager.Timer.ResumeTimer();
             _GamePlayManager.DragHandller.ToggleDragging(true);
@@ -1445,15 +1443,15 @@ public class CardsManager : MonoBehaviour
         int totalIcon = System.Enum.GetNames(typeof(CardIcon)).Length;
         // The number range is split into equal bands, one per sprite, rising from the first band
         // to the last. The result array is filled from the end, so the highest band ends up first.
-        int totalNumber = (int)((System.Enum.GetNames(typeof(CardNumber)).Length - 1) / (float)numberOfSprites);
-        int maxLimit = totalNumber;
+        int bandSize = (int)((System.Enum.GetNames(typeof(CardNumber)).Length - 1) / (float)numberOfSprites);
+        int maxLimit = bandSize;
         for (int i = 0; i < numberOfSprites; i++)
         {
             CardData cardData = new CardData();
             cardData.cardIcon = (CardIcon)Random.Range(0, totalIcon);
-            cardData.cardNumber = (CardNumber)Random.Range(maxLimit - totalNumber, maxLimit);
+            cardData.cardNumber = (CardNumber)Random.Range(maxLimit - bandSize, maxLimit);
             spriteList[numberOfSprites - (i + 1)] = GetCardSprite(cardData);
-            maxLimit += totalNumber;
+            maxLimit += bandSize;
         }
         return spriteList;
     }
