@@ -451,9 +451,9 @@ public class CardsManager : MonoBehaviour
         {
             for (int j = 0; j < listOfCards.Count - 1; j++)
             {
-                CardNumber icon = listOfCards[j].GetCardData().cardNumber;
-                int second = (int)listOfCards[j + 1].GetCardData().cardNumber;
-                if (icon > (CardNumber)second)
+                CardNumber first = listOfCards[j].GetCardData().cardNumber;
+                CardNumber second = listOfCards[j + 1].GetCardData().cardNumber;
+                if (first > second)
                 {
                     temp = listOfCards[j];
                     listOfCards[j] = listOfCards[j + 1];
@@ -1095,7 +1095,7 @@ public class CardsManager : MonoBehaviour
         {
             bool isBotHavingWinningCard = false;
             GameType gameType = _GamePlayManager.RoomData.gameTypeEnum;
-            float gameOrPoint = float.Parse(_GamePlayManager.RoomData.gameOrPoint.ToString());
+            float gameOrPoint = _GamePlayManager.RoomData.gameOrPoint;
             allPlayersList = new List<AllPlayersCard>();
             for (int playerIndex = 0; playerIndex < playerCount; playerIndex++)
             {
