@@ -433,11 +433,7 @@ public class CardsManager : MonoBehaviour
             }
             cardNumberToCheck--;
         }
-        if (missingLowCount < missingHighCount)
-        {
-            return true;
-        }
-        return false;
+        return missingLowCount < missingHighCount;
     }
 
     /// <summary>
