@@ -61,7 +61,7 @@ public class CardsManager : MonoBehaviour
         if (_GamePlayManager.InGameManager != null)
         {
             // Table card 1 is the discard slot and table card 3 shows the wild joker.
-            discardedCard = _GamePlayManager.InGameManager.tableCards[1].GetComponent<Card>();
+            discardedCard = _GamePlayManager.InGameManager.tableCards[(int)CardType.DiscardedCard].GetComponent<Card>();
         }
     }
     public static Sprite GetCardBackSideSprite()
@@ -131,7 +131,7 @@ public class CardsManager : MonoBehaviour
         // My hand is laid from the right edge leftward. The edge sits 6 * 2.1 = 12.6 right of the
         // target position, and each card steps 2.1 to the left.
         float deckTotalWidth = 6;
-        deckTotalWidth *= 2.1f;
+        deckTotalWidth *= GameConstants.DISTANCE_BETWEEN_CARDS;
         deckTotalWidth = myCardCenterPos.x + deckTotalWidth;
         myCardCenterPos.x = deckTotalWidth;
         Vector3 ownerPos = myCardCenterPos;
@@ -156,7 +156,7 @@ public class CardsManager : MonoBehaviour
                     {
                         cardObject.InitialScaleForAnimation(2.5f, 1);
                         cardObject.Move(myCardCenterPos, 1, true);
-                        myCardCenterPos.x += -2.1f;
+                        myCardCenterPos.x += -GameConstants.DISTANCE_BETWEEN_CARDS;
                         cardObject.SetLayer(layerOrder);
                         layerOrder++;
                     }
@@ -192,8 +192,8 @@ public class CardsManager : MonoBehaviour
     /// </summary>
     public void SetCardGroupPos(List<List<Card>> cardGroups, Vector3 cardMidlePos, float totalCards, bool isAnimate = true)
     {
-        float distanceBetweenCards = 2.1f;
-        float cardGroupDistance = 3.5f;
+        float distanceBetweenCards = GameConstants.DISTANCE_BETWEEN_CARDS;
+        float cardGroupDistance = GameConstants.DISTANCE_BETWEEN_CARDS_GROUP;
         if (cardGroups.Count() > 9)
         {
             distanceBetweenCards -= 0.07153f * cardGroups.Count();
@@ -220,7 +220,7 @@ public class CardsManager : MonoBehaviour
         // 3.6 spread over 9 cards makes the spacing 1.7.
         totalCards -= cardGroups.Count;
         float defaultDeckWidth = (totalCards * distanceBetweenCards) + (nubberOfAvailableSpaceLeft * cardGroupDistance);
-        float newMaxDeckWidth = 13 * distanceBetweenCards;
+        float newMaxDeckWidth = GameConstants.CARDS_COUNT_FOR_PLAYERS * distanceBetweenCards;
         float finalDistance = defaultDeckWidth - newMaxDeckWidth;
         if (finalDistance < 0)
         {
@@ -256,7 +256,7 @@ public class CardsManager : MonoBehaviour
                     if (cardGroups[groupIndex][cardIndex].IsSelected())
                     {
                         // A selected card is raised 0.5 above the row.
-                        xPos.y = rowY + 0.5f;
+                        xPos.y = rowY + GameConstants.SELECTED_CARD_UPWARD_POS;
                     }
                     else
                     {
@@ -265,7 +265,7 @@ public class CardsManager : MonoBehaviour
                     // Any card being dragged is released first so the drag does not fight the
                     // move.
                     _GamePlayManager.DragHandller.RemoveIfDragging(cardGroups[groupIndex][cardIndex]);
-                    cardGroups[groupIndex][cardIndex].Move(xPos, 0.3f, isAnimate);
+                    cardGroups[groupIndex][cardIndex].Move(xPos, GameConstants.CARD_MOVE_ANIMATION_DURATION, isAnimate);
                     if (xPos.x < minPos)
                     {
                         minPos = xPos.x;
@@ -301,10 +301,10 @@ public class CardsManager : MonoBehaviour
                 float finalLineLength = Vector3.Distance(new Vector3(minPos, 0, 0), new Vector3(maxPos, 0, 0));
                 // Strip length scales with the span of the group. Example: a span of 4.2 gives 4.2
                 // / 0.5 * 0.2885 + 1 = 3.42.
-                float lengthHeightRatio = (finalLineLength / 0.5f) * 0.2885f;
+                float lengthHeightRatio = (finalLineLength / 0.5f) * GameConstants.CARD_GROUP_SCALE_FACTOR;
                 lengthHeightRatio += 1;
                 Vector3 stripPos = new Vector3(minPos + (finalLineLength / 2), cardMidlePos.y + -1.2f - 0.83317f - 0.848249f - 0.36f - 0.321f, 0);
-                stripPos.x += 0.053f;
+                stripPos.x += GameConstants.CARD_GROUP_PADDING;
                 CardStrip newStrip = Instantiate(cardGroupStripPrefab, allStripsParent).GetComponent<CardStrip>();
                 CardsGroupType cardGroupType = GetGroupType(orderedCard);
                 newStrip.groupPoints = CalculateCardPoints(cardGroups[groupIndex]);
@@ -804,7 +804,7 @@ public class CardsManager : MonoBehaviour
         // If Init ran before InGameManager existed, the table card is looked up here on first use.
         if (discardedCard == null)
         {
-            discardedCard = _GamePlayManager.InGameManager.tableCards[1].GetComponent<Card>();
+            discardedCard = _GamePlayManager.InGameManager.tableCards[(int)CardType.DiscardedCard].GetComponent<Card>();
         }
         if (cardData != null)
         {
@@ -1085,7 +1085,7 @@ public class CardsManager : MonoBehaviour
         cardSpawnPos.z = 0;
         // The deal row is centred on the start point. For example, with 4 players it spans 4 * 13
         // * 0.05 = 2.6 units, so it starts 1.3 units to the left.
-        startPosX += -(distanceBetweenCards * (playerCount * 13f) / 2f);
+        startPosX += -(distanceBetweenCards * (playerCount * GameConstants.CARDS_COUNT_FOR_PLAYERS) / 2f);
         int cardNameIndex = 0;
         if (allPlayersList == null)
         {
@@ -1172,7 +1172,7 @@ public class CardsManager : MonoBehaviour
                 }
                 else
                 {
-                    for (int cardIndex = 0; cardIndex < 13; cardIndex++)
+                    for (int cardIndex = 0; cardIndex < GameConstants.CARDS_COUNT_FOR_PLAYERS; cardIndex++)
                     {
                         CardData cData = closeCardsList[0];
                         closeCardsList.RemoveAt(0);
@@ -1229,7 +1229,7 @@ public class CardsManager : MonoBehaviour
                 }
                 else
                 {
-                    for (int cardIndex = 0; cardIndex < 13; cardIndex++)
+                    for (int cardIndex = 0; cardIndex < GameConstants.CARDS_COUNT_FOR_PLAYERS; cardIndex++)
                     {
                         Card newCard = SpawnCard(_GamePlayManager.InGameManager.cardsPrefab, _GamePlayManager.InGameManager.cardsAnimationStartPos, closeCardsList[0], _GamePlayManager.InGameManager.allCardsParent, 0, false, true);
                         newCard.name = "C_" + cardNameIndex;
