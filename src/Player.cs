@@ -133,9 +133,9 @@ public class Player : MonoBehaviour
             cardAnimationTarget.position = tempPos;
         }
         // The anchor's z is forced to 0 so cards spawned or tweened to it share one depth plane.
-        Vector3 tpostorar = cardAnimationTarget.position;
-        tpostorar.z = 0f;
-        cardAnimationTarget.position = tpostorar;
+        Vector3 anchorPos = cardAnimationTarget.position;
+        anchorPos.z = 0f;
+        cardAnimationTarget.position = anchorPos;
         timerText.text = "";
         timerBar.fillAmount = 0;
         ToggleTimer(false);
@@ -203,10 +203,10 @@ public class Player : MonoBehaviour
         for (int j = 0; j < availableCards.Count; j++)
         {
             bool isFound = false;
-            int existingCard = availableCards[j].GetCardData().cardId;
+            int existingCardId = availableCards[j].GetCardData().cardId;
             for (int i = 0; i < updatedCards.Length; i++)
             {
-                if (existingCard == updatedCards[i].cardId)
+                if (existingCardId == updatedCards[i].cardId)
                 {
                     isFound = true;
                     break;
@@ -646,7 +646,7 @@ public class Player : MonoBehaviour
         }
         CardData cardData = _GamePlayManager.CardsManager.GetCardFrom(cardTypeToPick, isBotHavingWinngCard);
 
-        Card dummyCard = _GamePlayManager.CardsManager.SpawnCard(_GamePlayManager.InGameManager.cardsPrefab,
+        Card pickedCard = _GamePlayManager.CardsManager.SpawnCard(_GamePlayManager.InGameManager.cardsPrefab,
                                     GetCardSpawnTransform().gameObject.transform,
                                     cardData,
                                     _GamePlayManager.InGameManager.allCardsParent,
@@ -656,10 +656,10 @@ public class Player : MonoBehaviour
 
         // The picked bot card is hidden at zero scale and off screen; only
         // ShowOpponentCardAnimation shows the pick.
-        dummyCard.gameObject.transform.localScale = Vector3.zero;
-        dummyCard.gameObject.transform.position = Vector3.one * 1000f;
+        pickedCard.gameObject.transform.localScale = Vector3.zero;
+        pickedCard.gameObject.transform.position = Vector3.one * 1000f;
 
-        PickCard(dummyCard, cardTypeToPick);
+        PickCard(pickedCard, cardTypeToPick);
 
         _GamePlayManager.InGameManager.ShowOpponentCardAnimation(GetPlayerData().userId, cardTypeToPick, cardData, cardData, true);
 
@@ -670,7 +670,7 @@ public class Player : MonoBehaviour
         // first non-joker in its hand.
         if (isBotHavingWinngCard)
         {
-            cardToRemove = dummyCard;
+            cardToRemove = pickedCard;
         }
         else
         {
@@ -920,16 +920,16 @@ public class Player : MonoBehaviour
     /// <returns></returns>
     List<Card> GetGroupOfCard(int groupId)
     {
-        List<Card> tempGroup = new List<Card>();
+        List<Card> groupCards = new List<Card>();
         for (int i = 0; i < availableCards.Count; i++)
         {
             // Null (destroyed) cards and submitted cards are left out of every group.
             if (availableCards[i] && availableCards[i].GetGroupId() == groupId && !availableCards[i].ISSubmited())
             {
-                tempGroup.Add(availableCards[i]);
+                groupCards.Add(availableCards[i]);
             }
         }
-        return tempGroup;
+        return groupCards;
     }
 
     /// <summary>
@@ -943,10 +943,10 @@ public class Player : MonoBehaviour
         // is never laid out; empty groups are skipped.
         for (int i = 0; i < totalCardGroups; i++)
         {
-            var tempGroup = new List<Card>(GetGroupOfCard(i));
-            if (tempGroup != null && tempGroup.Count > 0)
+            var group = new List<Card>(GetGroupOfCard(i));
+            if (group != null && group.Count > 0)
             {
-                allCardsGroup.Add(tempGroup);
+                allCardsGroup.Add(group);
             }
         }
         return allCardsGroup;
@@ -990,18 +990,18 @@ public class Player : MonoBehaviour
     /// <returns></returns>
     public List<Card> GetAllSelectedCard()
     {
-        var tempCard = new List<Card>();
+        var selectedCards = new List<Card>();
         for (int i = 0; i < availableCards.Count; i++)
         {
             // Unselects each card it returns, so a second call returns an empty list.
             if (availableCards[i].IsSelected())
             {
                 availableCards[i].UnSelectCard();
-                tempCard.Add(availableCards[i]);
+                selectedCards.Add(availableCards[i]);
             }
         }
 
-        return tempCard;
+        return selectedCards;
     }
 
     /// <summary>
@@ -1337,18 +1337,18 @@ public class Player : MonoBehaviour
         for (int i = 0; i < groupIdList.Count; i++)
         {
             int groupId = groupIdList[i];
-            int selectedCard = 0;
+            int selectedCount = 0;
             for (int j = 0; j < groupCardList[groupId].Count; j++)
             {
                 if (groupCardList[groupId][j].IsSelected())
                 {
-                    selectedCard++;
+                    selectedCount++;
                 }
             }
 
             // Groups whose cards are all selected are not counted, since grouping would empty
             // them.
-            if (selectedCard == groupCardList[groupId].Count)
+            if (selectedCount == groupCardList[groupId].Count)
             {
                 groupTobeRemoved++;
             }
@@ -1591,10 +1591,10 @@ public class Player : MonoBehaviour
     {
         isShowingFoldAnimation = true;
         Vector3 startPos = GetCardSpawnTransform().position;
-        float offst = 0.1f;
+        float cardSpacing = 0.1f;
         // Folded cards are spread 0.1 apart and centred on the anchor, e.g. 13 cards span 1.3
         // starting 0.65 to the left.
-        float width = offst * (float)(availableCards.Count);
+        float width = cardSpacing * (float)(availableCards.Count);
         width = width / 2f;
         startPos.x += -width;
         if (isFoldCard)
@@ -1604,7 +1604,7 @@ public class Player : MonoBehaviour
             {
                 availableCards[i].HideCardPicture();
                 availableCards[i].Move(startPos, 0.3f, true);
-                startPos.x += offst;
+                startPos.x += cardSpacing;
             }
         }
         else
