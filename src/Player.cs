@@ -610,7 +610,7 @@ public class Player : MonoBehaviour
         // Draws from 0 to 3, so the bot takes from the discard pile one time in four and from the
         // stack otherwise.
         int randomVal = UnityEngine.Random.Range(0, 4);
-        // When a joker is on the discard pile this picks a value, but line 586 then forces the
+        // When a joker is on the discard pile this picks a value, but a later check forces the
         // stack whatever it is.
         if (_GamePlayManager.CardsManager.IsJokerOnDiscardedCard())
         {
