@@ -1494,13 +1494,11 @@ public class Player : MonoBehaviour
         RoomData data = _GamePlayManager.RoomData;
         if (isFirstDrop)
         {
-            // Room points are converted with ToString and int.Parse, which throws if the value is
-            // not an integer string.
-            return int.Parse(data.firstDropPoint.ToString());
+            return data.firstDropPoint;
         }
         else if (isMiddleDrop)
         {
-            return int.Parse(data.middleDropPoint.ToString());
+            return data.middleDropPoint;
         }
         return 0;
     }
@@ -1594,7 +1592,7 @@ public class Player : MonoBehaviour
         float cardSpacing = 0.1f;
         // Folded cards are spread 0.1 apart and centred on the anchor, e.g. 13 cards span 1.3
         // starting 0.65 to the left.
-        float width = cardSpacing * (float)(availableCards.Count);
+        float width = cardSpacing * availableCards.Count;
         width = width / 2f;
         startPos.x += -width;
         if (isFoldCard)
