@@ -280,11 +280,7 @@ public class Player : MonoBehaviour
     {
         // A blocked, left or dropped seat counts as out, so its turn can be passed without
         // waiting.
-        if (isUserBlock1 || isUserLeft1 || IsDrop())
-        {
-            return true;
-        }
-        return false;
+        return isUserBlock1 || isUserLeft1 || IsDrop();
     }
 
 
@@ -1482,11 +1478,7 @@ public class Player : MonoBehaviour
 
     public bool IsDrop()
     {
-        if (isMiddleDrop || isFirstDrop)
-        {
-            return true;
-        }
-        return false;
+        return isMiddleDrop || isFirstDrop;
     }
 
     public int GetDropPoints()
