@@ -46,7 +46,7 @@ public class Player : MonoBehaviour
 
     bool isBotHavingWinngCard, isBotShowedCard;
     IEnumerator cardTurnCoroutine;
-    int cardCount = 13;
+    int cardCount = GameConstants.CARDS_COUNT_FOR_PLAYERS;
     public bool isUserBlock1;
     public bool isUserLeft1;
     string latestCardAction = "";
@@ -708,8 +708,8 @@ public class Player : MonoBehaviour
             cardToRemove.ShowCardPicture(false);
             cardToRemove.SetLayer(5);
             // tableCards index 2 is the slot the shown card is moved and scaled onto.
-            cardToRemove.Move(_GamePlayManager.InGameManager.tableCards[2].transform.position, 0.3f, true);
-            cardToRemove.Scale(_GamePlayManager.InGameManager.tableCards[2].transform.localScale.x, 0.3f);
+            cardToRemove.Move(_GamePlayManager.InGameManager.tableCards[(int)CardType.FinishCard].transform.position, 0.3f, true);
+            cardToRemove.Scale(_GamePlayManager.InGameManager.tableCards[(int)CardType.FinishCard].transform.localScale.x, 0.3f);
         }
         
         else if (_GamePlayManager.InGameManager.GetMyPlayerObject().IsDrop() && UnityEngine.Random.Range(0, 5) == 0)
@@ -758,7 +758,7 @@ public class Player : MonoBehaviour
             {
                 // Offline, a local player who timed out after picking (more than 13 cards) has the
                 // picked card returned to the discard pile.
-                if (isTurnCompleted == false && availableCards.Count > 13)
+                if (isTurnCompleted == false && availableCards.Count > GameConstants.CARDS_COUNT_FOR_PLAYERS)
                 {
                     PutBackLastCard();
                 }
@@ -845,7 +845,7 @@ public class Player : MonoBehaviour
     {
         Vector3 nextCardPos = availableCards[availableCards.Count - 1].gameObject.transform.position;
         // 2.1 is the horizontal spacing assumed between cards; the hand must not be empty.
-        nextCardPos.x += 2.1f;
+        nextCardPos.x += GameConstants.DISTANCE_BETWEEN_CARDS;
         return nextCardPos;
 
     }
@@ -1205,7 +1205,7 @@ public class Player : MonoBehaviour
     {
         // More than 13 cards outside a live pick means a stale 14th card, which goes back to the
         // pile; a refresh during our own turn keeps it once.
-        if (availableCards.Count > 13)
+        if (availableCards.Count > GameConstants.CARDS_COUNT_FOR_PLAYERS)
         {
             if (_GamePlayManager.InGameManager.IsOurPlayerTurn())
             {
@@ -1264,7 +1264,7 @@ public class Player : MonoBehaviour
     public void RemoveCardFromAvailable(CardNumber num, CardIcon icon)
     {
         // Acts only on a 14 card hand and removes the first card matching number and suit.
-        if (availableCards.Count <= 13)
+        if (availableCards.Count <= GameConstants.CARDS_COUNT_FOR_PLAYERS)
         {
             Debug.LogError("Cards are already validated");
             return;
