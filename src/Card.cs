@@ -12,7 +12,7 @@ public class Card : MonoBehaviour
     public SpriteRenderer jokerImage;
     [SerializeField]
     private CardData cardData;
-    private SpriteRenderer cardsSprite;
+    private SpriteRenderer spriteRenderer;
     Vector3 cardInitialPos;
     int cardInitialLayer;
     [SerializeField]
@@ -58,7 +58,7 @@ public class Card : MonoBehaviour
         }
 
         if(backSideSprite != null) {
-            cardsSprite.sprite = backSideSprite;
+            spriteRenderer.sprite = backSideSprite;
         }
 
         jokerImage = transform.Find("JokerIcon").gameObject.GetComponent<SpriteRenderer>();
@@ -89,7 +89,7 @@ public class Card : MonoBehaviour
             return;
         }
         if(GetComponent<SpriteRenderer>() != null) {
-            cardsSprite = GetComponent<SpriteRenderer>();
+            spriteRenderer = GetComponent<SpriteRenderer>();
 
         } else {
             Debug.LogError("Null reference exception found card doesn't have SpriteRenderer Component.");
@@ -103,7 +103,7 @@ public class Card : MonoBehaviour
         if(isHideJokerCardIcon) {
             isShow = false;
         }
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
         }
         if(jokerImage == null) {
@@ -113,9 +113,9 @@ public class Card : MonoBehaviour
         if(jokerImage != null) {
             jokerImage.gameObject.SetActive(isShow);
             if(isShow) {
-                cardsSprite.color = _GamePlayManager.CardsManager.jokerCardColor;
+                spriteRenderer.color = _GamePlayManager.CardsManager.jokerCardColor;
             } else {
-                cardsSprite.color = _GamePlayManager.CardsManager.normalCardColor;
+                spriteRenderer.color = _GamePlayManager.CardsManager.normalCardColor;
             }
 
             // This is checked after the colour is set, so the real joker still gets the wild-card
@@ -128,7 +128,7 @@ public class Card : MonoBehaviour
 
     public void HideCardPicture() {
         ToggleJokerIcon(false);
-        cardsSprite.sprite = CardsManager.currentCardBackSideSprite;
+        spriteRenderer.sprite = CardsManager.currentCardBackSideSprite;
     }
     public void ShowCardPicture(bool isInitialiseJokerCard = false) {
         if(isInitialiseJokerCard) {
@@ -140,13 +140,13 @@ public class Card : MonoBehaviour
 
             }
         }
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
         }
         // This dereferences cardData before its null check below, so a card used before Init
         // throws here.
         if(cardData.cardsSprite != null) {
-            cardsSprite.sprite = cardData.cardsSprite;
+            spriteRenderer.sprite = cardData.cardsSprite;
 
             // Showing the face also resets the stored rest position to wherever the card is now.
             cardInitialPos = transform.position;
@@ -162,11 +162,11 @@ public class Card : MonoBehaviour
         }
     }
     public void ShowCardPicture(Sprite spriteToShow) {
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
         }
         if(spriteToShow != null) {
-            cardsSprite.sprite = spriteToShow;
+            spriteRenderer.sprite = spriteToShow;
         } else {
             Debug.LogError("Null Reference Exception SprieToShow is null in cards.ShowCardPicture .. ");
         }
@@ -181,12 +181,12 @@ public class Card : MonoBehaviour
     /// <param name="orderNumber"></param>
     public void SetLayer(int orderNumber) {
 
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
         }
 
-        if(cardsSprite != null) {
-            cardsSprite.sortingOrder = orderNumber;
+        if(spriteRenderer != null) {
+            spriteRenderer.sortingOrder = orderNumber;
 
             //this is for joker icon  
             if(jokerImage != null) {
@@ -200,12 +200,12 @@ public class Card : MonoBehaviour
 
     public int GetLayer() {
 
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
         }
 
-        if(cardsSprite != null) {
-            return cardsSprite.sortingOrder;
+        if(spriteRenderer != null) {
+            return spriteRenderer.sortingOrder;
         } else {
             Debug.LogError("Null Reference exception found card sprite is null.");
         }
@@ -226,7 +226,7 @@ public class Card : MonoBehaviour
     }
 
     public void ChangeCardSprite(Sprite sprite) {
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
 
         }
@@ -238,11 +238,11 @@ public class Card : MonoBehaviour
 
     public int GetSortingOrder() {
 
-        if(cardsSprite == null) {
+        if(spriteRenderer == null) {
             AssignCardSprite();
 
         }
-        return cardsSprite.sortingOrder;
+        return spriteRenderer.sortingOrder;
     }
 
     public void ShowInititalCardTurnAnimation(Vector3 rotationValue, float movingSpeed = 0.3f) {
@@ -316,13 +316,13 @@ public class Card : MonoBehaviour
         Vector3 pos = transform.position;
         if(isSelectedCard) {
 
-            cardsSprite.color = _GamePlayManager.CardsManager.cardSelectColor;
+            spriteRenderer.color = _GamePlayManager.CardsManager.cardSelectColor;
             // A selected card rises half a unit above the shared row height, not above its own
             // position, so repeated toggles never stack the offset.
             pos.y = _GamePlayManager.InGameManager.GetSelectedCardPosY() + 0.5f;
 
         } else {
-            cardsSprite.color = _GamePlayManager.CardsManager.normalCardColor;
+            spriteRenderer.color = _GamePlayManager.CardsManager.normalCardColor;
             // zPos is never assigned here, so unselecting puts z at 0 before Move replaces it with
             // the layer depth.
             pos.z = zPos;
@@ -337,7 +337,7 @@ public class Card : MonoBehaviour
             return;
         }
         isSelectedCard = false;
-        cardsSprite.color = _GamePlayManager.CardsManager.normalCardColor;
+        spriteRenderer.color = _GamePlayManager.CardsManager.normalCardColor;
         if(isAnimate) {
             // The card only moves back down when it sits above its stored rest position; an
             // unraised card is left where it is.
