@@ -372,8 +372,8 @@ public class Card : MonoBehaviour
     public bool ISSubmited() {
         return isCardSubmited;
     }
-    public void ToggleCardSubmission(bool isShow) {
-        isCardSubmited = isShow;
+    public void ToggleCardSubmission(bool isSubmitted) {
+        isCardSubmited = isSubmitted;
     }
 
     void StoreCardPos(float delay) {
@@ -401,8 +401,8 @@ public class Card : MonoBehaviour
         return transform.position.x;
     }
 
-    public void ToggleCardSpace(bool isShow) {
-        isMakeSpaceForDummyCard = isShow;
+    public void ToggleCardSpace(bool isMakeSpace) {
+        isMakeSpaceForDummyCard = isMakeSpace;
     }
 
     public bool IsMakeForSpaceForDummyCard() {
