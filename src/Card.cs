@@ -319,7 +319,7 @@ public class Card : MonoBehaviour
             spriteRenderer.color = _GamePlayManager.CardsManager.cardSelectColor;
             // A selected card rises half a unit above the shared row height, not above its own
             // position, so repeated toggles never stack the offset.
-            pos.y = _GamePlayManager.InGameManager.GetSelectedCardPosY() + 0.5f;
+            pos.y = _GamePlayManager.InGameManager.GetSelectedCardPosY() + GameConstants.SELECTED_CARD_UPWARD_POS;
 
         } else {
             spriteRenderer.color = _GamePlayManager.CardsManager.normalCardColor;
