@@ -38,7 +38,7 @@ public class CardPointCalculator : MonoBehaviour
         cardGroupData.cardGroupType = new List<CardsGroupType>();
         cardGroupData.totalCardGroupPoint = 0;
         int pureSequenceCount = 0;
-        int IMpureSequenceCount = 0;
+        int impureSequenceCount = 0;
         int setCount = 0;
 
         for (int i = 0; i < availableCards.Count; i++)
@@ -60,7 +60,7 @@ public class CardPointCalculator : MonoBehaviour
             }
             else if (IsImPureSequence(availableCards[i]))
             {
-                IMpureSequenceCount++;
+                impureSequenceCount++;
                 cardGroupData.cardGroupType.Add(CardsGroupType.IMPURE_SEQUENCE);
             }
             else if (IsSet(availableCards[i]))
@@ -81,7 +81,7 @@ public class CardPointCalculator : MonoBehaviour
         if (pureSequenceCount >= 1)
         {
             isPureSequenceExist = true;
-            if ((pureSequenceCount + IMpureSequenceCount) >= 2)
+            if ((pureSequenceCount + impureSequenceCount) >= 2)
             {
                 isSecondSequenceExist = true;
             }
@@ -151,8 +151,8 @@ public class CardPointCalculator : MonoBehaviour
             {
                 if (availableCards[i].cardIcon == iconValue)
                 {
-                    CardNumber a = GetNextValidCardNumber(availableCards[i - 1].cardNumber);
-                    if (availableCards[i].cardNumber != a)
+                    CardNumber nextNumber = GetNextValidCardNumber(availableCards[i - 1].cardNumber);
+                    if (availableCards[i].cardNumber != nextNumber)
                     {
                         return false;
                     }
@@ -590,12 +590,12 @@ public class CardPointCalculator : MonoBehaviour
             return 1;
         }
 
-        bool flag = false;
+        bool foundDistance = false;
         int iterationDistance = 0;
         int countDistance = 0;
         int valueA = (int)firstCard;
         int valueB = (int)secondCard;
-        while (!flag)
+        while (!foundDistance)
         {
             iterationDistance++;
             valueA++;
