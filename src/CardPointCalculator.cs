@@ -95,22 +95,19 @@ public class CardPointCalculator : MonoBehaviour
             {
                 if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL)
                 {
-                    int value = CalculateCardValue(availableCards[i], isPureSequenceExist);
-                    cardGroupData.totalCardGroupPoint += value;
+                    cardGroupData.totalCardGroupPoint += CalculateCardValue(availableCards[i], isPureSequenceExist);
                 }
             }
             else if (isPureSequenceExist)
             {
                 if ((cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL) || (cardGroupData.cardGroupType[i] == CardsGroupType.SET))
                 {
-                    int value = CalculateCardValue(availableCards[i], isPureSequenceExist);
-                    cardGroupData.totalCardGroupPoint += value;
+                    cardGroupData.totalCardGroupPoint += CalculateCardValue(availableCards[i], isPureSequenceExist);
                 }
             }
             else
             {
-                int value = CalculateCardValue(availableCards[i], isPureSequenceExist);
-                cardGroupData.totalCardGroupPoint += value;
+                cardGroupData.totalCardGroupPoint += CalculateCardValue(availableCards[i], isPureSequenceExist);
             }
         }
 
