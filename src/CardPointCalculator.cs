@@ -410,11 +410,7 @@ public class CardPointCalculator : MonoBehaviour
             cardNumber--;
         }
 
-        if (leftCount < rightCount)
-        {
-            return true;
-        }
-        return false;
+        return leftCount < rightCount;
     }
 
     private  static bool IsNumberExist(List<CardData> listOfCards, CardNumber cardNumber)
@@ -551,11 +547,7 @@ public class CardPointCalculator : MonoBehaviour
 
     public static bool IsJokerCard(CardData cardData)
     {
-        if (cardData.cardNumber == CardNumber.JOKER)
-        {
-            return true;
-        }
-        return false;
+        return cardData.cardNumber == CardNumber.JOKER;
     }
 
     /// <summary>
