@@ -29,11 +29,11 @@ public class CardStrip : MonoBehaviour
     /// strip starts out labelled "Invalid" until SetGroupMessage runs.
     /// </summary>
     public void SetStrip(Vector3 parentPos, float scale, float leftCardPos, float rightCardPos,
-           CardsGroupType cardColor, GamePlayManager mGamePlayManager)
+           CardsGroupType groupType, GamePlayManager mGamePlayManager)
     {
         _GamePlayManager = mGamePlayManager;
 
-        switch (cardColor)
+        switch (groupType)
         {
             case CardsGroupType.PURE_SEQUENCE:
                 cardGroupOrder = 0;
@@ -52,7 +52,7 @@ public class CardStrip : MonoBehaviour
                 break;
         }
 
-        cardGroupType = cardColor;
+        cardGroupType = groupType;
 
         transform.position = parentPos;
         // Only the middle part is stretched on x, so the end caps keep their size and are placed
