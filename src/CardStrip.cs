@@ -87,7 +87,7 @@ public class CardStrip : MonoBehaviour
             case CardsGroupType.IMPURE_SEQUENCE:
                 // An impure sequence is shown as valid only when cardGroupCounts[1] is above zero;
                 // otherwise it is shown as a plain sequence with its points.
-                if (cardGroupCounts[1] > 0)
+                if (cardGroupCounts[(int)CardsGroupType.PURE_SEQUENCE] > 0)
                 {
                     totalImpureSequenceCount++;
                     text.text = "ImPure Sequence";
@@ -113,7 +113,7 @@ public class CardStrip : MonoBehaviour
                 // A set is valid only if cardGroupCounts[1] is above zero and entries 1 and 2 add
                 // up to more than 1; for example 1 and 0 fails, 1 and 1 passes. Both failing
                 // branches show the same invalid look.
-                if (cardGroupCounts[1] > 0 && cardGroupCounts[1] + cardGroupCounts[2] > 1)
+                if (cardGroupCounts[(int)CardsGroupType.PURE_SEQUENCE] > 0 && cardGroupCounts[(int)CardsGroupType.PURE_SEQUENCE] + cardGroupCounts[(int)CardsGroupType.IMPURE_SEQUENCE] > 1)
                 {
                     text.text = "Set";
                     icon.sprite = _GamePlayManager.CardsManager.validGroupIcon;
@@ -122,7 +122,7 @@ public class CardStrip : MonoBehaviour
                         childObjects[i].color = _GamePlayManager.CardsManager.colors[0];
                     }
                 }
-                else if (cardGroupCounts[1] > 0)
+                else if (cardGroupCounts[(int)CardsGroupType.PURE_SEQUENCE] > 0)
                 {
                     text.text = "Set(" + groupPoints + ")";
                     icon.sprite = _GamePlayManager.CardsManager.inValidGroupIcon;
