@@ -27,10 +27,10 @@ public class CardSortingManager : MonoBehaviour {
         List<Card1> HandCards = new List<Card1>();
         List<Card1> JokerHandCard = new List<Card1>();
         // The old ids are saved so a hand with no combos can be put back unchanged.
-        int[] previousCardOrder = new int[availableCards.Count];
-        for (int i = 0; i < previousCardOrder.Length; i++)
+        int[] previousGroupIds = new int[availableCards.Count];
+        for (int i = 0; i < previousGroupIds.Length; i++)
         {
-            previousCardOrder[i] = availableCards[i].GetGroupId();
+            previousGroupIds[i] = availableCards[i].GetGroupId();
         }
         for (int i = 0; i < availableCards.Count; i++)
         {
@@ -39,15 +39,15 @@ public class CardSortingManager : MonoBehaviour {
             availableCards[i].SetGroupId(0);
             // Temporary Card1 copies are made for CardUtil. Every copy must be destroyed, either
             // when a group uses it or at the end.
-            Card1 temp = Instantiate(sortingCardPrefab, transform).GetComponent<Card1>();
-            temp.SetType(GetCardRank(availableCards[i].GetCardData().cardNumber), GetCardSuit(availableCards[i].GetCardData().cardIcon));
+            Card1 sortingCard = Instantiate(sortingCardPrefab, transform).GetComponent<Card1>();
+            sortingCard.SetType(GetCardRank(availableCards[i].GetCardData().cardNumber), GetCardSuit(availableCards[i].GetCardData().cardIcon));
             if (_GamePlayManager.CardsManager.IsJokerCard(availableCards[i].GetCardData()))
             {
-                temp.issJoker = true;
-                JokerHandCard.Add(temp);
+                sortingCard.issJoker = true;
+                JokerHandCard.Add(sortingCard);
             }else
             {
-                HandCards.Add(temp);
+                HandCards.Add(sortingCard);
             }
         }
        
@@ -178,7 +178,7 @@ public class CardSortingManager : MonoBehaviour {
         if(currentGroupId == 1)
         {
             for (int i = 0; i < availableCards.Count; i++) {
-                availableCards[i].SetGroupId(previousCardOrder[i]);
+                availableCards[i].SetGroupId(previousGroupIds[i]);
             }
             return -1;
         }else
@@ -229,7 +229,7 @@ public class CardSortingManager : MonoBehaviour {
         List<Card> cardsFound = new List<Card>();
         for (int i = 0; i < cards.Count; i++)
         {
-            CardNumber type = GetCardRank( cards[i].Rank);
+            CardNumber number = GetCardRank( cards[i].Rank);
             CardIcon icon = GetCardSuit( cards[i].Suit);
             bool IsCardFound = false;
             for (int j = 0; j < availableCards.Count; j++)
@@ -239,14 +239,14 @@ public class CardSortingManager : MonoBehaviour {
                     continue;
                 }
                 // Any ungrouped joker can fill a joker slot, whatever its suit.
-                if(type == CardNumber.JOKER && availableCards[j].GetCardData().cardNumber == CardNumber.JOKER)
+                if(number == CardNumber.JOKER && availableCards[j].GetCardData().cardNumber == CardNumber.JOKER)
                 {
                     cardsFound.Add(availableCards[j]);
                     availableCards.RemoveAt(j);
                     IsCardFound = true;
                     break;
                 }else
-                if (availableCards[j].GetCardData().cardIcon == icon && availableCards[j].GetCardData().cardNumber == type)
+                if (availableCards[j].GetCardData().cardIcon == icon && availableCards[j].GetCardData().cardNumber == number)
                 {
                     cardsFound.Add(availableCards[j]);
                     availableCards.RemoveAt(j);
@@ -267,9 +267,9 @@ public class CardSortingManager : MonoBehaviour {
         }
         return true;
     }
-    private CardIcon GetCardSuit(Card1.CardSuit cardIcon)
+    private CardIcon GetCardSuit(Card1.CardSuit cardSuit)
     {
-        switch(cardIcon)
+        switch(cardSuit)
         {
             case Card1.CardSuit.CLUBS:
                 return CardIcon.CLUB;
@@ -342,9 +342,9 @@ public class CardSortingManager : MonoBehaviour {
         // Any unmapped rank falls back to joker, so it can be treated as a wild card.
         return Card1.CardRank.JOKER;
     }
-    private CardNumber GetCardRank(Card1.CardRank cardNumber)
+    private CardNumber GetCardRank(Card1.CardRank cardRank)
     {
-        switch (cardNumber)
+        switch (cardRank)
         {
             case Card1.CardRank.ACE:
                 return CardNumber.ACE;
