@@ -120,9 +120,9 @@ public class CardSubmissionManager : MonoBehaviour
     /// </summary>
     public void ShowRemainingTime(int remainingTime, string userId, string action, CardData showCard)
     {
-        if (remainingTime > 3)
+        if (remainingTime > GameConstants.BUFFER_TIME)
         {
-            remainingTime -= 3; // Wait for 20 second instead if 23 seconds
+            remainingTime -= GameConstants.BUFFER_TIME; // Wait for 20 second instead if 23 seconds
         
 
             // If we show open card then close the close card popup
@@ -174,9 +174,9 @@ public class CardSubmissionManager : MonoBehaviour
     /// </summary>
     public void OnCorrcetShowCountDownFound(int remainingTime, string userId, string action, CardData showCard)
     {
-        if (remainingTime > 3)
+        if (remainingTime > GameConstants.BUFFER_TIME)
         {
-            remainingTime -= 3; // Wait for 20 second instead if 23 seconds
+            remainingTime -= GameConstants.BUFFER_TIME; // Wait for 20 second instead if 23 seconds
 
             // If we show open card then close the close card popup
             if (_GamePlayManager.InGameManager.userBlockPopUp.activeSelf && isCardSent == false)
@@ -256,7 +256,7 @@ public class CardSubmissionManager : MonoBehaviour
         if (isShow == true)
         {
             // Wait for 30 seconds for showing the cards
-            timerCountDown = 34;
+            timerCountDown = GameConstants.CARD_SBMIT_TIMER_LIMIT;
             InvokeRepeating("UpdateCountDown", 0.1f, 1f);
         }
     }
