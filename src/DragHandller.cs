@@ -21,7 +21,7 @@ public class DragHandller: MonoBehaviour{
     private Transform? finishCard;
     private float distanceBetweenInitialCardPosAndDiscardedCard = 0;
     private int cardInitialOrderInLayer = 0;
-    private bool IsMiniMized = false;
+    private bool isMinimized = false;
     [SerializeField] private bool isAvoidDragging;
     /// <summary>
     /// World-space radius around the discard or finish pile within which a released card counts as
@@ -30,7 +30,7 @@ public class DragHandller: MonoBehaviour{
     private const float MINIMUM_DISTANCE_FOR_DROP = 2f;
 
     public void Minimize(bool value){
-        IsMiniMized = value;
+        isMinimized = value;
     }    
     private void Start()
     {
@@ -44,7 +44,7 @@ public class DragHandller: MonoBehaviour{
     private void Update()
     {
        
-        if(IsMiniMized){
+        if(isMinimized){
             return;
         }
 
@@ -144,10 +144,10 @@ public class DragHandller: MonoBehaviour{
                 }
                     
                 draggingObject = clickedObject.GetComponent<Card>();
-                // This local shadows the touchStartPos field, which keeps the screen-space press
+                // The world-space press point; the touchStartPos field keeps the screen-space press
                 // point for the tap test on release.
-                Vector3 touchStartPos = GetWorldPos(Input.mousePosition);
-                distanceBetweenTouchAndDrag = draggingObject.gameObject.transform.position - touchStartPos;
+                Vector3 touchWorldPos = GetWorldPos(Input.mousePosition);
+                distanceBetweenTouchAndDrag = draggingObject.gameObject.transform.position - touchWorldPos;
                 cardInitialPos = draggingObject.gameObject.transform.position;
                 distanceBetweenInitialCardPosAndDiscardedCard = Vector3.Distance(draggingObject.gameObject.transform.position,discardedCard!.position);  
                 cardInitialOrderInLayer = draggingObject.GetSortingOrder();
@@ -294,18 +294,18 @@ public class DragHandller: MonoBehaviour{
 
         Vector2 target = GetWorldPos(Input.mousePosition);
         //Check if any colliders are present
-        RaycastHit2D r2d = Physics2D.Raycast(target, Vector2.zero);
-        if (r2d.collider != null)
+        RaycastHit2D hit = Physics2D.Raycast(target, Vector2.zero);
+        if (hit.collider != null)
         {
             // A card that has been submitted is left out of picking unless it is still tweening,
             // so it cannot be dragged or selected again.
-            if (r2d.collider.gameObject.tag == "Card" && !DOTween.IsTweening(r2d.collider.transform))
+            if (hit.collider.gameObject.tag == "Card" && !DOTween.IsTweening(hit.collider.transform))
             {
-                if (r2d.collider.gameObject.GetComponent<Card>().ISSubmited())
+                if (hit.collider.gameObject.GetComponent<Card>().ISSubmited())
                     return null;
             }
 
-            return r2d.collider.gameObject;
+            return hit.collider.gameObject;
         }
 
 
