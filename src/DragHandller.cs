@@ -37,8 +37,8 @@ public class DragHandller: MonoBehaviour{
         cam = Camera.main;
         // Assumes tableCards holds the discard pile at index 1 and the finish pile at index 2;
         // both are cached once here and used for every later distance check.
-        discardedCard = _GamePlayManager!.InGameManager!.tableCards[1].transform;
-        finishCard = _GamePlayManager.InGameManager.tableCards[2].transform;
+        discardedCard = _GamePlayManager!.InGameManager!.tableCards[(int)CardType.DiscardedCard].transform;
+        finishCard = _GamePlayManager.InGameManager.tableCards[(int)CardType.FinishCard].transform;
     }
 
     private void Update()
@@ -153,7 +153,7 @@ public class DragHandller: MonoBehaviour{
                 cardInitialOrderInLayer = draggingObject.GetSortingOrder();
                 // Lifts the dragged card to sorting order 30 so it draws over the hand; the old
                 // order is restored when it is put back.
-                draggingObject.SetLayer(30);
+                draggingObject.SetLayer(GameConstants.TOP_CARD_LAYER);
                 isDrag = true;                               
             }
         }
@@ -161,7 +161,7 @@ public class DragHandller: MonoBehaviour{
         {               
            // Measured in screen pixels: a release within 20 px of the press is a tap, not a drag,
            // even if a card was picked up.
-           if(Vector3.Distance(Input.mousePosition,touchStartPos) < 20f){
+           if(Vector3.Distance(Input.mousePosition,touchStartPos) < GameConstants.MAX_MOVEMENT_FOR_DRAG){
                 // Tapping a pile when no action is allowed and the game is running only shows the
                 // wait-for-turn message.
                 if(playerAction == PlayerAction.NULL && _GamePlayManager!.SocketController!.GetSocketState() == SocketState.Game_Running ){
