@@ -65,7 +65,7 @@ public class AIBrainScript : MonoBehaviour
 
 
         int pures = 0;
-        int improde = 0;
+        int impures = 0;
         int sets = 0;
 
         for (int i = 0; i < availableCards.Count; i++)
@@ -85,7 +85,7 @@ public class AIBrainScript : MonoBehaviour
                 cardGroupData.cardGroupType.Add(CardsGroupType.PURE_SEQUENCE);
             }else if (IsImPureSequence(availableCards[i]))
             {
-                improde++;
+                impures++;
                 cardGroupData.cardGroupType.Add(CardsGroupType.IMPURE_SEQUENCE);
             }
             else if (IsSet(availableCards[i]))
@@ -103,7 +103,7 @@ public class AIBrainScript : MonoBehaviour
         }
 
         bool isPureExists = false;
-        bool isImPureExists = false;
+        bool isSecondSequenceExists = false;
 
         if (pures >= 1)
         {
@@ -111,9 +111,9 @@ public class AIBrainScript : MonoBehaviour
 
             // A second sequence of either kind is needed before impure sequences and sets stop
             // being scored.
-            if (pures + improde >= 2)
+            if (pures + impures >= 2)
             {
-                isImPureExists = true;
+                isSecondSequenceExists = true;
 
             }
 
@@ -121,7 +121,7 @@ public class AIBrainScript : MonoBehaviour
 
         for (int i = 0; i < availableCards.Count; i++)
         {
-            if (isPureExists && isImPureExists)
+            if (isPureExists && isSecondSequenceExists)
             {
                 if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL)
                 {
@@ -298,32 +298,32 @@ public class AIBrainScript : MonoBehaviour
         List<Card> cards = new List<Card>(cardData);
 
 
-        int mJokerCard = _GamePlayManager.CardsManager.CountJokerCardInList(cards);
+        int jokerCount = _GamePlayManager.CardsManager.CountJokerCardInList(cards);
 
-        bool isDuplileCard = _GamePlayManager.CardsManager.IsDuplicateIconExist(cards);
+        bool isDuplicateIcon = _GamePlayManager.CardsManager.IsDuplicateIconExist(cards);
 
         bool isSameNumbers = _GamePlayManager.CardsManager.IsAllCardsNumberSame(cards);
 
         // Same number across distinct suits makes a set with no jokers needed.
-        if (isDuplileCard == false && isSameNumbers == true)
+        if (isDuplicateIcon == false && isSameNumbers == true)
         {
             return true;
         }
         else
         {
             // All-joker groups are not sets here, although IsImPureSequence accepts them first.
-            if (mJokerCard == cards.Count)
+            if (jokerCount == cards.Count)
             {
                 return false;
             }
-            else if (mJokerCard == cards.Count - 1)
+            else if (jokerCount == cards.Count - 1)
             {
                 // One natural card plus jokers is always a set.
                 return true;
             }
             else
             {
-                if (isDuplileCard)
+                if (isDuplicateIcon)
                 {
                     return false;
                 }
