@@ -125,8 +125,7 @@ public class AIBrainScript : MonoBehaviour
             {
                 if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL)
                 {
-                    int points = _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
-                    cardGroupData.totalCardGroupPoint += points;
+                    cardGroupData.totalCardGroupPoint += _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
                 }
             }
             else if (isPureExists)
@@ -134,15 +133,13 @@ public class AIBrainScript : MonoBehaviour
                 // With only one sequence, sets are scored like normal groups.
                 if (cardGroupData.cardGroupType[i] == CardsGroupType.NORMAL || cardGroupData.cardGroupType[i] == CardsGroupType.SET)
                 {
-                    int points = _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
-                    cardGroupData.totalCardGroupPoint += points;
+                    cardGroupData.totalCardGroupPoint += _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
                 }
             }
             else
             {
                 // Without a pure sequence every group is scored, melds included.
-                int points = _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
-                cardGroupData.totalCardGroupPoint += points;
+                cardGroupData.totalCardGroupPoint += _GamePlayManager.CardsManager.CalculateCardPoints(availableCards[i], isPureExists);
             }
         }
 
@@ -251,7 +248,6 @@ public class AIBrainScript : MonoBehaviour
                 {
                     mIcon = cards[i].GetCardData().cardIcon;
                     firstCardValue = (int)cards[i].GetCardData().cardNumber;
-                    CardNumber mNum = cards[i].GetCardData().cardNumber;
                 }
                 else
                 {
