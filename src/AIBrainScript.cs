@@ -144,9 +144,9 @@ public class AIBrainScript : MonoBehaviour
         }
 
 
-        if (cardGroupData.totalCardGroupPoint > 80)
+        if (cardGroupData.totalCardGroupPoint > GameConstants.MAX_CARDS_POINT)
         {
-            cardGroupData.totalCardGroupPoint = 80;
+            cardGroupData.totalCardGroupPoint = GameConstants.MAX_CARDS_POINT;
         }
 
         return cardGroupData;
