@@ -15,10 +15,10 @@ public class ServerCardObject {
     /// This copies only the three values, so the new object is independent of its source. A null
     /// source throws.
     /// </summary>
-    public ServerCardObject(ServerCardObject mObj) {
-        this.cardIndex = mObj.cardIndex;
-        this.cardTypeValue = mObj.cardTypeValue;
-        this.cardNumber = mObj.cardNumber;
+    public ServerCardObject(ServerCardObject cloneObject) {
+        this.cardIndex = cloneObject.cardIndex;
+        this.cardTypeValue = cloneObject.cardTypeValue;
+        this.cardNumber = cloneObject.cardNumber;
     }
 
     public ServerCardObject(long mCardIndex, int mCardTypeValue, int mCardNumber) {
@@ -28,12 +28,12 @@ public class ServerCardObject {
         cardNumber = mCardNumber;
     }
 
-    public ServerCardObject(JsonData mCardData) {
+    public ServerCardObject(JsonData cardJson) {
         // Each field is parsed from its string form, so a key that is absent or not a number
         // throws and no object is built.
-        cardIndex = long.Parse(mCardData["cardIndex"].ToString());
-        cardTypeValue = int.Parse(mCardData["cardTypeValue"].ToString());
-        cardNumber = int.Parse(mCardData["cardNumber"].ToString());
+        cardIndex = long.Parse(cardJson["cardIndex"].ToString());
+        cardTypeValue = int.Parse(cardJson["cardTypeValue"].ToString());
+        cardNumber = int.Parse(cardJson["cardNumber"].ToString());
     }
 
 
