@@ -28,10 +28,8 @@ public class AllPlayersCard
     /// </summary>
     public int GetDropPoints(RoomData roomData)
     {
-        // The room values go through ToString and int.Parse, so a value that is not a whole number
-        // throws a FormatException here.
-        if (isFirstDrop) return int.Parse(roomData.firstDropPoint.ToString());
-        else if (isMiddleDrop) return int.Parse(roomData.middleDropPoint.ToString());
+        if (isFirstDrop) return roomData.firstDropPoint;
+        else if (isMiddleDrop) return roomData.middleDropPoint;
         return -1;
     }
 
