@@ -19,11 +19,11 @@ public class SortingTest : MonoBehaviour
     {
         // The sheet must hold at least 52 sprites in suit order spades, hearts, clubs, diamonds,
         // 13 per suit; with fewer, the copy below throws.
-        var sprite = Resources.LoadAll<Sprite>("Cards/RummyCards");
+        var sprites = Resources.LoadAll<Sprite>("Cards/RummyCards");
         cardSprites = new Sprite[52];
         for (int i = 0; i < 52; i++)
         {
-            cardSprites[i] = sprite[i];
+            cardSprites[i] = sprites[i];
         }
     }
 
@@ -86,7 +86,7 @@ public class SortingTest : MonoBehaviour
     void ChangeOrder(List<List<Card>> cardGroups)
     {
         Vector3 position = Vector3.zero;
-        int c = 1;
+        int sortingOrder = 1;
         
         // Two groups of three give x = 0, 2, 4 and then 9, 11, 13, with sorting orders 1 to 6, so
         // each card draws over the one on its left.
@@ -96,8 +96,8 @@ public class SortingTest : MonoBehaviour
             {
                 cardGroups[i][j].transform.position = position;
                 position.x += distanceBetweenCards;
-                cardGroups[i][j].GetComponent<SpriteRenderer>().sortingOrder = c;
-                c++;
+                cardGroups[i][j].GetComponent<SpriteRenderer>().sortingOrder = sortingOrder;
+                sortingOrder++;
             }
             position.x += distanceBetweenCardGroups;
         }
