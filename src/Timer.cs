@@ -120,11 +120,11 @@ public class Timer : MonoBehaviour
     {
         // Server times include a 3 second margin that is removed here, e.g. 48 total shows a 45
         // second bar and 20 remaining shows 17.
-        maxCountDown = totalTime - 3;
+        maxCountDown = totalTime - GameConstants.BUFFER_TIME;
         // currentTime keeps the unadjusted value, so IsTimeAvailable measures against the server's
         // count.
         currentTime = remainingTime;
-        remainingTime -= 3;
+        remainingTime -= GameConstants.BUFFER_TIME;
 
         Player cur = _GamePlayManager.InGameManager.GetPlayerObject(_GamePlayManager.InGameManager.GetCurrentTurn());
         if (timerBar != null && !timerBar.gameObject.activeInHierarchy)
@@ -175,7 +175,7 @@ public class Timer : MonoBehaviour
     {
         // Reports no time left within the last 3 seconds, matching the margin removed in
         // ShowTimer.
-        if (currentTime <= 3)
+        if (currentTime <= GameConstants.BUFFER_TIME)
         {
             return false;
         }
