@@ -172,7 +172,7 @@ public class CardSubmissionManager : MonoBehaviour
     /// Does the same steps as ShowRemainingTime, except that it calls ToggleCardGlowEffect without
     /// a null check.
     /// </summary>
-    public void OnCorrcetShowCountDownFound(int remainingTime, string userId, string action, CardData showCard)
+    public void OnCorrectShowCountDownFound(int remainingTime, string userId, string action, CardData showCard)
     {
         if (remainingTime > GameConstants.BUFFER_TIME)
         {

@@ -2345,7 +2345,7 @@ public class InGameManager : MonoBehaviour {
             {
                 if (_GamePlayManager.CardSubmissionManager != null)
                 {
-                    _GamePlayManager.CardSubmissionManager.OnCorrcetShowCountDownFound(time, userIdWhoShowedCard, actionMessage, card);
+                    _GamePlayManager.CardSubmissionManager.OnCorrectShowCountDownFound(time, userIdWhoShowedCard, actionMessage, card);
                 }
                 else
                 {
