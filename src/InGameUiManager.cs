@@ -1128,7 +1128,7 @@ public class InGameUiManager : MonoBehaviour
                     // Prize = entry fee × player count × (1 − commission / 100). Example: 100 × 2
                     // players with 10 commission = 200 − 20 = "180.00". No commission, or zero
                     // commission, leaves the label blank.
-                    float totalEntryFee = float.Parse(_GamePlayManager.RoomData.entryFee.ToString()) * _GamePlayManager.InGameManager.GetMatchDetals().players.Count;
+                    float totalEntryFee = _GamePlayManager.RoomData.entryFee * _GamePlayManager.InGameManager.GetMatchDetals().players.Count;
                     string commission = _GamePlayManager.RoomData.adminCommission.ToString();
                     if (!string.IsNullOrEmpty(commission))
                     {
@@ -1161,11 +1161,11 @@ public class InGameUiManager : MonoBehaviour
                             break;
 
                         case GameType.DEAL:
-                            winAmountText.text = (float.Parse(_GamePlayManager.RoomData.entryFee.ToString()) * 2) + "";
+                            winAmountText.text = (_GamePlayManager.RoomData.entryFee * 2) + "";
                             break;
 
                         case GameType.POOL:
-                            winAmountText.text = (float.Parse(_GamePlayManager.RoomData.entryFee.ToString()) * 2) + "";
+                            winAmountText.text = (_GamePlayManager.RoomData.entryFee * 2) + "";
                             break;
 
 
